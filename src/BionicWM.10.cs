@@ -8,102 +8,6 @@ namespace Bionic
 {
     public partial class BionicWM : Form, PlayerListener
     {
-        public const int KEY_STAR = 10;
-        public const int KEY_POUND = 11;
-        public const int KEY_UP = 17;
-        public const int KEY_RIGHT = 18;
-        public const int KEY_DOWN = 19;
-        public const int KEY_FIRE = 20;
-        public const int KEY_SOFT1 = 21;
-        private static CCGraphics g;
-        private bool bLoopSong;
-        private int[] keyMap;
-        private int[] comboKeyMap;
-        private static int scr_width;
-        private static int scr_height;
-        private static int XO;
-        private static int NA;
-        private static sbyte FONT_MENU_FONT;
-        private static FennefenFont gameFont;
-        private static sbyte gameState;
-        private static sbyte gameSubState;
-        private static sbyte nextGameState;
-        private static sbyte nextGameSubState;
-        private static sbyte prevGameState;
-        private static sbyte prevGameSubState;
-        private static CCImage[] image_data;
-        private static CCImage offscr_img;
-        private static int[][] spr;
-        private static int[] spr_disp;
-        private static sbyte[] option_data;
-        private static sbyte[] save_data;
-        private static int i0;
-        private static short[][] event_list;
-        public static int iKeyState;
-        private static int x1;
-        private static int x2;
-        private static int y1;
-        private static int y2;
-        private static int area_no;
-        private static int player_stat;
-        private static int player_dir;
-        private static sbyte[][] item_list;
-        private static short[][] map_data;
-        private static int map_x_num;
-        private static int map_y_num;
-        public static int Key_UP;
-        public static int Key_DOWN;
-        public static int Key_LEFT;
-        public static int Key_RIGHT;
-        public static int Key_SEL;
-        public static int Key_STAR;
-        public static int Key_POUND;
-        public static int Key_SOFT1;
-        public static int Key_SOFT2;
-        public static int pad_data;
-        public static int trigger_data;
-        public MediaPlayer sound;
-
-        int runCounter;
-
-        private string[] text;
-        private short trans;
-        private bool invalidScreenSize;
-        private bool tutorial;
-        
-        private static CCImage[] softKeyImages;
-
-        private CCImage monTileTop;
-
-        private CCImage menuGradient;
-
-        private CCImage inGameHeader;
-
-        private CCImage inGameTileRight;
-
-        private CCImage inGameTileLeft;
-
-        private CCImage inGameTileMiddle;
-        
-        private sbyte optionsLastIndex;
-
-        private bool explode;
-
-        private short[] reverseList;
-
-        // CLDC11
-        private bool m_receivedInterrupt;
-
-        public bool bLandscapeMode;
-
-        // Touch events
-        private int touchBoxNum;
-        private sbyte lastSound;
-        private sbyte[] softLabels;
-        private int[] touchBoxLocX;
-        private int[] touchBoxLocY;
-        private int[] touchBoxSizeX;
-        private int[] touchBoxSizeY;
 
         /// <summary>
         /// This clears the held bits for released keys. Some letter keys stand for two logical keys
@@ -230,12 +134,12 @@ namespace Bionic
             return modKeyCode;
         }
 
-        public bool isPadPressed(int msk)
+        public static bool isPadPressed(int msk)
         {
             return ((pad_data & msk) != 0);
         }//isPadPressed()
 
-        public bool isTrgPressed(int msk)
+        public static bool isTrgPressed(int msk)
         {
             return ((trigger_data & msk) != 0);
         }//isTrgPressed()
@@ -1406,7 +1310,7 @@ namespace Bionic
         /// starts with defaults at bytes 4 and 5 in case there is no record. For "save_data", this
         /// returns null when the first 64 bytes are all zero, so SPSIZE must be at least 64.
         /// </summary>
-        private static sbyte[] readTimes(int SPSIZE, string dataname)
+        private sbyte[] readTimes(int SPSIZE, string dataname)
         {
             int numRecords = 0;
             sbyte[] sp_data = new sbyte[SPSIZE];
@@ -1471,7 +1375,7 @@ namespace Bionic
         /// updates record 1 when exactly one record exists, and otherwise appends, so a store with
         /// several records keeps growing.
         /// </summary>
-        private static void writeTimes(sbyte[] savedata, string dataname)
+        private void writeTimes(sbyte[] savedata, string dataname)
         {
             int SPSIZE = savedata.Length;
             sbyte[] sp_data = new sbyte[SPSIZE];

@@ -170,7 +170,7 @@ namespace Bionic
 		    try {
 		        softKeyImages = new CCImage[9];
 		        for (int i = 0; i < softKeyImages.Length; i++) {
-		            softKeyImages[i] = this.createImageFromResource("SK_"+i+".png");
+		            softKeyImages[i] = createImageFromResource("SK_"+i+".png");
 		        }
 		        textBar = createImageFromResource("text_bar.png");
 		        menuGradient = createImageFromResource("gradient.png");
@@ -307,7 +307,7 @@ namespace Bionic
 			                this.sizeChanged(getWidth(), getHeight());
 			            }
 
-	                    if (this.isTrgPressed(Key_STAR))
+	                    if (isTrgPressed(Key_STAR))
 	                    {
 	                        checkMemory();
 	                    }

@@ -996,7 +996,7 @@ namespace Bionic
 				{
 					this.gameState = 12;
 				}
-				this.iKeyState &= ~Key_SOFT1;
+				iKeyState &= ~Key_SOFT1;
 			}
 			
 			

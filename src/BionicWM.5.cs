@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Resources;
 using Microsoft.Win32;
-using Bionic.Properties;
+using BionicCommando.Properties;
 
 namespace Bionic
 {

@@ -158,7 +158,7 @@ namespace Bionic
 
 		public static string PROJECT_PREFIX = "";
 
-		private static CCGraphics g;
+		private CCGraphics g;
 
 		private static BionicWM sBionicWM;
 
@@ -296,9 +296,9 @@ namespace Bionic
 
 		private static bool gmgDisplay;
 
-		private static short imageHeight;
+		private short imageHeight;
 
-		private static short imageWidth;
+		private short imageWidth;
 
 		private CCImage[] fuzzImages;
 
@@ -316,9 +316,9 @@ namespace Bionic
 
 		private static CCGraphics gr;
 
-		private static int scr_width;
+		private int scr_width;
 
-		private static int scr_height;
+		private int scr_height;
 
 		private static int XO;
 
@@ -338,17 +338,17 @@ namespace Bionic
 
 		private static sbyte FONT_TITLE_FONT = 1;
 
-		private static FennefenFont gameFont;
+		private FennefenFont gameFont;
 
-		private static sbyte gameState;
+		private sbyte gameState;
 
-		private static sbyte gameSubState;
+		private sbyte gameSubState;
 
 		private static sbyte nextGameState;
 
 		private static sbyte nextGameSubState;
 
-		private static sbyte prevGameState;
+		private sbyte prevGameState;
 
 		private static sbyte prevGameSubState;
 
@@ -364,15 +364,15 @@ namespace Bionic
 
 		private static int[] spr_disp;
 
-		private static sbyte[] option_data;
+		private sbyte[] option_data;
 
 		private static sbyte[] save_data;
 
-		private static int i0;
+		private int i0;
 
-		private static int i1;
+		private int i1;
 
-		private static int i2;
+		private int i2;
 
 		private static int i3;
 
@@ -380,11 +380,11 @@ namespace Bionic
 
 		private static bool running;
 
-		public static sbyte first_exec;
+		public sbyte first_exec;
 
 		private static sbyte load_game;
 
-		private static int[][] enemy_script;
+		private int[][] enemy_script;
 
 		private static int target;
 
@@ -396,7 +396,7 @@ namespace Bionic
 
 		private static int bgm_time_count;
 
-		private static short[][] event_list;
+		private short[][] event_list;
 
 		public static int iKeyState;
 
@@ -482,9 +482,9 @@ namespace Bionic
 
 		public static int key_fire_crouch;
 
-		public static int[][] keyActions;
+		public int[][] keyActions;
 
-		public static string[] keyLabels;
+		public string[] keyLabels;
 
 		private sbyte scrollSpeed = 2;
 
@@ -645,7 +645,7 @@ namespace Bionic
 
 		private static short[][] enemy_data;
 
-		private static short[] enemy_img_st;
+		private short[] enemy_img_st;
 
 		private static short[][] enemy_img_st_idx;
 
@@ -783,7 +783,7 @@ namespace Bionic
 
 		sbyte currentGameState = -1;
 
-		sbyte lastGameState = gameState;
+		sbyte lastGameState;
 
 		public int[] validKeys = new int[] { KEY_0, KEY_1, KEY_2, KEY_3, KEY_4, KEY_5, KEY_6, KEY_7, KEY_8, KEY_9, KEY_POUND, KEY_UP, KEY_DOWN, KEY_LEFT, KEY_RIGHT, KEY_FIRE };
 
@@ -1177,7 +1177,7 @@ namespace Bionic
 			// sub-state 2.
 			if (gameState == 8)
 			{
-				i0 += BionicWM.event_list[BionicWM.event_no][1];
+				i0 += event_list[BionicWM.event_no][1];
 				gameSubState = 2;
 				dialogNext = false;
 			}
@@ -1260,7 +1260,7 @@ namespace Bionic
 			}
 			else
 			{
-				sbyte pressState = BionicWM.gameState;
+				sbyte pressState = gameState;
 				switch (pressState)
 				{
 					case 1:
@@ -1478,8 +1478,8 @@ namespace Bionic
 							// The cursor moves toward the stage icon by at most cursorSpeed per
 							// tap and snaps to it once within that distance; the target is an
 							// offset from the screen centre.
-							moveToX = (short)(((BionicWM.scr_width / 2) + move_cur_pos[stage_no][0]));
-							moveToY = (short)(((BionicWM.scr_height / 2) + move_cur_pos[stage_no][1]));
+							moveToX = (short)(((scr_width / 2) + move_cur_pos[stage_no][0]));
+							moveToY = (short)(((scr_height / 2) + move_cur_pos[stage_no][1]));
 							if (cursorX < (moveToX - cursorSpeed))
 							{
 								cursorX += cursorSpeed;

@@ -99,12 +99,12 @@ namespace Bionic
             // the exception and always draws.
             if ((int)this.gameSubState < 2 || (int)this.dialogHeight == 0)
             {
-                if ((int)this.event_no != 60)
+                if ((int)event_no != 60)
                 {
                     return;
                 }
             }
-            this.spr[112][4] = 0;
+            spr[112][4] = 0;
             this.drawScreen();
             int num = this.scr_height * 28 / 100;
             this.g.setColor(0);
@@ -263,7 +263,7 @@ namespace Bionic
             this.g.translate(0, 0);
             for (int i = 0; i < this.levelImg.Length; i++)
             {
-                if ((this.stage_flg[i + 1] & 1) != 0)
+                if ((stage_flg[i + 1] & 1) != 0)
                 {
                     // Bit 1 of stage_flg marks a stage shown on the map. The flags are offset by
                     // one from the icon index, so levelImg[i] goes with stage i + 1.
@@ -549,11 +549,11 @@ namespace Bionic
                 this.g.setColor(16711680);
             }
             this.gameFont.drawString(this.g, "COMPLETE MISSION:", 0, this.scr_height / 4, this.scr_width, 8, FONT_MENU_FONT);
-            if ((this.stage_flg[(int)this.stage_no] & 1) != 0)
+            if ((stage_flg[(int)stage_no] & 1) != 0)
             {
                 this.g.setColor(65280);
             }
-            this.gameFont.drawString(this.g, string.Concat((int)this.stage_no), 0, this.scr_height / 4 + this.gameFont.getHeight(FONT_MENU_FONT), this.scr_width, 8, FONT_MENU_FONT);
+            this.gameFont.drawString(this.g, string.Concat((int)stage_no), 0, this.scr_height / 4 + this.gameFont.getHeight(FONT_MENU_FONT), this.scr_width, 8, FONT_MENU_FONT);
             if ((int)this.selectionIndex == 1)
             {
                 this.g.setColor(16776960);
@@ -573,16 +573,16 @@ namespace Bionic
             if ((int)this.selectionIndex == 2)
             {
                 bool flag = true;
-                for (int i = 0; i < this.item_list[0].Length; i++)
+                for (int i = 0; i < item_list[0].Length; i++)
                 {
-                    if ((int)this.item_list[0][i] != 1)
+                    if ((int)item_list[0][i] != 1)
                     {
                         flag = false;
                     }
                 }
                 // The unlock entry turns green only when the whole first item row and these listed
                 // slots are all 1.
-                if ((int)this.item_list[1][2] != 1 || (int)this.item_list[2][3] != 1 || (int)this.item_list[3][0] != 1 || (int)this.item_list[3][1] != 1 || (int)this.item_list[3][2] != 1 || (int)this.item_list[3][3] != 1 || (int)this.item_list[3][4] != 1)
+                if ((int)item_list[1][2] != 1 || (int)item_list[2][3] != 1 || (int)item_list[3][0] != 1 || (int)item_list[3][1] != 1 || (int)item_list[3][2] != 1 || (int)item_list[3][3] != 1 || (int)item_list[3][4] != 1)
                 {
                     flag = false;
                 }
@@ -609,8 +609,8 @@ namespace Bionic
             {
                 try
                 {
-                    this.fennefenLogo = this.createImageFromResource("fennefen_logo.png");
-                    this.imgLoad = this.createImageFromResource("loading.png");
+                    this.fennefenLogo = createImageFromResource("fennefen_logo.png");
+                    this.imgLoad = createImageFromResource("loading.png");
                 }
                 catch (Exception ex)
                 {
@@ -702,8 +702,8 @@ namespace Bionic
                         this.updateProgress();
                         this.option_data = this.readTimes(93, "option_data");
                         this.loadImage();
-                        this.image_extra[0] = this.createImageFromResource("face_heiry.png");
-                        this.image_extra[1] = this.createImageFromResource("face_leader.png");
+                        this.image_extra[0] = createImageFromResource("face_heiry.png");
+                        this.image_extra[1] = createImageFromResource("face_leader.png");
                         this.updateProgress();
                         this.event_list = this.loadBinalyShort(281, 7);
                         this.updateProgress();
@@ -732,32 +732,32 @@ namespace Bionic
                         // overflow.
                         while ((int)this.i0 < 9)
                         {
-                            this.exp_tbl[(int)this.i0] = (short)this.spdByteToLong(expData, (int)this.i0 * 2, (int)2);
+                            exp_tbl[(int)this.i0] = (short)this.spdByteToLong(expData, (int)this.i0 * 2, (int)2);
                             this.i0 = (sbyte)(this.i0 + 1);
                         }
-                        this.item_tbl = this.loadBinaly(302, 2);
-                        this.pl_img_offset = this.loadBinaly(283, 2);
-                        this.pl_swing = this.loadBinaly(284, 8);
-                        this.pl_roll = this.loadBinaly(285, 8);
-                        this.player_weapon = this.loadBinaly(287, 9);
-                        this.player_wp_speed = this.loadBinalyShort(288, 8);
-                        this.weapon_lim = this.spdLoadData("biob", 298);
-                        this.wire_img_offset_idx = this.loadBinalyShort(295, 2);
-                        this.wire_img_offset = this.spdLoadData("biob", 294);
+                        item_tbl = this.loadBinaly(302, 2);
+                        pl_img_offset = this.loadBinaly(283, 2);
+                        pl_swing = this.loadBinaly(284, 8);
+                        pl_roll = this.loadBinaly(285, 8);
+                        player_weapon = this.loadBinaly(287, 9);
+                        player_wp_speed = this.loadBinalyShort(288, 8);
+                        weapon_lim = this.spdLoadData("biob", 298);
+                        wire_img_offset_idx = this.loadBinalyShort(295, 2);
+                        wire_img_offset = this.spdLoadData("biob", 294);
                         this.updateProgress();
-                        this.enemy_weapon = this.loadBinaly(286, 5);
+                        enemy_weapon = this.loadBinaly(286, 5);
                         sbyte[] bulletPosData = this.spdLoadData("biob", 289);
                         this.i0 = 0;
                         while ((int)this.i0 < KEY_RIGHT)
                         {
-                            this.core_bullet_rand_posi[(int)this.i0] = (short)this.spdByteToLong(bulletPosData, (int)this.i0 * 2, (int)2);
+                            core_bullet_rand_posi[(int)this.i0] = (short)this.spdByteToLong(bulletPosData, (int)this.i0 * 2, (int)2);
                             this.i0 = (sbyte)(this.i0 + 1);
                         }
-                        this.tbl_sin = this.spdLoadData("biob", 296);
-                        this.tbl_tm = this.spdLoadData("biob", 297);
-                        this.enemy_data = this.loadBinalyShort(279, KEY_RIGHT);
-                        this.gene_area = this.loadBinalyShort(280, 4);
-                        this.enemy_img_st_idx = this.loadBinalyShort(291, 2);
+                        tbl_sin = this.spdLoadData("biob", 296);
+                        tbl_tm = this.spdLoadData("biob", 297);
+                        enemy_data = this.loadBinalyShort(279, KEY_RIGHT);
+                        gene_area = this.loadBinalyShort(280, 4);
+                        enemy_img_st_idx = this.loadBinalyShort(291, 2);
                         sbyte[] enemyImgData = this.spdLoadData("biob", 290);
                         // The number of enemy image entries comes from the data length: two bytes
                         // per short. Example: 40 bytes give 20 entries, and an odd trailing byte
@@ -771,10 +771,10 @@ namespace Bionic
                             this.enemy_img_st[(int)this.i0] = (short)this.spdByteToLong(enemyImgData, (int)this.i0 * 2, (int)2);
                             this.i0 = (sbyte)(this.i0 + 1);
                         }
-                        this.em_img_offset_idx = this.loadBinalyShort(293, 2);
-                        this.em_img_offset = this.spdLoadData("biob", 292);
+                        em_img_offset_idx = this.loadBinalyShort(293, 2);
+                        em_img_offset = this.spdLoadData("biob", 292);
                         this.updateProgress();
-                        this.codesize = this.spdLoadData("biob", 303);
+                        codesize = this.spdLoadData("biob", 303);
                         this.i0 = 0;
                         // There are 84 enemy scripts in consecutive resources starting at 304. A
                         // missing resource (null) leaves that slot unset instead of failing. Each
@@ -807,8 +807,8 @@ namespace Bionic
                     sbyte[] array3 = this.readTimes(65, "save_data");
                     if (array3 != null)
                     {
-                        this.load_game = 1;
-                        this.save_data = array3;
+                        load_game = 1;
+                        save_data = array3;
                     }
                     this.updateProgress();
                     this.offSprite();
@@ -818,11 +818,11 @@ namespace Bionic
 
                     if (this.titleImage == null)
                     {
-                        this.titleImage = this.createImageFromResource("title.png");
+                        this.titleImage = createImageFromResource("title.png");
                     }
                     if (this.titleLogo == null)
                     {
-                        this.titleLogo = this.createImageFromResource("fennefen_2008.png");
+                        this.titleLogo = createImageFromResource("fennefen_2008.png");
                     }
                     if (this.titleAnim == null)
                     {
@@ -833,7 +833,7 @@ namespace Bionic
                     // null.
                     for (int i = 0; i < this.titleAnim.Length; i++)
                     {
-                        this.titleAnim[i] = this.createImageFromResource("title" + i + ".png");
+                        this.titleAnim[i] = createImageFromResource("title" + i + ".png");
                     }
                     this.titleIntro = true;
                     this.introPercentage = 0;

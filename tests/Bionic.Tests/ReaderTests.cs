@@ -1,0 +1,57 @@
+using System.Drawing;
+using System.IO;
+using Xunit;
+
+namespace Bionic.Tests
+{
+    public class ReaderTests
+    {
+        static string ReadUTF(params byte[] bytes)
+        {
+            return new DataInputStream(new MemoryStream(bytes)).readUTF();
+        }
+
+        [Fact]
+        public void ReadUTFDecodesEachFormAndRejectsABadLeadByte()
+        {
+            Assert.Equal("A\u00e9\u2019", ReadUTF(0, 6, 0x41, 0xC3, 0xA9, 0xE2, 0x80, 0x99));
+            Assert.Null(ReadUTF(0, 2, 0x41, 0x80));
+            Assert.Null(ReadUTF(0, 3, 0xC3, 0x41, 0x41));
+        }
+
+        static sbyte[] Stored(string name)
+        {
+            RecordStore rs = RecordStore.openRecordStore(name, true);
+            sbyte[] data = rs.getRecord(1);
+            rs.closeRecordStore();
+            return data;
+        }
+
+        [Fact]
+        public void RecordStoreGivesBackWhatAddAndSetWrote()
+        {
+            RecordStore.openRecordStore("test_store", true).closeRecordStore();
+            RecordStore.deleteRecordStore("test_store");
+            RecordStore rs = RecordStore.openRecordStore("test_store", true);
+            rs.addRecord(new sbyte[] { 1, -2, 3 }, 0, 3);
+            rs.closeRecordStore();
+            Assert.Equal(new sbyte[] { 1, -2, 3 }, Stored("test_store"));
+            rs = RecordStore.openRecordStore("test_store", true);
+            rs.setRecord(1, new sbyte[] { 9, 8, -7, 6 }, 1, 3);
+            rs.closeRecordStore();
+            Assert.Equal(new sbyte[] { 8, -7, 6 }, Stored("test_store"));
+            RecordStore.deleteRecordStore("test_store");
+        }
+
+        [Fact]
+        public void CreateImageWithTransform2Mirrors()
+        {
+            CCImage src = CCImage.createImage(3, 1);
+            src.ImageData.SetPixel(0, 0, Color.Red);
+            src.ImageData.SetPixel(2, 0, Color.Blue);
+            Bitmap m = CCImage.createImage(src, 0, 0, 3, 1, 2).ImageData;
+            Assert.Equal(Color.Blue.ToArgb(), m.GetPixel(0, 0).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), m.GetPixel(2, 0).ToArgb());
+        }
+    }
+}
