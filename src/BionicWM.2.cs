@@ -146,6 +146,26 @@ namespace Bionic
 		    
 		    image_data = new CCImage[160];
 
+		    // Tables that the game fills in as it runs; the save stays blank until one is read.
+		    spr = Utilities.create2DJaggedIntegerArray(136, KEY_FIRE);
+		    spr_disp = new int[136];
+		    item_list = Utilities.create2DJaggedSByteArray(4, 5);
+		    stage_flg = new sbyte[20];
+		    exp_tbl = new short[9];
+		    core_bullet_rand_posi = new short[18];
+		    enemy_script = new int[84][];
+		    weapon_stat = Utilities.create2DJaggedIntegerArray(5, 8);
+		    enemy_wp = Utilities.create2DJaggedIntegerArray(6, 7);
+		    enemy_work = Utilities.create2DJaggedIntegerArray(60, 4);
+		    m_iReg = new int[256];
+		    m_sAdr = new int[64];
+		    m_sDat = new int[64];
+		    map_img_bank = new int[4];
+		    map_pal_bank = new int[4];
+		    map_img_w = new int[4];
+		    core_break = new int[2];
+		    save_data = new sbyte[65];
+
 		    initSound();
 		    
 		    rand = new Random();
@@ -781,6 +801,9 @@ namespace Bionic
 		                break;
 		        }
 		        drawSoftKeys();
+		        if (bAllowToTouch) {
+		            drawSparkle(g);
+		        }
 		    }
 		    painting = false;
 		}

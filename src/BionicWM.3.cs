@@ -246,6 +246,21 @@ namespace Bionic
 						iKeyState &= ~Key_SOFT2;
 					}
 					
+					// Typing the cheat keys in order on the title turns the cheat on; any other key
+					// starts the sequence again.
+					if (lastPressedKey == cheatKeys[cheatIndex])
+					{
+						if (++cheatIndex == cheatKeys.Length)
+						{
+							cheat = true;
+							cheatIndex = 0;
+						}
+					}
+					else if (lastPressedKey != -11223)
+					{
+						cheatIndex = (sbyte) (lastPressedKey == cheatKeys[0] ? 1 : 0);
+					}
+					
 					if (isTrgPressed(Key_STAR) && this.cheat)
 					{
 						// The cheat only fires while the cursor is on the row one before the last

@@ -1017,6 +1017,17 @@ namespace Bionic
 			this.MouseMove += new MouseEventHandler(pointerDragged);
 			this.MouseUp += new MouseEventHandler(pointerReleased);
 			InitializeComponent();
+			// The game draws for the whole screen, so the form covers it.
+			this.FormBorderStyle = FormBorderStyle.None;
+			this.StartPosition = FormStartPosition.Manual;
+			this.Bounds = Screen.PrimaryScreen.Bounds;
+			// Each key mask is the bit of its key number.
+			Key_0 = 1 << KEY_0; Key_1 = 1 << KEY_1; Key_2 = 1 << KEY_2; Key_3 = 1 << KEY_3; Key_4 = 1 << KEY_4;
+			Key_5 = 1 << KEY_5; Key_6 = 1 << KEY_6; Key_7 = 1 << KEY_7; Key_8 = 1 << KEY_8; Key_9 = 1 << KEY_9;
+			Key_STAR = 1 << KEY_STAR; Key_POUND = 1 << KEY_POUND; Key_SEL = 1 << KEY_FIRE;
+			Key_UP = 1 << KEY_UP; Key_DOWN = 1 << KEY_DOWN; Key_LEFT = 1 << KEY_LEFT; Key_RIGHT = 1 << KEY_RIGHT;
+			Key_SOFT1 = 1 << KEY_SOFT1; Key_SOFT2 = 1 << KEY_SOFT2;
+			running = true;
 			// The buffer is square on the longer side so it still covers the window after a
 			// rotation swaps width and height.
 			int bufferSize = getWidth() > getHeight() ? getWidth() : getHeight();

@@ -35,14 +35,12 @@ namespace Bionic
 
         private String soundFileName;
 
-        [DllImport("aygshell.dll")]
-        private static extern uint SndPlaySync(String hSound, uint dwFlags);
+        // The phone's sound API, here the stand-in in stubs/.
+        private static uint SndPlaySync(String hSound, uint dwFlags) { return PhoneSound.SndPlaySync(hSound, dwFlags); }
 
-        [DllImport("aygshell.dll")]
-        private static extern uint SndStop(int SoundScope, IntPtr hSound);
+        private static uint SndStop(int SoundScope, IntPtr hSound) { return PhoneSound.SndStop(SoundScope, hSound); }
 
-        [DllImport("coredll.dll", SetLastError = true)]
-        private static extern int waveOutSetVolume(IntPtr device, uint volume);
+        private static int waveOutSetVolume(IntPtr device, uint volume) { return PhoneSound.waveOutSetVolume(device, volume); }
 
         public ThreadStart midiThreadStart;
         public Thread midiThread;
