@@ -107,6 +107,7 @@ namespace Bionic
             if (bLandscapeMode)
             {
                 bQwerty = true;
+                bAllowToTouch = false;
             }
             else
             {

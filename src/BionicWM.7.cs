@@ -15,6 +15,8 @@ namespace Bionic {
 			// i-3, i-4), so the list must hold those followers at exactly those offsets after
 			// their leader.
 			for (int i = 0; i < exp_st_no + 5; i++) {
+				// copro acts on enemy i0.
+				i0 = i;
 				int[] enemy = enemy_list[i];
 				if (enemy[1] == 0) continue;
 				int[] sprite = spr[enemy[4]];

@@ -1,0 +1,96 @@
+using System.Windows.Forms;
+using Xunit;
+
+namespace Bionic.Tests
+{
+    /// <summary>
+    /// The cheat entry, touch, and the landscape layout.
+    /// </summary>
+    public class ControlTests
+    {
+        [Fact]
+        public void CheatKeysOpenTheCheatScreenWhoseRowsWork()
+        {
+            Game g = new Game();
+            g.ToTitle();
+            g.Press(Keys.F8);
+            foreach (Keys k in new[] { Keys.D4, Keys.D6, Keys.D4, Keys.D6, Keys.D4, Keys.D6 })
+            {
+                Assert.False(g.Get<bool>("cheat"));
+                g.Press(k);
+            }
+            Assert.True(g.Get<bool>("cheat"));
+            g.Press(Keys.Down);
+            g.Press(Keys.Down);
+            g.Press(Keys.F8);
+            Assert.Equal(22, g.State);
+
+            g.Press(Keys.Return);
+            Assert.Equal(1, ((sbyte[])g.Get("stage_flg"))[1] & 1);
+            g.Press(Keys.Up);
+            g.Press(Keys.Return);
+            Assert.Equal(new sbyte[] { 1, 1, 1, 1, 1 }, ((sbyte[][])g.Get("item_list"))[0]);
+            g.Press(Keys.Up);
+            g.Press(Keys.Right);
+            g.Press(Keys.Right);
+            g.Press(Keys.Left);
+            g.Press(Keys.Return);
+            g.TickUntil(2);
+            Assert.Equal(1, g.Get<int>("area_no"));
+        }
+
+        void Tap(Game g, int x, int y)
+        {
+            g.Call("OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            g.Tick();
+            g.Call("OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            g.Tick(2);
+        }
+
+        [Fact]
+        public void TapsMoveMenusAndPressSoftKeys()
+        {
+            Game g = new Game();
+            g.ToTitle();
+            Tap(g, 120, 300);
+            Assert.Equal(1, g.Get<int>("selectionIndex"));
+            Tap(g, 120, 10);
+            Assert.Equal(0, g.Get<int>("selectionIndex"));
+            Tap(g, 230, 310);
+            Assert.Equal(16, g.State);
+            // The ripple at the touch point is drawn: each paint since the release counts it on.
+            Assert.True(g.Get<int>("touchDrawCounter") > 0);
+        }
+
+        [Fact]
+        [Trait("Category", "Landscape")]
+        public void LandscapeLaysOutForKeysAndPlays()
+        {
+            Game g = new Game();
+            g.ToTitle();
+            Assert.True(g.Get<bool>("bLandscapeMode"));
+            Assert.False(g.Get<bool>("bAllowToTouch"));
+            Assert.Equal(40, g.Get<int>("XO"));
+            Tap(g, 160, 230);
+            Assert.Equal(0, g.Get<int>("selectionIndex"));
+            g.Press(Keys.Down);
+            g.Press(Keys.Return);
+            Assert.Equal(12, g.State);
+            g.Press(Keys.F2);
+            g.TickUntil(1);
+            g.Press(Keys.Up);
+            g.Press(Keys.Return);
+            g.TickUntil(21);
+            g.Press(Keys.Return);
+            g.TickUntil(4);
+            for (int i = 0; i < 40 && g.State != 2; i++) g.Press(Keys.Return);
+            g.TickUntil(2);
+            g.Tick(5);
+            int x = g.Get<int>("player_x");
+            g.Call("OnKeyDown", new KeyEventArgs(Keys.Right));
+            g.Tick(10);
+            g.Call("OnKeyUp", new KeyEventArgs(Keys.Right));
+            Assert.True(g.Get<int>("player_x") > x);
+        }
+    }
+}
