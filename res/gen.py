@@ -7,7 +7,7 @@ LE int16 tables (loadBinalyShort, loadShortData), sbyte tables (loadBinaly), spr
 (createSpriteData), readUTF texts (loadText), fonts (FennefenFont.addFont), indexed PNGs and
 palettes (loadPNGWithPalette), maps (loadMap), enemy scripts (Execute).
 """
-import math, os, struct, sys, zlib
+import os, struct, sys, zlib
 
 OUT = sys.argv[1]
 FILES = {}                                      # name -> bytes, written at the end
@@ -424,8 +424,8 @@ put('295.dat', rows16(wire_frames()[0]))
 put('294.dat', s8(*wire_frames()[1]))
 put('286.dat', s8(*[0, 46, 47, 0, 0] * 4))                 # enemy shots: -, image L/R, dx, dy
 put('289.dat', i16(*[-300, -200, -300, 0, -300, 200] * 3))  # core volleys: 3 x 3 (vx, vy)
-put('296.dat', s8(*[round(100 * math.sin(i * math.pi / 32)) for i in range(64)]))
-put('297.dat', s8(*range(16)))
+put('296.dat', s8(*[(1 - i // 32 * 2) * (100 - abs(100 - i % 32 * 25 // 4)) for i in range(64)]))
+put('297.dat', s8(*range(16)))                             # 296/297: for scripts (sine, table)
 put('280.dat', i16(0, 0, 0, 0))                            # gene_area: one unused row
 put('291.dat', rows16([(0, 0)] * 63))                      # no per-area enemy image changes
 put('290.dat', i16(0, 0))
@@ -477,8 +477,7 @@ def setr(reg, value):
 
 # A soldier walks back and forth (1 px a frame, turning every 40 frames), stands still while
 # hurt (state 256, so the code sets state 1 again), keeps the knock-back once its life is gone
-# and vanishes when down (state 512). Inside enemyMove the copro services act on a stale enemy
-# index, so the script moves its sprite through the speed register only.
+# and vanishes when down (state 512). It moves its sprite through the speed register only.
 WALKER = assemble(
     [('cmp', 13, 512), ('jne', 'alive')] + setr(40, 0) + setr(10, 0) + [('end',), 'alive',
      ('cmp', 13, 1), ('jeq', 'walk'), ('cmp', 21, 0), ('jle', 'done')] + setr(54, 0) +
@@ -688,8 +687,9 @@ for name, img in IMAGES.items():
     put(name, img.png())
 
 # Sounds: silent format-0 MIDI, 480 ticks a quarter, tempo 500000 us, end after 1920 ticks (2 s).
-MIDI = (b'MThd' + struct.pack('>IHHH', 6, 0, 1, 480) +
-        b'MTrk' + struct.pack('>I', 11) + b'\x00\xff\x51\x03\x07\xa1\x20\x8f\x00\xff\x2f\x00')
+TRACK = b'\x00\xff\x51\x03\x07\xa1\x20' + b'\x8f\x00\xff\x2f\x00'  # tempo; 1920 ticks on: end
+MIDI = (b'MThd' + struct.pack('>IHHH', 6, 0, 1, 480) + b'MTrk' + struct.pack('>I', len(TRACK)) +
+        TRACK)
 for sub in ('embed', 'sound'):
     os.makedirs(os.path.join(OUT, sub), exist_ok=True)
 for name, data in sorted(FILES.items()):
