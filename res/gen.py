@@ -557,10 +557,11 @@ def map_be(g, pal):
 
 
 # Maps <kind + 10 * palette>.map, 48 tiles wide, ground from row 12 (feet at y 180), ledges at
-# row 8 to grapple. Kinds: 1 plain, exit door at column 44; 2 a core or boss at columns 42-43;
-# 3 (area 40) 46 rows deep with a shaft at columns 44-47 (falling past row 42 leads to area 45),
-# door at 38; 4 a tower of ledges at rows 8, 4 and 1, columns 18-24 (grapple up and climb to the
-# top, which the code checks in areas 45 and 49), door at 8.
+# row 8 to grapple. Kinds: 1 plain, exit door at column 44, a pit behind the start (columns 0-1:
+# falling in costs a life); 2 a core or boss at columns 42-43; 3 (area 40) 46 rows deep with a
+# shaft at columns 44-47 (falling past row 42 leads to area 45), door at 38; 4 a tower of ledges
+# at rows 8, 4 and 1, columns 18-24 (grapple up and climb to the top, which the code checks in
+# areas 45 and 49), door at 8.
 FLOOR, LEDGES, CORE_X = 12, [(12, 16, 8), (18, 24, 8), (28, 31, 8)], 42
 DOOR_AT = {1: 44, 2: 44, 3: 38, 4: 8}
 
@@ -572,7 +573,7 @@ def map_grid(kind):
         for y in range(h):
             if kind == 2 and x in (CORE_X, CORE_X + 1) and y in (10, 11):
                 g[x][y] = CORE_T
-            if kind == 3 and x >= 44 and y >= FLOOR:
+            if kind == 3 and x >= 44 and y >= FLOOR or kind == 1 and x < 2:
                 g[x][y] = AIR
     return g
 

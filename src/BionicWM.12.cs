@@ -65,13 +65,15 @@ namespace Bionic
         }
 
         /// <summary>
-        /// A black box framed by the monitor tiles; callers put their content inside the tiles.
+        /// A black box framed by the monitor tiles; callers put their content inside the tiles,
+        /// in the monitor's text colour, which drawScreen sets before calling this.
         /// </summary>
         private void drawMonitor(int x, int y, int w, int h)
         {
             g.setClip(x, y, w, h);
             g.setColor(0);
             g.fillRect(x, y, w, h);
+            g.setColor(0xc8d0a0);
             for (int i = x; i < x + w; i += monTileTop.Width)
             {
                 g.drawImage(monTileTop, i, y, 144);
