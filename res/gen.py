@@ -188,7 +188,8 @@ ORANGE, CYAN, PURPLE, BROWN = (255, 128, 0), (0, 200, 220), (160, 64, 200), (120
 # image 51 sets the HUD band (14 high) and images 51 + 26 - 2 the top of the play field (30).
 IMAGES = {
     'fennefen_logo.png': block(120, 60, ORANGE), 'loading.png': block(30, 10, GREEN),
-    'title.png': block(240, 160, NAVY), 'fennefen_2008.png': block(120, 16, DARK),
+    'title.png': block(240, 160, NAVY),
+    'fennefen_2008.png': block(120, 16, DARK, 'FENNEFEN 2008', PALE),  # shows the cheat's mirror
     'text_bar.png': block(240, 20, DARK), 'gradient.png': block(8, 320, NAVY),
     'pauseBottom.png': block(240, 40, DARK), 'bottom_computers.png': block(240, 24, DARK),
     'm_gradient.png': block(16, 16, NAVY), 'tileTOP.png': block(8, 8, GREY),
@@ -500,13 +501,13 @@ def sprite(n, **f):
 
 # The HUD: a top row at y 0 (digits are 14 high) and a row at y 16 on the tile band; the map
 # view (sprites 0..3 show the off-screen buffer) starts at y 30. The code moves the weapon
-# cursor (38) to x = 5 + 10 * weapon.
+# cursor (38) to x = 5 + 20 * weapon (KEY_FIRE is 20) and gives each weapon a 16x16 touch box.
 HUD = ([(4, 50, 2, 2), (5, 51, 10, 0), (22, 72, 22, 0), (6, 51, 42, 0), (7, 51, 49, 0),
         (8, 51, 56, 0), (23, 73, 63, 0), (9, 51, 69, 0), (10, 51, 76, 0), (11, 51, 83, 0),
-        (24, 48, 0, 0), (25, 48, 0, 0), (31, 67, 70, 18), (32, 80, 82, 18), (38, 79, 5, 17)] +
+        (24, 48, 0, 0), (25, 48, 0, 0), (31, 67, 106, 18), (32, 80, 118, 18), (38, 79, 5, 17)] +
        [(12 + i, 49, 110 + 6 * i, 2) for i in range(10)] +
-       [(26 + i, 74 + i, 6 + 10 * i, 18) for i in range(5)] +
-       [(33 + i, 75 + i, 100 + 12 * i, 18) for i in range(5)])
+       [(26 + i, 74 + i, 6 + 20 * i, 18) for i in range(5)] +
+       [(33 + i, 75 + i, 130 + 12 * i, 18) for i in range(5)])
 put('300.dat', b''.join([sprite(n, f0=1, f1=3, f2=8, f12=30) for n in range(4)] +
                         [sprite(n, f4=img, f11=x, f12=y) for n, img, x, y in HUD]))
 put('277.dat', b''.join([sprite(n, f2=2, f4=46) for n in range(80, 91)] +
@@ -666,8 +667,13 @@ def at(c, r):
     return GRID[r][c] if 0 <= r < 4 and 0 <= c < 5 and GRID[r][c] is not None else -1
 
 
+# Stages 13-16 sit on the code's fixed touch boxes (drawStageSelect, src/BionicWMP.cs: 16 px,
+# top-left 13,57 / 71,41 / 119,116 / 100,38); stage 1 moves up off the box of 14.
+AT_PX = {1: (70, 20), 13: (21, 65), 14: (79, 49), 15: (127, 124), 16: (108, 46)}
+
+
 def centre(s):                                  # in map.png (220 x 200)
-    return 30 + 40 * POS[s][0], 40 + 40 * POS[s][1]
+    return AT_PX.get(s) or (30 + 40 * POS[s][0], 40 + 40 * POS[s][1])
 
 
 put('273.dat', s8(*[STAGE_AREAS[s][0] if s else 0 for s in range(17)]))
