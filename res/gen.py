@@ -442,7 +442,7 @@ ENEMY_DATA = {
     12: (5, 1, 61, 7, 30, 7, 30, 0, 0, 0, 0, 0, 0, 1, 1, 1, 0, 0),      # event point
     34: (3, 1, 66, 7, 30, 7, 30, 9, 0, 0, 0, 0, 0, 1, 1, 0, 0, 0),      # guard (areas 15, 18)
     53: (2, 1, 62, 7, 30, 7, 30, 0, 0, 0, 0, 0, 0, 1, 1, 0, 0, 0),      # door
-    57: (3, 1, 63, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 1, 1, 0, 0, 0),        # explosion
+    57: (4, 1, 63, 7, 15, 7, 15, 0, 0, 0, 0, 0, 0, 1, 1, 0, 0, 0),      # EXP drop
     77: (3, 1, 66, 15, 30, 15, 30, 9, 0, 0, 0, 0, 0, 1, 1, 0, 0, 0),    # boss of area 48
 }
 for t in (61, 66, 68, 69, 74, 75, 76):                                   # pickups
@@ -453,7 +453,7 @@ put('279.dat', rows16([ENEMY_DATA.get(t, (3, 1, 48) + (0,) * 15) for t in range(
 # codesize (303.dat) gives each opcode's operand count. Registers: 10.. enemy fields (10 alive,
 # 13 state, 21 life), 40.. sprite fields (40 visible, 54 x speed), 80.. work.
 OPS = {'end': 0, 'cmp': 2, 'jne': 3, 'jeq': 4, 'jlt': 5, 'jle': 6, 'jgt': 7, 'jge': 8,
-       'jmp': 16, 'pop': 19, 'add': 20, 'sub': 21, 'push': 24, 'pushr': 25}
+       'jmp': 16, 'pop': 19, 'add': 20, 'sub': 21, 'push': 24, 'pushr': 25, 'copro': 32}
 put('303.dat', s8(0, 0, 2, 1, 1, 1, 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 1, 1, 0, 1, 0, 0, 0, 0,
                   1, 1, 0, 0, 0, 0, 0, 0, 2, 0, 0, 0, 0))
 
@@ -477,17 +477,23 @@ def setr(reg, value):
 
 # A soldier walks back and forth (1 px a frame, turning every 40 frames), stands still while
 # hurt (state 256, so the code sets state 1 again), keeps the knock-back once its life is gone
-# and vanishes when down (state 512). It moves its sprite through the speed register only.
+# and when down (state 512) drops an EXP pickup (copro 9) and vanishes. It moves its sprite
+# through the speed register only. Counters use work register 81: the code rewrites 80 (work[0],
+# the state-change flag) after every script run.
 WALKER = assemble(
-    [('cmp', 13, 512), ('jne', 'alive')] + setr(40, 0) + setr(10, 0) + [('end',), 'alive',
+    [('cmp', 13, 512), ('jne', 'alive'), ('copro', 9, 0)] + setr(40, 0) + setr(10, 0) +
+    [('end',), 'alive',
      ('cmp', 13, 1), ('jeq', 'walk'), ('cmp', 21, 0), ('jle', 'done')] + setr(54, 0) +
     [('end',), 'walk', ('cmp', 54, 0), ('jne', 'count')] + setr(54, 100) +
-    ['count', ('pushr', 80), ('push', 1), ('add',), ('pop', 80), ('cmp', 80, 40),
-     ('jlt', 'done')] + setr(80, 0) + [('push', 0), ('pushr', 54), ('sub',), ('pop', 54),
+    ['count', ('pushr', 81), ('push', 1), ('add',), ('pop', 81), ('cmp', 81, 40),
+     ('jlt', 'done')] + setr(81, 0) + [('push', 0), ('pushr', 54), ('sub',), ('pop', 54),
                                        'done', ('end',)])
-# An explosion (type 57, state 1024) shows for 8 frames, then frees its slot.
-EXPLOSION = assemble([('pushr', 80), ('push', 1), ('add',), ('pop', 80), ('cmp', 80, 8),
-                      ('jlt', 'done')] + setr(80, 0) + setr(10, 0) + ['done', ('end',)])
+# An explosion (type 57, state 1024) is the EXP drop of a beaten enemy: a pickup (itemGet gives
+# 1 EXP and sets state 512) that stands on the ground for 90 frames, then frees its slot.
+EXPLOSION = assemble(setr(49, -7) + setr(50, 15) + [('cmp', 13, 512), ('jeq', 'free'),
+                     ('pushr', 81), ('push', 1), ('add',), ('pop', 81), ('cmp', 81, 90),
+                     ('jlt', 'done'), 'free'] + setr(81, 0) + setr(40, 0) + setr(10, 0) +
+                     ['done', ('end',)])
 for t in range(84):
     put('%d.dat' % (304 + t), {3: WALKER, 57: EXPLOSION}.get(t, i16(0, 0)))
 
