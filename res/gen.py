@@ -348,8 +348,9 @@ put('boot.txt', b''.join(utf(s) for s in BOOT))
 
 # Every character that a text or the code draws must be in the menu font.
 assert not {c for s in list(TEXT.values()) + BOOT for c in s} - set(MENU_GLYPHS) - set(' \n$')
-put('Font.fontlib.bin', fillrect_font(MENU_GLYPHS)[0])
-put('Font.fontlib.bmf', fillrect_font(MENU_GLYPHS)[1])
+FONTLIB_BIN, FONTLIB_BMF = fillrect_font(MENU_GLYPHS)
+put('Font.fontlib.bin', FONTLIB_BIN)
+put('Font.fontlib.bmf', FONTLIB_BMF)
 
 
 def title_font():
@@ -421,8 +422,9 @@ def wire_frames():
     return idx, data
 
 
-put('295.dat', rows16(wire_frames()[0]))
-put('294.dat', s8(*wire_frames()[1]))
+WIRE_IDX, WIRE_FRAMES = wire_frames()
+put('295.dat', rows16(WIRE_IDX))
+put('294.dat', s8(*WIRE_FRAMES))
 put('286.dat', s8(*[0, 46, 47, 0, 0] * 4))                 # enemy shots: -, image L/R, dx, dy
 put('289.dat', i16(*[-300, -200, -300, 0, -300, 200] * 3))  # core volleys: 3 x 3 (vx, vy)
 put('296.dat', s8(*[(1 - i // 32 * 2) * (100 - abs(100 - i % 32 * 25 // 4)) for i in range(64)]))

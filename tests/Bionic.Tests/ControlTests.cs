@@ -155,9 +155,7 @@ namespace Bionic.Tests
             g.TickUntil(2);
             g.Tick(5);
             int x = g.Get<int>("player_x");
-            g.Call("OnKeyDown", new KeyEventArgs(Keys.Right));
-            g.Tick(10);
-            g.Call("OnKeyUp", new KeyEventArgs(Keys.Right));
+            g.Hold(Keys.Right, 10);
             Assert.True(g.Get<int>("player_x") > x);
         }
     }

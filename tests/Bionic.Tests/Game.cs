@@ -90,6 +90,22 @@ namespace Bionic.Tests
         }
 
         /// <summary>
+        /// Holds a key for up to ticks ticks, or until done is true; tells whether done is.
+        /// </summary>
+        public bool Hold(Keys key, int ticks, Func<bool> done = null)
+        {
+            done = done ?? (() => false);
+            Call("OnKeyDown", new KeyEventArgs(key));
+            for (int i = 0; i < ticks && !done(); i++)
+            {
+                Tick();
+            }
+            Call("OnKeyUp", new KeyEventArgs(key));
+            Tick();
+            return done();
+        }
+
+        /// <summary>
         /// From start to the title menu: the logo's wait is cut short, then the sound question
         /// is answered (Up first for NO).
         /// </summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
@@ -32,15 +31,6 @@ namespace Bionic.Tests
             g.TickUntil(2);
             while (g.Sub != 3) g.Tick();
             return g;
-        }
-
-        static bool Hold(Game g, Keys key, Func<bool> done, int limit = 1000)
-        {
-            g.Call("OnKeyDown", new KeyEventArgs(key));
-            for (int i = 0; i < limit && !done(); i++) g.Tick();
-            g.Call("OnKeyUp", new KeyEventArgs(key));
-            g.Tick();
-            return done();
         }
 
         [Fact]
@@ -85,7 +75,7 @@ namespace Bionic.Tests
             foreach (Keys way in new[] { Keys.Left, Keys.Right })
             {
                 int lives = g.Get<int>("player_rest") - 1;
-                Assert.True(Hold(g, way, () => g.Get<int>("player_rest") == lives && g.Sub == 3));
+                Assert.True(g.Hold(way, 1000, () => g.Get<int>("player_rest") == lives && g.Sub == 3));
                 Assert.Equal(45, g.Get<int>("player_x"));
                 Assert.Equal(51 + lives, ((int[][])g.Get("spr"))[5][4]);
             }
@@ -96,7 +86,7 @@ namespace Bionic.Tests
         {
             Game g = Play();
             g.Set("player_rest", 0);
-            Assert.True(Hold(g, Keys.Left, () => g.State == 20));
+            Assert.True(g.Hold(Keys.Left, 1000, () => g.State == 20));
             Assert.Equal(new[] { g.Text(102), g.Text(160) }, g.Items);
             g.Press(Keys.Return);
             Assert.Equal(3, g.State);
@@ -106,7 +96,7 @@ namespace Bionic.Tests
             g.Press(Keys.Return);
             g.TickUntil(2);
             g.Set("player_rest", 0);
-            Assert.True(Hold(g, Keys.Left, () => g.State == 20));
+            Assert.True(g.Hold(Keys.Left, 1000, () => g.State == 20));
             g.Press(Keys.Down);
             g.Press(Keys.Return);
             g.TickUntil(1);
@@ -142,7 +132,7 @@ namespace Bionic.Tests
             g.TickUntil(8);
             Assert.Equal(new[] { 49, 30 }, new[] { g.Get<int>("area_no"), g.Get<int>("event_no") });
             while (g.State == 8) g.Press(Keys.Return);
-            Assert.True(Hold(g, Keys.Right, () => g.Get<int>("player_x") >= 315));
+            Assert.True(g.Hold(Keys.Right, 1000, () => g.Get<int>("player_x") >= 315));
         }
 
         [Fact]
@@ -158,7 +148,7 @@ namespace Bionic.Tests
             {
                 g.Press(Keys.I);
                 g.Tick(12);
-                Hold(g, Keys.Up, () => false, 20);
+                g.Hold(Keys.Up, 20);
             }
             Assert.Equal(new[] { 4, 46 }, new[] { g.State, g.Get<int>("event_no") });
             for (int i = 0; i < 20 && g.State == 4; i++) g.Press(Keys.Return);
