@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Resources;
 using Microsoft.Win32;
-using BionicCommando.Properties;
 
 namespace Bionic
 {
