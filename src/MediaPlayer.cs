@@ -77,8 +77,9 @@ namespace Bionic
         /// </summary>
         /// <param name="volume">the new level MIN_VOLUME 0 to MAX_VOLUME 100</param>
         public void setLevel(uint volume) {
-            // Volume 100 gives 10 << 12 = 40960 in the low word only; the high word stays 0.
-            waveOutSetVolume(IntPtr.Zero, (volume / 10) << 12);
+            // Volume 100 gives 0xFFFF in both the low (left) and high (right) words.
+            uint level = volume * 0xFFFF / 100;
+            waveOutSetVolume(IntPtr.Zero, level | (level << 16));
         }
 
         public void start() {
@@ -118,10 +119,10 @@ namespace Bionic
         }
 
         /// <summary>
-        /// Throws if no listener was added, because listeners stays null until then.
+        /// Does nothing until a listener is added.
         /// </summary>
         private void updateListeners(String playerEvent) {
-            for (int i = 0; (i < listeners.Length); ++i) {
+            for (int i = 0; (listeners != null && i < listeners.Length); ++i) {
                 listeners[i].playerUpdate(this, playerEvent);
             }
         }

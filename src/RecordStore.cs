@@ -117,7 +117,8 @@ namespace Bionic
      
      
         /// <summary>
-        /// Ignores recordId and overwrites bytes starting at the current position.
+        /// Ignores recordId and overwrites bytes starting at the current position; the file ends
+        /// after them.
         /// </summary>
         public void setRecord(int recordId, sbyte[] newData, int offset, int numBytes)
         {
@@ -136,6 +137,7 @@ namespace Bionic
             {
                fileStream.WriteByte((byte)newData[i]);
             }
+            fileStream.SetLength(fileStream.Position);
 
         }
      

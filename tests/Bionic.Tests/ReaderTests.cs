@@ -37,9 +37,9 @@ namespace Bionic.Tests
             rs.closeRecordStore();
             Assert.Equal(new sbyte[] { 1, -2, 3 }, Stored("test_store"));
             rs = RecordStore.openRecordStore("test_store", true);
-            rs.setRecord(1, new sbyte[] { 9, 8, -7, 6 }, 1, 3);
+            rs.setRecord(1, new sbyte[] { 9, 8, -7 }, 1, 2);
             rs.closeRecordStore();
-            Assert.Equal(new sbyte[] { 8, -7, 6 }, Stored("test_store"));
+            Assert.Equal(new sbyte[] { 8, -7 }, Stored("test_store"));
             RecordStore.deleteRecordStore("test_store");
         }
 

@@ -120,6 +120,8 @@ namespace Bionic.Tests
             Assert.True(((MediaPlayer)g.Get("sound")).midiThread.IsAlive);
             Assert.True(g.Get<bool>("running"));
             g.Call("stopAllSound");
+            // A player with no listener yet stops without a fault.
+            new MediaPlayer("Resource\\sound\\0.mid").stop();
         }
     }
 }
