@@ -87,15 +87,15 @@ namespace Bionic
         /// </summary>
         public void fillArc(int x, int y, int width, int height, int startAngle, int arcAngle) {
             if (arcAngle >= 360) {
-                sGrObj.FillEllipse(new SolidBrush(sColor), x + tx, y + ty, width, height);
+                using (Brush b = new SolidBrush(sColor)) sGrObj.FillEllipse(b, x + tx, y + ty, width, height);
             }
         }
 
         public void fillRect(int x, int y, int width, int height) {
-            sGrObj.FillRectangle(new SolidBrush(sColor), x + tx, y + ty, width, height);
+            using (Brush b = new SolidBrush(sColor)) sGrObj.FillRectangle(b, x + tx, y + ty, width, height);
         }
         public void drawRect(int x, int y, int width, int height) {
-            sGrObj.DrawRectangle(new Pen(sColor), x + tx, y + ty, width, height);
+            using (Pen p = new Pen(sColor)) sGrObj.DrawRectangle(p, x + tx, y + ty, width, height);
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace Bionic
         /// <param name="x2">end point x-axis</param>
         /// <param name="y2">end point y-axis</param>
         public void drawLine(int x1, int y1, int x2, int y2) {
-            sGrObj.DrawLine(new Pen(sColor), x1 + tx, y1 + ty, x2 + tx, y2 + ty);
+            using (Pen p = new Pen(sColor)) sGrObj.DrawLine(p, x1 + tx, y1 + ty, x2 + tx, y2 + ty);
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace Bionic
             pts[2].X = x3 + tx;
             pts[2].Y = y3 + ty;
 
-            sGrObj.FillPolygon(new SolidBrush(sColor), pts);
+            using (Brush b = new SolidBrush(sColor)) sGrObj.FillPolygon(b, pts);
         }
 
         #region Static Methods
@@ -290,15 +290,18 @@ namespace Bionic
                                     while ((read = instr.Read(buffer, 0, 256)) != 0) {
                                         outs.Write(buffer, 0, read);
                                     }
+                                    // The bitmap reads its stream from the start and keeps
+                                    // it, so only the other stream is closed.
+                                    outs.Seek(0, SeekOrigin.Begin);
                                     img = new CCImage();
                                     img.setBitmap(new Bitmap(outs));
+                                    instr.Close();
                                 }
                                 else {
                                     instr.Seek(0, SeekOrigin.Begin);
                                     img = CCImage.createImage(instr);
+                                    outs.Close();
                                 }
-                                instr.Close();
-                                outs.Close();
 
                                 instr = null;
                                 outs = null;
@@ -318,17 +321,20 @@ namespace Bionic
                                     }
                                     read = instr.Read(buffer, 0, len);
                                     if (read <= 0) {
+                                        instr.Close();
                                         return null;
                                     }
                                     outs.Write(buffer, 0, read);
                                     written += (uint)read;
                                     if (written > instr.Length) {
+                                        instr.Close();
                                         return null;
                                     }
                                 }
                             }
                         }
                     }
+                    instr.Close();
                 }
             }
             return null;

@@ -90,6 +90,7 @@ namespace Bionic
             Graphics g = Graphics.FromImage(bmp);
 
             g.DrawImage(image.mImage, 0, 0, srcRect, GraphicsUnit.Pixel);
+            g.Dispose();
 
             switch (transform) {
                 case (TRANS_MIRROR): {
@@ -147,7 +148,7 @@ namespace Bionic
 
         /// <summary>
         /// Copies one-pixel columns in reverse order; column w goes to Width-1-w, for example 0 to
-        /// 9 at width 10.
+        /// 9 at width 10. The source bitmap is disposed.
         /// </summary>
         protected static Bitmap mirrorBitmap(Bitmap src)
         {
@@ -161,11 +162,14 @@ namespace Bionic
             for (w = 0; w < src.Width; w++) {
                 g.DrawImage(src, new Rectangle(src.Width-w-1, 0, 1, src.Height), new Rectangle(w, 0, 1, src.Height), GraphicsUnit.Pixel);
             }
+            g.Dispose();
+            src.Dispose();
             return dest;
         }
 
         /// <summary>
-        /// Copies one-pixel rows in reverse order, which flips the image upside down.
+        /// Copies one-pixel rows in reverse order, which flips the image upside down. The source
+        /// bitmap is disposed.
         /// </summary>
         protected static Bitmap mirrorRot180Bitmap(Bitmap src)
         {
@@ -177,6 +181,8 @@ namespace Bionic
             for (int h = 0; h < maxH; h++) {
                 g.DrawImage(src, new Rectangle(0, maxH-h-1, maxW, 1), new Rectangle(0, h, maxW, 1), GraphicsUnit.Pixel);
             }
+            g.Dispose();
+            src.Dispose();
             return dest;
         }
     }
@@ -324,9 +330,11 @@ namespace Bionic
                         case ' ': width += fontSpace[font]; break;
                         case '\u00A0': width += fontSpace[font]; break;
                         case '_': width += fontSpace[font]; break;
-                        // A character not in the map gives IndexOf -1, throws, and the width
-                        // summed so far is returned.
-                        default: width += fontCharWidths[font][fontCharMap[font].IndexOf(c)] + fontSpacing[font]; break;
+                        // A character not in the map adds nothing, as drawing skips it.
+                        default:
+                            int p = fontCharMap[font].IndexOf(c);
+                            if (p >= 0) width += fontCharWidths[font][p] + fontSpacing[font];
+                            break;
                     }
                 }
                 // Spacing is added after each glyph, so the one after the last is removed; spaces
@@ -494,9 +502,10 @@ namespace Bionic
                     if ((msg[i] == ' ') || (msg[i] == '\n') || (msg[i] == '$')) {
                         // check for manual or automatic line breaks
                         if( (msg[i] == '\n') || (msg[i] == '$') ) {
-                            if (stringWidth(msg.Substring(breakPos, i-breakPos), font) >= width) {
+                            if (rememberPos > breakPos && stringWidth(msg.Substring(breakPos, i-breakPos), font) >= width) {
                                 // The text is too wide up to the forced break, so the part before
-                                // the last space goes on its own line first.
+                                // the last space goes on its own line first. A line with no space
+                                // in it is kept whole.
                                 buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
                                 breakPos = rememberPos+1;
                             }
@@ -505,7 +514,7 @@ namespace Bionic
                             breakPos = i+1;
                             rememberPos = i;                        
                         }                        
-                        else if (stringWidth(msg.Substring(breakPos, i-breakPos), font) >= width) {
+                        else if (rememberPos > breakPos && stringWidth(msg.Substring(breakPos, i-breakPos), font) >= width) {
                             buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
                             breakPos = rememberPos+1;
                             rememberPos = i;
@@ -517,7 +526,7 @@ namespace Bionic
                 }
                 
                 // check final piece
-                if (stringWidth(msg.Substring(breakPos,msg.Length - 1 - breakPos), font) >= width) {
+                if (rememberPos > breakPos && stringWidth(msg.Substring(breakPos), font) >= width) {
                     buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
                     breakPos = rememberPos + 1;
                 }
@@ -553,7 +562,8 @@ namespace Bionic
             
             if (multiline || needsWrapping(s, x, width, font)) {
             
-                string[] strs = splitString(s, width - x, font);
+                // splitString gives null for empty text, which is drawn as one line.
+                string[] strs = splitString(s, width - x, font) ?? new string[] { s };
                 
                 for (int i = 0; i < strs.Length; i++) {
                     drawString(g, strs[i], x, y + i * lineHeight, width, allignment, font);
@@ -568,8 +578,8 @@ namespace Bionic
         }
         
         public int lineCount(string msg, int width, int font) {
-            // Throws NullReferenceException for empty text, because splitString gives null.
-            return splitString(msg, width, font).Length;
+            // splitString gives null for empty text, which counts as one line.
+            return (splitString(msg, width, font) ?? new string[] { msg }).Length;
         }
 
         
@@ -603,6 +613,7 @@ namespace Bionic
                 {
                     memory.Write(b, 0, read);
                 }
+                stream.Close();
                 buffer = Utilities.convertByteArrayToSByteArray(memory.ToArray());
             }
             catch (Exception)

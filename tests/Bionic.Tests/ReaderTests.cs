@@ -44,6 +44,20 @@ namespace Bionic.Tests
         }
 
         [Fact]
+        public void SplitStringBreaksAtSpacesAndForcedBreaksAndKeepsLongWords()
+        {
+            Game g = new Game();
+            g.Tick();
+            FennefenFont font = (FennefenFont)g.Get("gameFont");
+            Assert.Equal(new[] { "ab", "" }, font.splitString("ab$", 1000, 0));
+            Assert.Equal(new[] { "aaa", "bbb" }, font.splitString("aaa bbb", font.stringWidth("aaa bbb", 0), 0));
+            int narrow = font.stringWidth("abcdefgh", 0) - 1;
+            Assert.Equal(new[] { "abcdefgh", "xy" }, font.splitString("abcdefgh xy", narrow, 0));
+            Assert.Equal(new[] { "ab", "abcdefgh", "abcdefgh" }, font.splitString("ab$abcdefgh$abcdefgh", narrow, 0));
+            Assert.Equal(1, font.drawStringWrapped(CCImage.createImage(9, 9).GraphicsObject, "", 0, 0, 9, 16, 0, 9, true));
+        }
+
+        [Fact]
         public void CreateImageWithTransform2Mirrors()
         {
             CCImage src = CCImage.createImage(3, 1);
