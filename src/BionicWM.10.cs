@@ -1160,7 +1160,7 @@ namespace Bionic
             }//- /*if*/
             if ((img_y + img_h) > img.Height)
             {
-                img_y = img.Height - img_y;
+                img_y = img.Height - img_h;
             }//- /*if*/
 
             try
@@ -1202,7 +1202,7 @@ namespace Bionic
             }//- /*if*/
             if ((img_sy + img_h) > img.Height)
             {
-                img_sy = img.Height - img_y;
+                img_sy = img.Height - img_h;
             }//- /*if*/
 
             try

@@ -636,8 +636,8 @@ namespace Bionic
 				
 				
 				// Paging moves by one page less one line, so the last line of the previous page
-				// stays visible.
-				dialogScrollIndex += (sbyte) (dialogMaxLines - 1);
+				// stays visible; a one-line page moves by one.
+				dialogScrollIndex += (sbyte) (dialogMaxLines == 1 ? 1 : dialogMaxLines - 1);
 			}
 			
 			if (isTrgPressed(Key_UP) && dialogTotalLines > dialogMaxLines)
@@ -1185,7 +1185,7 @@ namespace Bionic
 						}
 						else
 						{
-							dialogScrollIndex += (sbyte) (dialogMaxLines - 1);
+							dialogScrollIndex += (sbyte) (dialogMaxLines == 1 ? 1 : dialogMaxLines - 1);
 							
 							if (dialogScrollIndex >= dialogTotalLines - dialogMaxLines)
 							{

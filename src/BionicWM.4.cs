@@ -521,9 +521,8 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     dialogNext = false;
                     return;
                 }
-                // Unlike the briefing, there is no one-line special case here. If only one line
-                // fits, this adds zero and the text never scrolls.
-                dialogScrollIndex += (sbyte) (dialogMaxLines - 1);
+                // As in the briefing, a one-line page steps by one line, not by zero.
+                dialogScrollIndex += (sbyte) (dialogMaxLines == 1 ? 1 : dialogMaxLines - 1);
                 if (dialogScrollIndex >= dialogTotalLines - dialogMaxLines) {
                     dialogNext = true;
                     return;

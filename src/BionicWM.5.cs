@@ -1319,14 +1319,14 @@ namespace Bionic
 										// These specific hits (weapon 2 in area 15, weapon 3 in
 										// area KEY_RIGHT on type 34) remove the target and set
 										// stage flag bit 2.
-										if (area_no == 15 && weapon_id == 2 && enemy_list[i0][2] == 34)
+										if (area_no == 15 && weapon_stat[i1][0] == 2 && enemy_list[i0][2] == 34)
 										{
 											enemy_list[i0][0] = 0;
 											spr[enemy_list[i0][4]][0] = 0;
 											stage_flg[stage_no] |= 0x0004;
 										}
 
-										if (area_no == KEY_RIGHT && weapon_id == 3 && enemy_list[i0][2] == 34)
+										if (area_no == KEY_RIGHT && weapon_stat[i1][0] == 3 && enemy_list[i0][2] == 34)
 										{
 											enemy_list[i0][0] = 0;
 											spr[enemy_list[i0][4]][0] = 0;
@@ -1365,7 +1365,7 @@ namespace Bionic
 											{
 												// Shots with player_weapon column 5 at 0 stop on the
 												// first hit; others pierce, except against type 42.
-												if (player_weapon[weapon_id][5] == 0 || enemy_list[i0][2] == 42)
+												if (player_weapon[weapon_stat[i1][0]][5] == 0 || enemy_list[i0][2] == 42)
 												{
 													weapon_stat[i1][1] = 0;
 													spr[SPR_IDX_WP_START + i1][0] = 0;
@@ -2062,9 +2062,8 @@ namespace Bionic
 					// マップチップ逸脱武器消滅
 					for (i0 = 0; i0 < 5; i0++)
 					{
-						// The pass-through flag is read from the currently selected weapon, not
-						// from each shot's own type.
-						if (player_weapon[weapon_id][6] == 0 && weapon_stat[i0][1] != 0)
+						// The pass-through flag is read from each shot's own weapon.
+						if (player_weapon[weapon_stat[i0][0]][6] == 0 && weapon_stat[i0][1] != 0)
 						{
 							x1 = weapon_stat[i0][4] / TW;
 							x2 = spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_X] / TW;

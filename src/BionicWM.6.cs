@@ -300,11 +300,12 @@ namespace Bionic
 				ty = enemy_list[cnt][8] + 15;
 			}
 
-			// Checks one step ahead; a wall returns 2, a missing floor below the next step returns
-			// 3, and either stops the enemy.
-			if (collisionMap(ty, enemy_list[cnt][9]) == 1){					//is wall?
-				r = 2;														//hit wall
-			}else if(collisionMap(ty, enemy_list[cnt][9] - 15) != 1){		//below no floor?
+			// Checks one step ahead. collisionMap gives 1 for air, and the feet are in the floor
+			// row, so air there (a ledge) returns 2 and a solid tile a row up (a wall) returns 3;
+			// either stops the enemy.
+			if (collisionMap(ty, enemy_list[cnt][9]) == 1){					//no floor ahead?
+				r = 2;
+			}else if(collisionMap(ty, enemy_list[cnt][9] - 15) != 1){		//wall ahead?
 				r = 3;
 			}
 

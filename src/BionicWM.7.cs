@@ -312,7 +312,7 @@ namespace Bionic {
 						// the running base. The walk stops at the first offset of zero or below,
 						// so the last member must hold 0. Every member is parked in state 0x800
 						// and hidden.
-						for (int link = enemy[KEY_UP], linkBase = i; link > 0; link = enemy_list[linkBase + link][KEY_UP], linkBase += link) {
+						for (int link = enemy[KEY_UP], linkBase = i; link > 0; linkBase += link, link = enemy_list[linkBase][KEY_UP]) {
 							enemy_list[linkBase + link][3] = 0x800;
 							enemy_list[linkBase + link][0] = 0;
 							spr[enemy_list[linkBase + link][4]][0] = 0;
@@ -330,12 +330,13 @@ namespace Bionic {
 						sprite[9] = 15;
 						work[3] = 1;
 					} else if (enemy[3] == 0x1000) {
-						// Slides 3 pixels a frame until sprite[7] reaches 15. The closing state
-						// 0x2000 reverses the same step.
+						// Slides 3 pixels a frame until sprite[7] reaches 15, where a door set to
+						// stay open (work[3]) stays. The closing state 0x2000 reverses the step.
 						if (sprite[7] >= 15) {
-							if (work[3] == 1) return;
-							enemy[KEY_RIGHT] = 5;
-							enemy[3] = 0x800;
+							if (work[3] != 1) {
+								enemy[KEY_RIGHT] = 5;
+								enemy[3] = 0x800;
+							}
 						} else {
 							sprite[7] += 3;
 							sprite[9] -= 3;

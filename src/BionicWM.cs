@@ -1697,7 +1697,7 @@ namespace Bionic
 									keyReleased((int)Keys.Right);
 									keyPressed((int)Keys.F1);
 								}
-								else if (((penSlope > 4) || (penSlope < -4)) && (touchDragPosY < touchPosY))
+								else if (((penSlope > 4) || (penSlope < -4)) && (touchReleasePosY < touchPosY))
 								{
 									keyPressed((int)Keys.Up);
 									keyPressed((int)Keys.F1);
@@ -1713,7 +1713,7 @@ namespace Bionic
 								keyReleased((int)Keys.Right);
 								keyPressed((int)Keys.F1);
 							}
-							else if (((penSlope > 4) || (penSlope < -4)) && (touchDragPosY < touchPosY))
+							else if (((penSlope > 4) || (penSlope < -4)) && (touchReleasePosY < touchPosY))
 							{
 								keyPressed((int)Keys.Up);
 								keyPressed((int)Keys.F1);

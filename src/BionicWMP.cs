@@ -471,7 +471,7 @@ namespace Bionic
                     this.g.setColor(13160608);
                     this.g.drawRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length + KEY_STAR + KEY_STAR);
                     int num4 = this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2;
-                    this.gameFont.drawStringWrapped(this.g, text, this.scr_width / 2 - this.scr_width * 40 / 100 - 2, num4, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT, this.gameFont.getHeight(FONT_MENU_FONT) + 2, true);
+                    this.gameFont.drawStringWrapped(this.g, text, this.scr_width / 2 - this.scr_width * 40 / 100 + 2, num4, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT, this.gameFont.getHeight(FONT_MENU_FONT) + 2, true);
                     break;
             }
             this.resetClip();

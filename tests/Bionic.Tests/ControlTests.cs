@@ -85,6 +85,11 @@ namespace Bionic.Tests
             // Weapon 3's icon: the HUD puts weapon n at x 6 + 20n, where the code's cursor goes.
             Tap(g, 70, 46);
             Assert.Equal(3, g.Get<int>("weapon_id"));
+            // A steep flick down, released before any drag is seen, fires no wire.
+            g.Call("OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 150, 100, 0));
+            g.Tick();
+            g.Call("OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 155, 200, 0));
+            g.Tick(4);
             Assert.Equal(0, g.Get<int>("player_wire"));
             g.Call("OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 150, 200, 0));
             g.Tick();
