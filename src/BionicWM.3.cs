@@ -646,7 +646,7 @@ namespace Bionic
 				if (dialogScrollIndex > 0)
 				{
 					
-					dialogScrollIndex -= (sbyte) (dialogMaxLines - 1);
+					dialogScrollIndex -= (sbyte) (dialogMaxLines == 1 ? 1 : dialogMaxLines - 1);
 				}
 				
 				// Paging up can go below 0 when the index is not a multiple of the step. This
