@@ -72,7 +72,7 @@ GLYPHS = {
     '}': '08 04 04 02 04 04 08', '~': '00 00 08 15 02',
 }
 
-# Key icons of the help text (src/BionicWM.3.cs runHelp), 9 columns x 11 rows: the direction
+# Key icons of the help text (src/BionicWM.Menus.cs runHelp), 9 columns x 11 rows: the direction
 # keys as four arrows, the others as the key that does the action, boxed (README key table).
 DPAD = '010 038 000 082 193 082 000 038 010'
 ICON_KEYS = {'\u2702': 'J', '\u2701': 'U', '\u2700': 'I', '\u26ff': '0', '\u26fe': 'Y',
@@ -377,7 +377,7 @@ def title_font():
 title_font()
 
 # ---------------------------------------------------------------------------------------------
-# Tables read once by runLoading (src/BionicWMP.cs).
+# Tables read once by runLoading (src/BionicWM.ScreenDraw.cs).
 
 put('299.dat', i16(10, 20, 40, 60, 90, 130, 180, 240, 300))     # exp per level; last >= 300
 # item_tbl: types 60..76 -> (item_list row, col), so owned pickups are not placed again.
@@ -452,7 +452,7 @@ for t in (61, 66, 68, 69, 74, 75, 76):                                   # picku
     ENEMY_DATA[t] = (4, 1, 64 if t == 69 else 25, 9, 16, 9, 16) + (0,) * 7 + (1, 0, 0, 0)
 put('279.dat', rows16([ENEMY_DATA.get(t, (3, 1, 48) + (0,) * 15) for t in range(84)]))
 
-# Enemy scripts 304..387.dat (type = file - 304): i32 words run by Execute (src/BionicWM.9.cs);
+# Enemy scripts 304..387.dat (type = file - 304): i32 words run by Execute (src/BionicWM.ScriptMapInput.cs);
 # codesize (303.dat) gives each opcode's operand count. Registers: 10.. enemy fields (10 alive,
 # 13 state, 21 life), 40.. sprite fields (40 visible, 54 x speed), 80.. work.
 OPS = {'end': 0, 'cmp': 2, 'jne': 3, 'jeq': 4, 'jlt': 5, 'jle': 6, 'jgt': 7, 'jge': 8,
@@ -664,7 +664,7 @@ put('reverse_list.dat', b'')
 
 # Stage map: stages on a 5 x 4 grid, 40 px apart around the screen centre; neighbours by grid
 # adjacency; clear rewards (item_list row, col). With the pickups of the bonus stages this lets
-# every lock of runStageSelect (src/BionicWM.4.cs) open: 13 gives [3][1] for 2, 14 [2][1] for 3,
+# every lock of runStageSelect (src/BionicWM.Screens.cs) open: 13 gives [3][1] for 2, 14 [2][1] for 3,
 # 4 [3][2] for 15, 6 [2][2] for 7, 16 [2][3] for 10; 12 needs 10 and 11 cleared.
 GRID = [[0, 1, 13, 2, 14], [None, 3, 4, 5, 6], [None, 7, 8, 9, 16], [None, 10, 11, 12, 15]]
 POS = {s: (c, r) for r, line in enumerate(GRID) for c, s in enumerate(line) if s is not None}
@@ -676,7 +676,7 @@ def at(c, r):
     return GRID[r][c] if 0 <= r < 4 and 0 <= c < 5 and GRID[r][c] is not None else -1
 
 
-# Stages 13-16 sit on the code's fixed touch boxes (drawStageSelect, src/BionicWMP.cs: 16 px,
+# Stages 13-16 sit on the code's fixed touch boxes (drawStageSelect, src/BionicWM.ScreenDraw.cs: 16 px,
 # top-left 13,57 / 71,41 / 119,116 / 100,38); stage 1 moves up off the box of 14.
 AT_PX = {1: (70, 20), 13: (21, 65), 14: (79, 49), 15: (127, 124), 16: (108, 46)}
 
