@@ -28,7 +28,7 @@ namespace Bionic
             string applicationExe = myAssembly.GetModules()[0].FullyQualifiedName;
             applicationDirectory  = Path.GetDirectoryName(applicationExe);
 
-            //verify that we have a '\\' at the end of applicatioNDirectory string    */
+            // verify that we have a '\\' at the end of the applicationDirectory string
             if (!applicationDirectory.EndsWith("\\" ))
             {
 	            // A trailing separator is needed because paths are built by plain string
@@ -57,16 +57,16 @@ namespace Bionic
         {
             // Create a record store, no other work needs to be done. 
             // It is created in open mode so we can start using it right away...
-            RecordStore recordS = new RecordStore(recordStoreName);
+            RecordStore recordStore = new RecordStore(recordStoreName);
             try
             {
                 if (createIfNecessary)
                 {
-                    recordS.fileStream = new FileStream(applicationDirectory + recordStoreName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                    recordStore.fileStream = new FileStream(applicationDirectory + recordStoreName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                 }
                 else
                 {
-                    recordS.fileStream = new FileStream(applicationDirectory + recordStoreName, FileMode.Open, FileAccess.ReadWrite);
+                    recordStore.fileStream = new FileStream(applicationDirectory + recordStoreName, FileMode.Open, FileAccess.ReadWrite);
                 }
             }
             catch (Exception)
@@ -75,7 +75,7 @@ namespace Bionic
                 throw;
             }
 
-            return recordS;
+            return recordStore;
  
         }
      
