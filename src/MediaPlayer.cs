@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Reflection;
 using System.IO;
@@ -48,10 +47,10 @@ namespace Bionic
         public String exceptionStr = "";
 
         public MediaPlayer(String soundFileName) {
-            Assembly app = System.Reflection.Assembly.GetExecutingAssembly();
-            String pp = app.GetModules()[0].FullyQualifiedName;
+            Assembly app = Assembly.GetExecutingAssembly();
+            String applicationExe = app.GetModules()[0].FullyQualifiedName;
 
-            this.applicationDirectory = Path.GetDirectoryName(pp);
+            this.applicationDirectory = Path.GetDirectoryName(applicationExe);
 
             // The path is joined with a backslash, so soundFileName has to be relative to the
             // application directory.

@@ -5,6 +5,6 @@ namespace Bionic
     /// </summary>
     public interface PlayerListener
     {
-        void playerUpdate(Bionic.MediaPlayer mediaPlayer, string playerEvent);
+        void playerUpdate(MediaPlayer mediaPlayer, string playerEvent);
     }
 }
