@@ -76,9 +76,8 @@ namespace Bionic
         }
 
         public void setColor(int rgb) {
-            // LEFT equals 16 and serves here as the red shift: 0x102030 gives red 0x10, green
-            // 0x20, blue 0x30.
-            setColor(((rgb >> LEFT) & 0xFF), ((rgb >> 8) & 0xFF), (rgb & 0xFF));
+            // 0x102030 gives red 0x10, green 0x20, blue 0x30.
+            setColor(((rgb >> 16) & 0xFF), ((rgb >> 8) & 0xFF), (rgb & 0xFF));
         }
 
         /// <summary>
