@@ -196,10 +196,10 @@ namespace Bionic
         public const sbyte TYPE_BITMAP = 0;
         public const sbyte TYPE_FILLRECT = 1;
 
-        private const int ALIGN_HCENTER = 8;
-        private const int ALIGN_LEFT = 16;
-        private const int ALIGN_RIGHT = 32;
-        private const int ANCHOR_TOP_LEFT = 144;
+        private const int ALIGN_HCENTER = CCGraphics.HCENTER;
+        private const int ALIGN_LEFT = CCGraphics.LEFT;
+        private const int ALIGN_RIGHT = CCGraphics.RIGHT;
+        private const int ANCHOR_TOP_LEFT = CCGraphics.TOP | CCGraphics.LEFT;
 
         private static CCImage[] fontImage;
         /// <summary>
@@ -438,7 +438,7 @@ namespace Bionic
                 // Glyphs are laid out in rows rowWidth pixels wide; x 130 with rowWidth 120 is
                 // column 10 of row 1, at y = 1*height.
                 g.drawRegion(fontImage[font], fontCharX[font][p] % fontRowWidth[font], (fontCharX[font][p] / fontRowWidth[font]) 
-                        * fontHeight[font], fontCharWidths[font][p], fontHeight[font], 0, x, y, 
+                        * fontHeight[font], fontCharWidths[font][p], fontHeight[font], CCSprite.TRANS_NONE, x, y, 
                         ANCHOR_TOP_LEFT);
                 return (fontCharWidths[font][p] + fontSpacing[font]);
             }
