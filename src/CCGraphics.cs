@@ -167,7 +167,7 @@ namespace Bionic
         /// <summary>
         /// Gets the buffer on which the graphics class is draw on
         /// </summary>
-        public System.Drawing.Bitmap DrawingBuffer {
+        public Bitmap DrawingBuffer {
             get { return backBuf; }
         }
 

@@ -252,7 +252,7 @@ namespace Bionic
             {
                 if (type == TYPE_BITMAP)
                 {
-                    System.IO.Stream imgStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".png");
+                    Stream imgStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".png");
                     fontImage[font] = CCImage.createImage(imgStream);
                 }
                 else if (type == TYPE_FILLRECT)
@@ -279,7 +279,7 @@ namespace Bionic
         {
             try
             {
-                System.IO.Stream bmfStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".bmf");
+                Stream bmfStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".bmf");
                 DataInputStream bmfinps = new DataInputStream(bmfStream);
                 fontCharMap[font] = bmfinps.readUTF();
                 int charCount = fontCharMap[font].Length;
@@ -604,7 +604,7 @@ namespace Bionic
             sbyte[] buffer = null;
             try
             {
-                System.IO.Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(URI); ;
+                Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(URI);
 
                 byte[] b = new byte[Utilities.MAXBUFFER];
                 MemoryStream memory = new MemoryStream();

@@ -30,7 +30,7 @@ namespace Bionic
         {
             // Resolves to a null stream when no resource has this name, so every later read
             // throws.
-            mStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resName);
+            mStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resName);
         }
 
         public sbyte readByte()
