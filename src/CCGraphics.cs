@@ -283,7 +283,7 @@ namespace Bionic
                                 if (chunkLength == (bytesPerPixel * 3)) {
                                     // Copies everything after the first two header bytes of the
                                     // palette file, so that data has to include its own CRC.
-                                    outs.Write((tpl), 1 * 2, tpl.Length - 2);
+                                    outs.Write(tpl, 2, tpl.Length - 2);
                                     // Skips the old palette data plus its four-byte CRC.
                                     instr.Seek(chunkLength + 4, SeekOrigin.Current);
                                     while ((read = instr.Read(buffer, 0, 256)) != 0) {
