@@ -237,22 +237,22 @@ namespace Bionic
             Stream pr = Assembly.GetExecutingAssembly().GetManifestResourceStream(paletteName);
             if (pr != null) {
                 #region Load Palette
-                int bytesPerPixel;
+                int paletteEntries;
 
                 byte[] tpl = new byte[pr.Length];
                 pr.Read(tpl, 0, tpl.Length);
                 pr.Close();
 
                 // Byte 1 of the palette file holds the entry count, and 0 means 256.
-                bytesPerPixel = tpl[1] & 0xff;
-                if (bytesPerPixel == 0) {
-                    bytesPerPixel = 256;
+                paletteEntries = tpl[1] & 0xff;
+                if (paletteEntries == 0) {
+                    paletteEntries = 256;
                 }
                 #endregion
                 Stream instr = Assembly.GetExecutingAssembly().GetManifestResourceStream(pngFileName);
                 if (instr != null) {
                     byte[] header = new byte[8];
-                    byte[] tmp = new byte[8];
+                    byte[] chunkHeader = new byte[8];
                     UInt32 chunkLength = 0;
 
                     instr.Read(header, 0, 8);
@@ -266,21 +266,21 @@ namespace Bionic
                         outs.Write(header, 0, 8);
 
                         while (true) {
-                            instr.Read(tmp, 0, 8);
+                            instr.Read(chunkHeader, 0, 8);
 
-                            outs.Write(tmp, 0, 8);
+                            outs.Write(chunkHeader, 0, 8);
 
                             // Chunk length is a big-endian four-byte integer, followed by the
                             // four-byte type.
-                            chunkLength = (UInt32)((tmp[0] << 24) + (tmp[1] << 16) + (tmp[2] << 8) + tmp[3]);
+                            chunkLength = (UInt32)((chunkHeader[0] << 24) + (chunkHeader[1] << 16) + (chunkHeader[2] << 8) + chunkHeader[3]);
 
                             // Type bytes 80, 76, 84, 69 spell PLTE.
-                            if ((tmp[4] == 80) && (tmp[5] == 76) && (tmp[6] == 84) && (tmp[7] == 69)) {
+                            if ((chunkHeader[4] == 80) && (chunkHeader[5] == 76) && (chunkHeader[6] == 84) && (chunkHeader[7] == 69)) {
                                 CCImage img;
                                 // The swap happens only when the palette sizes match, 3 bytes per
                                 // entry. If they differ, the image loads unchanged from the start
                                 // of the stream.
-                                if (chunkLength == (bytesPerPixel * 3)) {
+                                if (chunkLength == (paletteEntries * 3)) {
                                     // Copies everything after the first two header bytes of the
                                     // palette file, so that data has to include its own CRC.
                                     outs.Write(tpl, 2, tpl.Length - 2);

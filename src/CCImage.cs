@@ -464,13 +464,13 @@ namespace Bionic
                 // nibbles.
                 for (int i = 0; i < fonFillRectDef[font][startPixelValueIndex]; i++) {
                     int index = startPixelValueIndex + 2 + 2*i;
-                    int color1 = fonFillRectDef[font][index] & 0x0F;
-                    int color2 = fonFillRectDef[font][index+1] & 0x0F;
+                    int rectWidth = fonFillRectDef[font][index] & 0x0F;
+                    int rectHeight = fonFillRectDef[font][index+1] & 0x0F;
                     int tx = (fonFillRectDef[font][index] >> 4) & 0x0F;
                     int ty = (fonFillRectDef[font][index+1] >> 4) & 0x0F;
                     tx = tx + x;
                     ty = ty + y;
-                    g.fillRect(tx, ty, color1, color2);
+                    g.fillRect(tx, ty, rectWidth, rectHeight);
                 }
                 return fontCharWidths[font][p] + fontSpacing[font];
             }
