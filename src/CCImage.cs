@@ -205,7 +205,7 @@ namespace Bionic
         /// <summary>
         /// One byte array per font from the .bin resource, used only by fill-rect fonts.
         /// </summary>
-        private static sbyte[][] fonFillRectDef;
+        private static sbyte[][] fontFillRectDef;
         /// <summary>
         /// Holds the characters each font has, and a character's index here selects its width and
         /// x-position.
@@ -226,7 +226,7 @@ namespace Bionic
             try
             {
                 fontImage = new CCImage[fontCount];
-                fonFillRectDef = new sbyte[fontCount][];
+                fontFillRectDef = new sbyte[fontCount][];
                 fontCharMap = new string[fontCount];
                 fontCharWidths = new sbyte[fontCount][];
                 fontCharX = new short[fontCount][];
@@ -257,7 +257,7 @@ namespace Bionic
                 }
                 else if (type == TYPE_FILLRECT)
                 {
-                    fonFillRectDef[font] = this.getFileAsBytes(filename + ".bin");
+                    fontFillRectDef[font] = this.getFileAsBytes(filename + ".bin");
                 }
                 fontSpacing[font] = spacing;
                 fontSpace[font] = space;
@@ -458,16 +458,16 @@ namespace Bionic
                 int fontDefOffset = p * 2;
                 // The first two bytes per character give a base-128 offset to that glyph's record;
                 // bytes 1 and 5 give 133.
-                int startPixelValueIndex = fonFillRectDef[font][fontDefOffset] * 128 + fonFillRectDef[font][fontDefOffset+1];
+                int startPixelValueIndex = fontFillRectDef[font][fontDefOffset] * 128 + fontFillRectDef[font][fontDefOffset+1];
                 // A record is a rectangle count, then the list starts 2 bytes later; each 2-byte
                 // pair holds x and y in the high nibbles and two 4-bit size values in the low
                 // nibbles.
-                for (int i = 0; i < fonFillRectDef[font][startPixelValueIndex]; i++) {
+                for (int i = 0; i < fontFillRectDef[font][startPixelValueIndex]; i++) {
                     int index = startPixelValueIndex + 2 + 2*i;
-                    int rectWidth = fonFillRectDef[font][index] & 0x0F;
-                    int rectHeight = fonFillRectDef[font][index+1] & 0x0F;
-                    int tx = (fonFillRectDef[font][index] >> 4) & 0x0F;
-                    int ty = (fonFillRectDef[font][index+1] >> 4) & 0x0F;
+                    int rectWidth = fontFillRectDef[font][index] & 0x0F;
+                    int rectHeight = fontFillRectDef[font][index+1] & 0x0F;
+                    int tx = (fontFillRectDef[font][index] >> 4) & 0x0F;
+                    int ty = (fontFillRectDef[font][index+1] >> 4) & 0x0F;
                     tx = tx + x;
                     ty = ty + y;
                     g.fillRect(tx, ty, rectWidth, rectHeight);
