@@ -352,7 +352,7 @@ namespace Bionic
             return fontHeight[font];
         }
 
-        public void drawStringScrolled(CCGraphics g, string str, int x, int y, int width, int allignment, int font, int scrollTimer, int scrollSpacer, int scrollLeftBuffer)
+        public void drawStringScrolled(CCGraphics g, string str, int x, int y, int width, int alignment, int font, int scrollTimer, int scrollSpacer, int scrollLeftBuffer)
         {
             int strWidth = stringWidth(str, font);
             // Text that is wider than the box scrolls left-aligned inside a clip; narrower text is
@@ -379,24 +379,24 @@ namespace Bionic
             }
             else
             {
-                drawString(g, str, x, y, width, allignment, font);
+                drawString(g, str, x, y, width, alignment, font);
             }
         }
 
-        public void drawString(CCGraphics g, string s, int x, int y, int width, int allignment, int font)
+        public void drawString(CCGraphics g, string s, int x, int y, int width, int alignment, int font)
         {
             int strWidth = 0;
             try
             {
-                if (allignment == ALIGN_HCENTER || allignment == ALIGN_RIGHT)
+                if (alignment == ALIGN_HCENTER || alignment == ALIGN_RIGHT)
                 {
                     strWidth = stringWidth(s, font);
-                    if (allignment == ALIGN_HCENTER)
+                    if (alignment == ALIGN_HCENTER)
                     {
                         // Each half is divided separately, so odd widths round down on both sides.
                         x += (width / 2 - strWidth / 2);
                     }
-                    else if (allignment == ALIGN_RIGHT)
+                    else if (alignment == ALIGN_RIGHT)
                     {
                         x -= strWidth;
                     }
@@ -557,7 +557,7 @@ namespace Bionic
         /// <summary>
         /// Wraps to width minus x, and returns the number of lines drawn for the caller's spacing.
         /// </summary>
-        public int drawStringWrapped(CCGraphics g, string s, int x, int y, int width, int allignment, int font, int lineHeight, bool multiline) {
+        public int drawStringWrapped(CCGraphics g, string s, int x, int y, int width, int alignment, int font, int lineHeight, bool multiline) {
             int lineCount = 1;                     
             
             if (multiline || needsWrapping(s, x, width, font)) {
@@ -566,12 +566,12 @@ namespace Bionic
                 string[] strs = splitString(s, width - x, font) ?? new string[] { s };
                 
                 for (int i = 0; i < strs.Length; i++) {
-                    drawString(g, strs[i], x, y + i * lineHeight, width, allignment, font);
+                    drawString(g, strs[i], x, y + i * lineHeight, width, alignment, font);
                 }
                 lineCount = strs.Length;
             }
             else {
-                drawString(g, s, x, y, width, allignment, font);
+                drawString(g, s, x, y, width, alignment, font);
             }
             
             return lineCount;
