@@ -491,7 +491,7 @@ namespace Bionic
 
                 int rememberPos = 0;
                 int breakPos = 0;
-                int g = 0;
+                int count = 0;
 
                 // Holds at most 128 lines; more makes the index go out of range, and the method
                 // then returns null.
@@ -506,16 +506,16 @@ namespace Bionic
                                 // The text is too wide up to the forced break, so the part before
                                 // the last space goes on its own line first. A line with no space
                                 // in it is kept whole.
-                                buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
+                                buffer[count++] = msg.Substring(breakPos, rememberPos-breakPos);
                                 breakPos = rememberPos+1;
                             }
                        
-                            buffer[g++] = msg.Substring(breakPos, i-breakPos);
+                            buffer[count++] = msg.Substring(breakPos, i-breakPos);
                             breakPos = i+1;
                             rememberPos = i;                        
                         }                        
                         else if (rememberPos > breakPos && stringWidth(msg.Substring(breakPos, i-breakPos), font) >= width) {
-                            buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
+                            buffer[count++] = msg.Substring(breakPos, rememberPos-breakPos);
                             breakPos = rememberPos+1;
                             rememberPos = i;
                         }                                                                       
@@ -527,14 +527,14 @@ namespace Bionic
                 
                 // check final piece
                 if (rememberPos > breakPos && stringWidth(msg.Substring(breakPos), font) >= width) {
-                    buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
+                    buffer[count++] = msg.Substring(breakPos, rememberPos-breakPos);
                     breakPos = rememberPos + 1;
                 }
                 
-                buffer[g++] = msg.Substring(breakPos);
+                buffer[count++] = msg.Substring(breakPos);
                 
                 // copy results
-                outStrings = new string[g];
+                outStrings = new string[count];
                 Array.Copy(buffer, 0, outStrings, 0, outStrings.Length);
                 
                                 
