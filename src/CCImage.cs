@@ -196,16 +196,16 @@ namespace Bionic
         public const sbyte TYPE_BITMAP = 0;
         public const sbyte TYPE_FILLRECT = 1;
 
-        private const int ALIGN_HCENTER = 8;
-        private const int ALIGN_LEFT = 16;
-        private const int ALIGN_RIGHT = 32;
-        private const int ANCHOR_TOP_LEFT = 144;
+        private const int ALIGN_HCENTER = CCGraphics.HCENTER;
+        private const int ALIGN_LEFT = CCGraphics.LEFT;
+        private const int ALIGN_RIGHT = CCGraphics.RIGHT;
+        private const int ANCHOR_TOP_LEFT = CCGraphics.TOP | CCGraphics.LEFT;
 
         private static CCImage[] fontImage;
         /// <summary>
         /// One byte array per font from the .bin resource, used only by fill-rect fonts.
         /// </summary>
-        private static sbyte[][] fonFillRectDef;
+        private static sbyte[][] fontFillRectDef;
         /// <summary>
         /// Holds the characters each font has, and a character's index here selects its width and
         /// x-position.
@@ -226,7 +226,7 @@ namespace Bionic
             try
             {
                 fontImage = new CCImage[fontCount];
-                fonFillRectDef = new sbyte[fontCount][];
+                fontFillRectDef = new sbyte[fontCount][];
                 fontCharMap = new string[fontCount];
                 fontCharWidths = new sbyte[fontCount][];
                 fontCharX = new short[fontCount][];
@@ -252,12 +252,12 @@ namespace Bionic
             {
                 if (type == TYPE_BITMAP)
                 {
-                    System.IO.Stream imgStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".png");
+                    Stream imgStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".png");
                     fontImage[font] = CCImage.createImage(imgStream);
                 }
                 else if (type == TYPE_FILLRECT)
                 {
-                    fonFillRectDef[font] = this.getFileAsBytes(filename + ".bin");
+                    fontFillRectDef[font] = this.getFileAsBytes(filename + ".bin");
                 }
                 fontSpacing[font] = spacing;
                 fontSpace[font] = space;
@@ -279,7 +279,7 @@ namespace Bionic
         {
             try
             {
-                System.IO.Stream bmfStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".bmf");
+                Stream bmfStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(filename + ".bmf");
                 DataInputStream bmfinps = new DataInputStream(bmfStream);
                 fontCharMap[font] = bmfinps.readUTF();
                 int charCount = fontCharMap[font].Length;
@@ -352,7 +352,7 @@ namespace Bionic
             return fontHeight[font];
         }
 
-        public void drawStringScrolled(CCGraphics g, string str, int x, int y, int width, int allignment, int font, int scrollTimer, int scrollSpacer, int scrollLeftBuffer)
+        public void drawStringScrolled(CCGraphics g, string str, int x, int y, int width, int alignment, int font, int scrollTimer, int scrollSpacer, int scrollLeftBuffer)
         {
             int strWidth = stringWidth(str, font);
             // Text that is wider than the box scrolls left-aligned inside a clip; narrower text is
@@ -379,24 +379,24 @@ namespace Bionic
             }
             else
             {
-                drawString(g, str, x, y, width, allignment, font);
+                drawString(g, str, x, y, width, alignment, font);
             }
         }
 
-        public void drawString(CCGraphics g, string s, int x, int y, int width, int allignment, int font)
+        public void drawString(CCGraphics g, string s, int x, int y, int width, int alignment, int font)
         {
             int strWidth = 0;
             try
             {
-                if (allignment == ALIGN_HCENTER || allignment == ALIGN_RIGHT)
+                if (alignment == ALIGN_HCENTER || alignment == ALIGN_RIGHT)
                 {
                     strWidth = stringWidth(s, font);
-                    if (allignment == ALIGN_HCENTER)
+                    if (alignment == ALIGN_HCENTER)
                     {
                         // Each half is divided separately, so odd widths round down on both sides.
                         x += (width / 2 - strWidth / 2);
                     }
-                    else if (allignment == ALIGN_RIGHT)
+                    else if (alignment == ALIGN_RIGHT)
                     {
                         x -= strWidth;
                     }
@@ -438,7 +438,7 @@ namespace Bionic
                 // Glyphs are laid out in rows rowWidth pixels wide; x 130 with rowWidth 120 is
                 // column 10 of row 1, at y = 1*height.
                 g.drawRegion(fontImage[font], fontCharX[font][p] % fontRowWidth[font], (fontCharX[font][p] / fontRowWidth[font]) 
-                        * fontHeight[font], fontCharWidths[font][p], fontHeight[font], 0, x, y, 
+                        * fontHeight[font], fontCharWidths[font][p], fontHeight[font], CCSprite.TRANS_NONE, x, y, 
                         ANCHOR_TOP_LEFT);
                 return (fontCharWidths[font][p] + fontSpacing[font]);
             }
@@ -458,19 +458,19 @@ namespace Bionic
                 int fontDefOffset = p * 2;
                 // The first two bytes per character give a base-128 offset to that glyph's record;
                 // bytes 1 and 5 give 133.
-                int startPixelValueIndex = fonFillRectDef[font][fontDefOffset] * 128 + fonFillRectDef[font][fontDefOffset+1];
+                int startPixelValueIndex = fontFillRectDef[font][fontDefOffset] * 128 + fontFillRectDef[font][fontDefOffset+1];
                 // A record is a rectangle count, then the list starts 2 bytes later; each 2-byte
                 // pair holds x and y in the high nibbles and two 4-bit size values in the low
                 // nibbles.
-                for (int i = 0; i < fonFillRectDef[font][startPixelValueIndex]; i++) {
+                for (int i = 0; i < fontFillRectDef[font][startPixelValueIndex]; i++) {
                     int index = startPixelValueIndex + 2 + 2*i;
-                    int color1 = fonFillRectDef[font][index] & 0x0F;
-                    int color2 = fonFillRectDef[font][index+1] & 0x0F;
-                    int tx = (fonFillRectDef[font][index] >> 4) & 0x0F;
-                    int ty = (fonFillRectDef[font][index+1] >> 4) & 0x0F;
+                    int rectWidth = fontFillRectDef[font][index] & 0x0F;
+                    int rectHeight = fontFillRectDef[font][index+1] & 0x0F;
+                    int tx = (fontFillRectDef[font][index] >> 4) & 0x0F;
+                    int ty = (fontFillRectDef[font][index+1] >> 4) & 0x0F;
                     tx = tx + x;
                     ty = ty + y;
-                    g.fillRect(tx, ty, color1, color2);
+                    g.fillRect(tx, ty, rectWidth, rectHeight);
                 }
                 return fontCharWidths[font][p] + fontSpacing[font];
             }
@@ -491,7 +491,7 @@ namespace Bionic
 
                 int rememberPos = 0;
                 int breakPos = 0;
-                int g = 0;
+                int count = 0;
 
                 // Holds at most 128 lines; more makes the index go out of range, and the method
                 // then returns null.
@@ -506,16 +506,16 @@ namespace Bionic
                                 // The text is too wide up to the forced break, so the part before
                                 // the last space goes on its own line first. A line with no space
                                 // in it is kept whole.
-                                buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
+                                buffer[count++] = msg.Substring(breakPos, rememberPos-breakPos);
                                 breakPos = rememberPos+1;
                             }
                        
-                            buffer[g++] = msg.Substring(breakPos, i-breakPos);
+                            buffer[count++] = msg.Substring(breakPos, i-breakPos);
                             breakPos = i+1;
                             rememberPos = i;                        
                         }                        
                         else if (rememberPos > breakPos && stringWidth(msg.Substring(breakPos, i-breakPos), font) >= width) {
-                            buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
+                            buffer[count++] = msg.Substring(breakPos, rememberPos-breakPos);
                             breakPos = rememberPos+1;
                             rememberPos = i;
                         }                                                                       
@@ -527,14 +527,14 @@ namespace Bionic
                 
                 // check final piece
                 if (rememberPos > breakPos && stringWidth(msg.Substring(breakPos), font) >= width) {
-                    buffer[g++] = msg.Substring(breakPos, rememberPos-breakPos);
+                    buffer[count++] = msg.Substring(breakPos, rememberPos-breakPos);
                     breakPos = rememberPos + 1;
                 }
                 
-                buffer[g++] = msg.Substring(breakPos);
+                buffer[count++] = msg.Substring(breakPos);
                 
                 // copy results
-                outStrings = new string[g];
+                outStrings = new string[count];
                 Array.Copy(buffer, 0, outStrings, 0, outStrings.Length);
                 
                                 
@@ -557,7 +557,7 @@ namespace Bionic
         /// <summary>
         /// Wraps to width minus x, and returns the number of lines drawn for the caller's spacing.
         /// </summary>
-        public int drawStringWrapped(CCGraphics g, string s, int x, int y, int width, int allignment, int font, int lineHeight, bool multiline) {
+        public int drawStringWrapped(CCGraphics g, string s, int x, int y, int width, int alignment, int font, int lineHeight, bool multiline) {
             int lineCount = 1;                     
             
             if (multiline || needsWrapping(s, x, width, font)) {
@@ -566,12 +566,12 @@ namespace Bionic
                 string[] strs = splitString(s, width - x, font) ?? new string[] { s };
                 
                 for (int i = 0; i < strs.Length; i++) {
-                    drawString(g, strs[i], x, y + i * lineHeight, width, allignment, font);
+                    drawString(g, strs[i], x, y + i * lineHeight, width, alignment, font);
                 }
                 lineCount = strs.Length;
             }
             else {
-                drawString(g, s, x, y, width, allignment, font);
+                drawString(g, s, x, y, width, alignment, font);
             }
             
             return lineCount;
@@ -604,7 +604,7 @@ namespace Bionic
             sbyte[] buffer = null;
             try
             {
-                System.IO.Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(URI); ;
+                Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(URI);
 
                 byte[] b = new byte[Utilities.MAXBUFFER];
                 MemoryStream memory = new MemoryStream();
