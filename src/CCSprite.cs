@@ -14,13 +14,13 @@ namespace Bionic
 
         public const int TRANS_ROT180 = 3;
 
-        public const int MIRROW_ROT270 = 4;
+        public const int TRANS_MIRROR_ROT270 = 4;
 
         public const int TRANS_ROT90 = 5;
 
         public const int TRANS_ROT270 = 6;
 
-        public const int TRANS_MIRROW_ROT90 = 7;
+        public const int TRANS_MIRROR_ROT90 = 7;
 
         public CCSprite() { }
     }
