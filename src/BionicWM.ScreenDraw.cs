@@ -24,12 +24,12 @@ namespace Bionic
             this.g.setColor(13160608);
             this.drawMenuHeader(this.questionTitle);
             Int16 indent = 2;
-            this.gameFont.drawStringWrapped(this.g, this.questionStr, (int)indent, this.textBar.Height + KEY_STAR, this.scr_width - (int)indent - (int)indent, 8, FONT_MENU_FONT, this.gameFont.getHeight(0) + 2, true);
+            this.gameFont.drawStringWrapped(this.g, this.questionStr, (int)indent, this.textBar.Height + Bionic.Layout.QUESTION_TEXT_OFFSET, this.scr_width - (int)indent - (int)indent, 8, FONT_MENU_FONT, this.gameFont.getHeight(0) + 2, true);
             // The y-position of the selection is computed from the wrapped question's line count
             // at width scr_width - 4, which matches the width passed to drawStringWrapped above
             // (scr_width minus indent twice, with indent 2). If the indent changes, change this
             // width too, or the menu will no longer sit below the last line of text.
-            int startPos = this.textBar.Height + KEY_STAR + this.gameFont.splitString(this.questionStr, this.scr_width - 4, FONT_MENU_FONT).Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2);
+            int startPos = this.textBar.Height + Bionic.Layout.QUESTION_TEXT_OFFSET + this.gameFont.splitString(this.questionStr, this.scr_width - 4, FONT_MENU_FONT).Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2);
             int height2 = this.scr_height - height;
             // This centres the menu in the free space between the end of the question text and the
             // top of the menu image, then shifts it down by half a font height. Example: with
@@ -44,7 +44,7 @@ namespace Bionic
             drawGradient();
 
             this.g.setColor(13160608);
-            this.drawMenuHeader(this.bootText[7 + (int)this.languageSelected]);
+            this.drawMenuHeader(this.bootText[BootConstants.INIT_SELECT_LANGUAGE_EN + (int)this.languageSelected]);
             this.drawMenuSelection(this.languages, 0, this.scr_height / 2, (int)this.languageSelected, 5, 0, 9868950, 13160608);
         }
 
@@ -62,7 +62,7 @@ namespace Bionic
                 this.g.drawRect(this.scr_width / 2 - width / 2, this.scr_height / 2 - width / 2, width, width);
                 if ((int)this.gameSubState > 2)
                 {
-                    int num = this.scr_height / 2 - width / 2 + KEY_STAR;
+                    int num = this.scr_height / 2 - width / 2 + Bionic.Layout.STAGE_CLEAR_TEXT_OFFSET;
                     string[] array = this.gameFont.splitString(this.dialogStr, width - 8, FONT_MENU_FONT);
                     for (int i = 0; i < array.Length; i++)
                     {
@@ -144,7 +144,7 @@ namespace Bionic
             string[] array = this.gameFont.splitString(text, this.scr_width, FONT_TITLE_FONT);
             int num = 2;
             int num2 = 0;
-            if ((int)this.gameSubState == KEY_STAR)
+            if ((int)this.gameSubState == 10)
             {
                 int num3 = 0;
                 for (int i = 0; i < array.Length; i++)
@@ -158,14 +158,14 @@ namespace Bionic
                     if (num3 >= 0 && num3 <= array[i].Length)
                     {
                         string str = array[i].Substring(0, num3 = this.runCounter % text.Length - text.IndexOf(array[i]));
-                        this.gameFont.drawString(this.g, str, 5, KEY_FIRE + num2, this.scr_width, 16, FONT_TITLE_FONT);
+                        this.gameFont.drawString(this.g, str, 5, Bionic.Layout.BRIEF_TITLE_OFFSET + num2, this.scr_width, 16, FONT_TITLE_FONT);
                         num2 += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
                     }
                     else
                     {
                         if (num3 >= 0)
                         {
-                            this.gameFont.drawString(this.g, array[i], 5, KEY_FIRE + num2, this.scr_width, 16, FONT_TITLE_FONT);
+                            this.gameFont.drawString(this.g, array[i], 5, Bionic.Layout.BRIEF_TITLE_OFFSET + num2, this.scr_width, 16, FONT_TITLE_FONT);
                         }
                         num2 += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
                     }
@@ -175,18 +175,18 @@ namespace Bionic
             num2 = 0;
             for (int j = 0; j < array.Length; j++)
             {
-                this.gameFont.drawString(this.g, array[j], 5, KEY_FIRE + num2, this.scr_width, 16, FONT_TITLE_FONT);
+                this.gameFont.drawString(this.g, array[j], 5, Bionic.Layout.BRIEF_TITLE_OFFSET + num2, this.scr_width, 16, FONT_TITLE_FONT);
                 num2 += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
             }
             // The frame lines are placed around the briefing image from its size. The right edge
             // sits at the image half-width plus 25% of its width from the centre.
-            int num4 = KEY_FIRE + num2 + KEY_STAR;
+            int num4 = Bionic.Layout.BRIEF_TITLE_OFFSET + num2 + Bionic.Layout.BRIEF_IMAGE_OFFSET;
             this.g.fillRect(0, num4 - 5, this.scr_width, num);
             this.g.fillRect(0, num4 + (int)this.imageHeight + 5, this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num);
-            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num4 + (int)this.imageHeight * KEY_STAR / 100, num, (int)this.imageHeight - (int)this.imageHeight * KEY_STAR / 100 + 5 + num);
-            this.g.fillRect(this.scr_width / 2 - (int)this.imageWidth / 2 - (int)this.imageWidth * 25 / 100, num4 - 5, num, (int)this.imageHeight + KEY_STAR);
-            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num4 + (int)this.imageHeight * KEY_STAR / 100, this.scr_width / 2 - (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num);
-            this.g.fillRect(0, num4 + (int)this.imageHeight + KEY_STAR, this.scr_width, 2);
+            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num4 + (int)this.imageHeight * 10 / 100, num, (int)this.imageHeight - (int)this.imageHeight * 10 / 100 + 5 + num);
+            this.g.fillRect(this.scr_width / 2 - (int)this.imageWidth / 2 - (int)this.imageWidth * 25 / 100, num4 - 5, num, (int)this.imageHeight + 10);
+            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num4 + (int)this.imageHeight * 10 / 100, this.scr_width / 2 - (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num);
+            this.g.fillRect(0, num4 + (int)this.imageHeight + Bionic.Layout.BRIEF_BORDER_OFFSET, this.scr_width, 2);
             if (this.dialogImage != null)
             {
                 this.g.drawImage(this.dialogImage, this.scr_width / 2, num4, 136);
@@ -201,23 +201,23 @@ namespace Bionic
                 this.g.fillRect(this.scr_width / 2 - (int)this.imageWidth / 2, num4, (int)this.imageWidth, (int)this.imageHeight);
                 this.g.setColor(13160608);
             }
-            num4 += (int)this.imageHeight + KEY_STAR + 2;
+            num4 += (int)this.imageHeight + Bionic.Layout.BRIEF_BORDER_OFFSET + 2;
             int num5 = (this.commBottom != null) ? this.commBottom.Height : 0;
             this.drawMonitor(0, num4, this.scr_width, this.scr_height - num5 - num4);
             if (this.commBottom != null)
             {
-                this.g.drawImage(this.commBottom, 0, this.scr_height, KEY_RIGHT);
+                this.g.drawImage(this.commBottom, 0, this.scr_height, 18);
                 if (this.scr_width > (int)this.commBottom.Width)
                 {
                     // The bottom strip is drawn again every commBottom.Width pixels until it
                     // covers the full screen width.
                     for (int k = (int)this.commBottom.Width; k < this.scr_width; k += (int)this.commBottom.Width)
                     {
-                        this.g.drawImage(this.commBottom, k, this.scr_height, KEY_RIGHT);
+                        this.g.drawImage(this.commBottom, k, this.scr_height, 18);
                     }
                 }
             }
-            num4 += KEY_STAR + (int)this.monTileTop.Height;
+            num4 += Bionic.Layout.BRIEF_TEXT_OFFSET + (int)this.monTileTop.Height;
             this.g.setColor(13160608);
             string[] array2 = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
             if (array2 == null)
@@ -293,15 +293,15 @@ namespace Bionic
                 int num = array.Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) + 6;
                 int y = this.scr_height / 2 - array.Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) / 2 - 3;
                 this.g.setColor(0);
-                this.g.fillRect(this.scr_width * KEY_STAR / 100, y, this.scr_width * 80 / 100, num);
+                this.g.fillRect(this.scr_width * 10 / 100, y, this.scr_width * 80 / 100, num);
                 this.g.setColor(13160608);
-                this.g.drawRect(this.scr_width * KEY_STAR / 100, y, this.scr_width * 80 / 100, num);
+                this.g.drawRect(this.scr_width * 10 / 100, y, this.scr_width * 80 / 100, num);
                 y += 3;
                 if (this.runCounter % 15 < 8)
                 {
                     for (int j = 0; j < array.Length; j++)
                     {
-                        this.gameFont.drawString(this.g, array[j], this.scr_width * KEY_STAR / 100 + 2, y, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT);
+                        this.gameFont.drawString(this.g, array[j], this.scr_width * 10 / 100 + 2, y, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT);
                         y += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
                     }
                 }
@@ -390,7 +390,7 @@ namespace Bionic
             }
             else if ((int)this.gameSubState == 2)
             {
-                int num6 = (int)this.monTileTop.Height + KEY_STAR;
+                int num6 = (int)this.monTileTop.Height + Bionic.Layout.ENDING_TEXT_OFFSET;
                 array = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
                 for (int j = 0; j < array.Length; j++)
                 {
@@ -411,12 +411,12 @@ namespace Bionic
             }
             if (this.commBottom != null)
             {
-                this.g.drawImage(this.commBottom, 0, this.scr_height, KEY_RIGHT);
+                this.g.drawImage(this.commBottom, 0, this.scr_height, 18);
                 if (this.scr_width > (int)this.commBottom.Width)
                 {
                     for (int k = (int)this.commBottom.Width; k < this.scr_width; k += (int)this.commBottom.Width)
                     {
-                        this.g.drawImage(this.commBottom, k, this.scr_height, KEY_RIGHT);
+                        this.g.drawImage(this.commBottom, k, this.scr_height, 18);
                     }
                 }
             }
@@ -436,7 +436,7 @@ namespace Bionic
             int num = this.gameFont.getHeight(FONT_MENU_FONT);
             this.drawSelectionHighlighter(this.scr_height / 2 + num / 2, num, 0, 13160608);
             int num2 = this.scr_width * 30 / 100;
-            int num3 = this.scr_width * KEY_STAR / 100;
+            int num3 = this.scr_width * 10 / 100;
             switch ((int)this.gameSubState)
             {
                 case 0:
@@ -446,9 +446,9 @@ namespace Bionic
                     // binding, so no key names are drawn for it.
                     if (this.keyConfigIndex != this.keyActions.Length)
                     {
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - num3 / 2 - num2, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, num2, 8, FONT_MENU_FONT, this.runCounter, KEY_FIRE, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - num3 / 2 - num2, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + num3 / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), num2, 8, FONT_MENU_FONT, this.runCounter, KEY_FIRE, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + num3 / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
                     }
                     break;
@@ -457,9 +457,9 @@ namespace Bionic
                     this.gameFont.drawString(this.g, this.keyLabels[(int)this.keyConfigIndex], 0, this.scr_height / 2, this.scr_width, 8, FONT_MENU_FONT);
                     if (this.keyConfigIndex != this.keyActions.Length)
                     {
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - num3 / 2 - num2, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, num2, 8, FONT_MENU_FONT, this.runCounter, KEY_FIRE, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - num3 / 2 - num2, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + num3 / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), num2, 8, FONT_MENU_FONT, this.runCounter, KEY_FIRE, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + num3 / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
                     }
                     break;
@@ -467,9 +467,9 @@ namespace Bionic
                     string text = this.readTaggedString(this.text[151] + " " + this.text[152]);
                     string[] array = this.gameFont.splitString(text, this.scr_width * 80 / 100, FONT_MENU_FONT);
                     this.g.setColor(0);
-                    this.g.fillRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length + KEY_STAR + KEY_STAR);
+                    this.g.fillRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length + 10 + 10);
                     this.g.setColor(13160608);
-                    this.g.drawRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length + KEY_STAR + KEY_STAR);
+                    this.g.drawRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length + 10 + 10);
                     int num4 = this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2;
                     this.gameFont.drawStringWrapped(this.g, text, this.scr_width / 2 - this.scr_width * 40 / 100 + 2, num4, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT, this.gameFont.getHeight(FONT_MENU_FONT) + 2, true);
                     break;
@@ -520,12 +520,12 @@ namespace Bionic
             this.resetClip();
             if (this.commBottom != null)
             {
-                this.g.drawImage(this.commBottom, 0, this.scr_height, KEY_RIGHT);
+                this.g.drawImage(this.commBottom, 0, this.scr_height, 18);
                 if (this.scr_width > (int)this.commBottom.Width)
                 {
                     for (int j = (int)this.commBottom.Width; j < this.scr_width; j += (int)this.commBottom.Width)
                     {
-                        this.g.drawImage(this.commBottom, j, this.scr_height, KEY_RIGHT);
+                        this.g.drawImage(this.commBottom, j, this.scr_height, 18);
                     }
                 }
             }
@@ -648,7 +648,7 @@ namespace Bionic
                     this.language = 0;
                     this.text = new string[188];
                     this.loadText(this.text, "all.txt", 1, (int)188);
-                    this.loadText(this.bootText, "boot.txt", 1, KEY_RIGHT);
+                    this.loadText(this.bootText, "boot.txt", 1, BootConstants.ITEM_COUNT);
                     this.option_data[4] = 0;
                     this.writeTimes(this.option_data, "option_data");
                     this.questionTitle = this.text[139];
@@ -665,7 +665,7 @@ namespace Bionic
                     this.language = this.languageSelected;
                     this.text = new string[188];
                     this.loadText(this.text, "all.txt", 1, (int)188);
-                    this.loadText(this.bootText, "boot.txt", 1, KEY_RIGHT);
+                    this.loadText(this.bootText, "boot.txt", 1, BootConstants.ITEM_COUNT);
                     this.questionTitle = this.text[139];
                     this.questionTitle = this.questionTitle.Substring(0, this.questionTitle.Length - 2);
                     this.questionStr = this.text[170];
@@ -748,14 +748,14 @@ namespace Bionic
                         enemy_weapon = this.loadBinaly(286, 5);
                         sbyte[] bulletPosData = this.spdLoadData("biob", 289);
                         this.i0 = 0;
-                        while ((int)this.i0 < KEY_RIGHT)
+                        while ((int)this.i0 < 18)
                         {
                             core_bullet_rand_posi[(int)this.i0] = (short)this.spdByteToLong(bulletPosData, (int)this.i0 * 2, (int)2);
                             this.i0 = (sbyte)(this.i0 + 1);
                         }
                         tbl_sin = this.spdLoadData("biob", 296);
                         tbl_tm = this.spdLoadData("biob", 297);
-                        enemy_data = this.loadBinalyShort(279, KEY_RIGHT);
+                        enemy_data = this.loadBinalyShort(279, 18);
                         gene_area = this.loadBinalyShort(280, 4);
                         enemy_img_st_idx = this.loadBinalyShort(291, 2);
                         sbyte[] enemyImgData = this.spdLoadData("biob", 290);
