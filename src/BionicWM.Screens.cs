@@ -28,11 +28,11 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
             // briefing moves to state 4 on its own.
             if (runCounter % str.Length >= str.Length - 1) {
                 gameState = 4;
-                gameSubState = KEY_POUND;
+                gameSubState = 11;
             }
             if (BionicWM.isTrgPressed(key_fire) || BionicWM.isTrgPressed(Key_SEL) || BionicWM.isTrgPressed(BionicWM.Key_SOFT1)) {
                 gameState = 4;
-                gameSubState = KEY_POUND;
+                gameSubState = 11;
                 // The soft key bit is cleared so the same press is not seen again by the next
                 // state's handler in the same frame.
                 BionicWM.iKeyState &= ~Key_SOFT1;
@@ -92,7 +92,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     // in column 6, and the handler re-enters the 10/11 setup for the chained
                     // event.
                     event_no += event_list[(int) event_no][4];
-                    gameSubState = KEY_POUND;
+                    gameSubState = 11;
                     return;
                 }
                 // Event 59 ends the tutorial and starts play in area 0 with full HP. Event 1
@@ -108,7 +108,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 else if (event_no == 1) {
                     if (tutorial) {
                         gameState = 4;
-                        gameSubState = KEY_STAR;
+                        gameSubState = 10;
                         event_no = 59;
                         runCounter = 0;
                     }
@@ -346,7 +346,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                         return;
                     }
                 }
-                if (target == BionicWM.KEY_STAR) {
+                if (target == 10) {
                     if ((stage_flg[9] & 1) == 0 || item_list[2][3] == 0) {
                         gameSubState = 4;
                         inTime = System.Environment.TickCount;
@@ -355,7 +355,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     }
                 }
                 if (target == 12) {
-                    if ((BionicWM.stage_flg[BionicWM.KEY_STAR] & 1) == 0 || (BionicWM.stage_flg[BionicWM.KEY_POUND] & 1) == 0) {
+                    if ((BionicWM.stage_flg[10] & 1) == 0 || (BionicWM.stage_flg[11] & 1) == 0) {
                         gameSubState = 4;
                         inTime = System.Environment.TickCount;
                         runCounter = 0;
@@ -740,7 +740,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     tutorial = true;
                 }
                 gameState = 4;
-                gameSubState = BionicWM.KEY_STAR;
+                gameSubState = 10;
                 event_no = (short) 0;
             }
             break;
@@ -750,7 +750,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 tutorial = true;
             }
             gameState = 4;
-            gameSubState = BionicWM.KEY_STAR;
+            gameSubState = 10;
             event_no = (short) 0;
             iKeyState &= ~Key_SOFT1;
             // Both keys are cleared because either one may have triggered the skip, and the
