@@ -30,13 +30,13 @@ namespace Bionic
             // (scr_width minus indent twice, with indent 2). If the indent changes, change this
             // width too, or the menu will no longer sit below the last line of text.
             int startPos = this.textBar.Height + Bionic.Layout.QUESTION_TEXT_OFFSET + this.gameFont.splitString(this.questionStr, this.scr_width - 4, FONT_MENU_FONT).Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2);
-            int height2 = this.scr_height - height;
+            int freeBottom = this.scr_height - height;
             // This centres the menu in the free space between the end of the question text and the
             // top of the menu image, then shifts it down by half a font height. Example: with
             // startPos 100, free bottom edge 300 and font height 10, the menu sits at 100 + 100 +
             // 5 = 205.
-            int num = startPos + (height2 - startPos) / 2 + this.gameFont.getHeight(FONT_MENU_FONT) / 2;
-            this.drawMenuSelection(this.selectionItems, 0, num, this.selectionIndex, 2, 0, 9868950, 13160608);
+            int menuY = startPos + (freeBottom - startPos) / 2 + this.gameFont.getHeight(FONT_MENU_FONT) / 2;
+            this.drawMenuSelection(this.selectionItems, 0, menuY, this.selectionIndex, 2, 0, 9868950, 13160608);
         }
 
         private void drawLanguages()
@@ -62,17 +62,17 @@ namespace Bionic
                 this.g.drawRect(this.scr_width / 2 - width / 2, this.scr_height / 2 - width / 2, width, width);
                 if ((int)this.gameSubState > 2)
                 {
-                    int num = this.scr_height / 2 - width / 2 + Bionic.Layout.STAGE_CLEAR_TEXT_OFFSET;
-                    string[] array = this.gameFont.splitString(this.dialogStr, width - 8, FONT_MENU_FONT);
-                    for (int i = 0; i < array.Length; i++)
+                    int textY = this.scr_height / 2 - width / 2 + Bionic.Layout.STAGE_CLEAR_TEXT_OFFSET;
+                    string[] lines = this.gameFont.splitString(this.dialogStr, width - 8, FONT_MENU_FONT);
+                    for (int i = 0; i < lines.Length; i++)
                     {
                         // Only the lines from dialogScrollIndex to dialogScrollIndex +
                         // dialogMaxLines - 1 are drawn, and each drawn line moves the pen down by
                         // the font height plus 2.
                         if (i >= this.dialogScrollIndex && i < this.dialogScrollIndex + this.dialogMaxLines)
                         {
-                            this.gameFont.drawString(this.g, array[i], this.scr_width / 2 - width / 2 + 4, num, width - 4, 8, FONT_MENU_FONT);
-                            num += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
+                            this.gameFont.drawString(this.g, lines[i], this.scr_width / 2 - width / 2 + 4, textY, width - 4, 8, FONT_MENU_FONT);
+                            textY += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
                         }
                     }
                     // The down arrow shows only while more lines remain below. It blinks because
@@ -106,32 +106,32 @@ namespace Bionic
             }
             spr[112][4] = 0;
             this.drawScreen();
-            int num = this.scr_height * 28 / 100;
+            int y = this.scr_height * 28 / 100;
             this.g.setColor(0);
-            this.g.fillRect(0, num, this.scr_width, (int)this.dialogHeight);
+            this.g.fillRect(0, y, this.scr_width, (int)this.dialogHeight);
             this.g.setColor(13160608);
-            this.g.drawRect(0, num, this.scr_width - 1, (int)this.dialogHeight);
-            num += 2;
-            string[] array = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
-            for (int i = 0; i < array.Length; i++)
+            this.g.drawRect(0, y, this.scr_width - 1, (int)this.dialogHeight);
+            y += 2;
+            string[] lines = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
+            for (int i = 0; i < lines.Length; i++)
             {
                 if (i >= this.dialogScrollIndex && i < this.dialogScrollIndex + this.dialogMaxLines)
                 {
-                    this.gameFont.drawString(this.g, array[i], 5, num, (int)this.dialogTextWidth, 8, FONT_MENU_FONT);
-                    num += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
+                    this.gameFont.drawString(this.g, lines[i], 5, y, (int)this.dialogTextWidth, 8, FONT_MENU_FONT);
+                    y += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
                 }
             }
             // The pen is reset to the box top so the image and the arrow line up with the first
             // text line, not with the last one.
-            num = this.scr_height * 28 / 100;
-            num += 2;
+            y = this.scr_height * 28 / 100;
+            y += 2;
             if (this.dialogImage != null)
             {
-                this.g.drawImage(this.dialogImage, this.scr_width - 2, num, 160);
+                this.g.drawImage(this.dialogImage, this.scr_width - 2, y, 160);
             }
             if (this.dialogScrollIndex < this.dialogTotalLines - this.dialogMaxLines && this.runCounter % 15 < 8)
             {
-                FennefenUtilities.drawArrow(this.g, 5 + (int)this.dialogTextWidth / 2, num + (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * this.dialogMaxLines, 1, 5, 13742429);
+                FennefenUtilities.drawArrow(this.g, 5 + (int)this.dialogTextWidth / 2, y + (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * this.dialogMaxLines, 1, 5, 13742429);
             }
         }
 
@@ -141,69 +141,69 @@ namespace Bionic
             this.g.fillRect(0, 0, this.scr_width, this.scr_height);
             this.g.setColor(13160608);
             string text = this.text[96].ToUpper() + "...";
-            string[] array = this.gameFont.splitString(text, this.scr_width, FONT_TITLE_FONT);
-            int num = 2;
-            int num2 = 0;
+            string[] titleLines = this.gameFont.splitString(text, this.scr_width, FONT_TITLE_FONT);
+            int frameThickness = 2;
+            int titleHeight = 0;
             if ((int)this.gameSubState == 10)
             {
-                int num3 = 0;
-                for (int i = 0; i < array.Length; i++)
+                int shownChars = 0;
+                for (int i = 0; i < titleLines.Length; i++)
                 {
                     // This is the typewriter effect. runCounter modulo the text length is the
                     // number of characters revealed so far, and taking away the line's offset in
                     // the whole text gives the characters to show on this line. A negative value
                     // means the line is not reached yet, though its height is still reserved.
                     // Lines found twice in the text use the first IndexOf match.
-                    num3 = this.runCounter % text.Length - text.IndexOf(array[i]);
-                    if (num3 >= 0 && num3 <= array[i].Length)
+                    shownChars = this.runCounter % text.Length - text.IndexOf(titleLines[i]);
+                    if (shownChars >= 0 && shownChars <= titleLines[i].Length)
                     {
-                        string str = array[i].Substring(0, num3 = this.runCounter % text.Length - text.IndexOf(array[i]));
-                        this.gameFont.drawString(this.g, str, 5, Bionic.Layout.BRIEF_TITLE_OFFSET + num2, this.scr_width, 16, FONT_TITLE_FONT);
-                        num2 += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
+                        string str = titleLines[i].Substring(0, shownChars = this.runCounter % text.Length - text.IndexOf(titleLines[i]));
+                        this.gameFont.drawString(this.g, str, 5, Bionic.Layout.BRIEF_TITLE_OFFSET + titleHeight, this.scr_width, 16, FONT_TITLE_FONT);
+                        titleHeight += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
                     }
                     else
                     {
-                        if (num3 >= 0)
+                        if (shownChars >= 0)
                         {
-                            this.gameFont.drawString(this.g, array[i], 5, Bionic.Layout.BRIEF_TITLE_OFFSET + num2, this.scr_width, 16, FONT_TITLE_FONT);
+                            this.gameFont.drawString(this.g, titleLines[i], 5, Bionic.Layout.BRIEF_TITLE_OFFSET + titleHeight, this.scr_width, 16, FONT_TITLE_FONT);
                         }
-                        num2 += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
+                        titleHeight += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
                     }
                 }
                 return;
             }
-            num2 = 0;
-            for (int j = 0; j < array.Length; j++)
+            titleHeight = 0;
+            for (int j = 0; j < titleLines.Length; j++)
             {
-                this.gameFont.drawString(this.g, array[j], 5, Bionic.Layout.BRIEF_TITLE_OFFSET + num2, this.scr_width, 16, FONT_TITLE_FONT);
-                num2 += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
+                this.gameFont.drawString(this.g, titleLines[j], 5, Bionic.Layout.BRIEF_TITLE_OFFSET + titleHeight, this.scr_width, 16, FONT_TITLE_FONT);
+                titleHeight += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
             }
             // The frame lines are placed around the briefing image from its size. The right edge
             // sits at the image half-width plus 25% of its width from the centre.
-            int num4 = Bionic.Layout.BRIEF_TITLE_OFFSET + num2 + Bionic.Layout.BRIEF_IMAGE_OFFSET;
-            this.g.fillRect(0, num4 - 5, this.scr_width, num);
-            this.g.fillRect(0, num4 + (int)this.imageHeight + 5, this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num);
-            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num4 + (int)this.imageHeight * 10 / 100, num, (int)this.imageHeight - (int)this.imageHeight * 10 / 100 + 5 + num);
-            this.g.fillRect(this.scr_width / 2 - (int)this.imageWidth / 2 - (int)this.imageWidth * 25 / 100, num4 - 5, num, (int)this.imageHeight + 10);
-            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num4 + (int)this.imageHeight * 10 / 100, this.scr_width / 2 - (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, num);
-            this.g.fillRect(0, num4 + (int)this.imageHeight + Bionic.Layout.BRIEF_BORDER_OFFSET, this.scr_width, 2);
+            int y = Bionic.Layout.BRIEF_TITLE_OFFSET + titleHeight + Bionic.Layout.BRIEF_IMAGE_OFFSET;
+            this.g.fillRect(0, y - 5, this.scr_width, frameThickness);
+            this.g.fillRect(0, y + (int)this.imageHeight + 5, this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, frameThickness);
+            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, y + (int)this.imageHeight * 10 / 100, frameThickness, (int)this.imageHeight - (int)this.imageHeight * 10 / 100 + 5 + frameThickness);
+            this.g.fillRect(this.scr_width / 2 - (int)this.imageWidth / 2 - (int)this.imageWidth * 25 / 100, y - 5, frameThickness, (int)this.imageHeight + 10);
+            this.g.fillRect(this.scr_width / 2 + (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, y + (int)this.imageHeight * 10 / 100, this.scr_width / 2 - (int)this.imageWidth / 2 + (int)this.imageWidth * 25 / 100, frameThickness);
+            this.g.fillRect(0, y + (int)this.imageHeight + Bionic.Layout.BRIEF_BORDER_OFFSET, this.scr_width, 2);
             if (this.dialogImage != null)
             {
-                this.g.drawImage(this.dialogImage, this.scr_width / 2, num4, 136);
+                this.g.drawImage(this.dialogImage, this.scr_width / 2, y, 136);
             }
             else if (this.fuzzImages != null)
             {
-                this.g.drawImage(this.fuzzImages[this.runCounter % 3], this.scr_width / 2, num4, 136);
+                this.g.drawImage(this.fuzzImages[this.runCounter % 3], this.scr_width / 2, y, 136);
             }
             else
             {
                 this.g.setColor(0);
-                this.g.fillRect(this.scr_width / 2 - (int)this.imageWidth / 2, num4, (int)this.imageWidth, (int)this.imageHeight);
+                this.g.fillRect(this.scr_width / 2 - (int)this.imageWidth / 2, y, (int)this.imageWidth, (int)this.imageHeight);
                 this.g.setColor(13160608);
             }
-            num4 += (int)this.imageHeight + Bionic.Layout.BRIEF_BORDER_OFFSET + 2;
-            int num5 = (this.commBottom != null) ? this.commBottom.Height : 0;
-            this.drawMonitor(0, num4, this.scr_width, this.scr_height - num5 - num4);
+            y += (int)this.imageHeight + Bionic.Layout.BRIEF_BORDER_OFFSET + 2;
+            int bottomHeight = (this.commBottom != null) ? this.commBottom.Height : 0;
+            this.drawMonitor(0, y, this.scr_width, this.scr_height - bottomHeight - y);
             if (this.commBottom != null)
             {
                 this.g.drawImage(this.commBottom, 0, this.scr_height, 18);
@@ -217,24 +217,24 @@ namespace Bionic
                     }
                 }
             }
-            num4 += Bionic.Layout.BRIEF_TEXT_OFFSET + (int)this.monTileTop.Height;
+            y += Bionic.Layout.BRIEF_TEXT_OFFSET + (int)this.monTileTop.Height;
             this.g.setColor(13160608);
-            string[] array2 = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
-            if (array2 == null)
+            string[] lines = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
+            if (lines == null)
             {
                 return;
             }
-            for (int l = 0; l < array2.Length; l++)
+            for (int l = 0; l < lines.Length; l++)
             {
                 if (l >= this.dialogScrollIndex && l < this.dialogScrollIndex + this.dialogMaxLines)
                 {
-                    this.gameFont.drawString(this.g, array2[l], this.scr_width / 2 - (int)this.dialogTextWidth / 2, num4, (int)this.dialogTextWidth, 8, FONT_MENU_FONT);
-                    num4 += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
+                    this.gameFont.drawString(this.g, lines[l], this.scr_width / 2 - (int)this.dialogTextWidth / 2, y, (int)this.dialogTextWidth, 8, FONT_MENU_FONT);
+                    y += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
                 }
             }
             if (this.dialogScrollIndex < this.dialogTotalLines - this.dialogMaxLines && this.runCounter % 15 < 8)
             {
-                FennefenUtilities.drawArrow(this.g, this.scr_width / 2, this.scr_height - num5 - 2 - (int)this.monTileBottom.Height - 5 - 2, 1, 5, 13742429);
+                FennefenUtilities.drawArrow(this.g, this.scr_width / 2, this.scr_height - bottomHeight - 2 - (int)this.monTileBottom.Height - 5 - 2, 1, 5, 13742429);
             }
             this.touchBoxLocX[2] = 0;
             this.touchBoxLocY[2] = 0;
@@ -289,19 +289,19 @@ namespace Bionic
             if ((int)this.gameSubState == 4)
             {
                 string text = this.text[99];
-                string[] array = this.gameFont.splitString(text, this.scr_width * 80 / 100 - 4, FONT_MENU_FONT);
-                int num = array.Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) + 6;
-                int y = this.scr_height / 2 - array.Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) / 2 - 3;
+                string[] lines = this.gameFont.splitString(text, this.scr_width * 80 / 100 - 4, FONT_MENU_FONT);
+                int boxHeight = lines.Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) + 6;
+                int y = this.scr_height / 2 - lines.Length * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) / 2 - 3;
                 this.g.setColor(0);
-                this.g.fillRect(this.scr_width * 10 / 100, y, this.scr_width * 80 / 100, num);
+                this.g.fillRect(this.scr_width * 10 / 100, y, this.scr_width * 80 / 100, boxHeight);
                 this.g.setColor(13160608);
-                this.g.drawRect(this.scr_width * 10 / 100, y, this.scr_width * 80 / 100, num);
+                this.g.drawRect(this.scr_width * 10 / 100, y, this.scr_width * 80 / 100, boxHeight);
                 y += 3;
                 if (this.runCounter % 15 < 8)
                 {
-                    for (int j = 0; j < array.Length; j++)
+                    for (int j = 0; j < lines.Length; j++)
                     {
-                        this.gameFont.drawString(this.g, array[j], this.scr_width * 10 / 100 + 2, y, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT);
+                        this.gameFont.drawString(this.g, lines[j], this.scr_width * 10 / 100 + 2, y, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT);
                         y += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
                     }
                 }
@@ -352,62 +352,62 @@ namespace Bionic
 
         private void drawEnding()
         {
-            int num = (this.commBottom != null) ? this.commBottom.Height : 0;
-            this.drawMonitor(0, 0, this.scr_width, this.scr_height - num);
+            int bottomHeight = (this.commBottom != null) ? this.commBottom.Height : 0;
+            this.drawMonitor(0, 0, this.scr_width, this.scr_height - bottomHeight);
             this.g.setColor(13160608);
-            string[] array = null;
+            string[] lines = null;
             if ((int)this.gameSubState == 1)
             {
-                int num2 = this.scr_width - (int)this.monTileLeft.Width * 2;
-                int num3 = this.scr_height - (int)this.monTileTop.Height * 2;
-                this.g.setClip((int)this.monTileLeft.Width, (int)this.monTileTop.Height, num2, num3);
-                int num4 = 15;
+                int areaWidth = this.scr_width - (int)this.monTileLeft.Width * 2;
+                int areaHeight = this.scr_height - (int)this.monTileTop.Height * 2;
+                this.g.setClip((int)this.monTileLeft.Width, (int)this.monTileTop.Height, areaWidth, areaHeight);
+                int halfPhase = 15;
                 int posY = this.scr_height / 2 - (int)this.endImage.Height / 2;
                 // The ending spends 30 frames sliding the image in from the right, 30 more
                 // bringing the text in, and after that it draws everything still.
-                if (this.runCounter < num4 * 2)
+                if (this.runCounter < halfPhase * 2)
                 {
-                    this.g.drawImage(this.imgLoad, this.scr_width - (int)this.monTileLeft.Width - (int)this.imgLoad.Width * (num4 * 2 - this.runCounter % (num4 * 2)) / (num4 * 2), posY, 288);
+                    this.g.drawImage(this.imgLoad, this.scr_width - (int)this.monTileLeft.Width - (int)this.imgLoad.Width * (halfPhase * 2 - this.runCounter % (halfPhase * 2)) / (halfPhase * 2), posY, 288);
                 }
-                else if (this.runCounter < num4 * 4)
+                else if (this.runCounter < halfPhase * 4)
                 {
-                    this.g.drawImage(this.imgLoad, this.scr_width - (int)this.monTileLeft.Width - (int)this.imgLoad.Width + (int)this.imgLoad.Width * (num4 * 2 - this.runCounter % (num4 * 2)) / (num4 * 2), posY, 288);
+                    this.g.drawImage(this.imgLoad, this.scr_width - (int)this.monTileLeft.Width - (int)this.imgLoad.Width + (int)this.imgLoad.Width * (halfPhase * 2 - this.runCounter % (halfPhase * 2)) / (halfPhase * 2), posY, 288);
                     posY += this.gameFont.getHeight(FONT_MENU_FONT) / 2;
-                    int num5 = this.scr_width - (int)this.monTileLeft.Width - num2 + num2 * (num4 * 2 - this.runCounter % (num4 * 2)) / (num4 * 2);
-                    array = this.gameFont.splitString(this.endingStr1.ToUpper(), num2 - 4, FONT_TITLE_FONT);
-                    for (int i = 0; i < array.Length; i++)
+                    int textX = this.scr_width - (int)this.monTileLeft.Width - areaWidth + areaWidth * (halfPhase * 2 - this.runCounter % (halfPhase * 2)) / (halfPhase * 2);
+                    lines = this.gameFont.splitString(this.endingStr1.ToUpper(), areaWidth - 4, FONT_TITLE_FONT);
+                    for (int i = 0; i < lines.Length; i++)
                     {
-                        this.gameFont.drawString(this.g, array[i], num5, posY - this.gameFont.getHeight(FONT_TITLE_FONT / 2), num2, 8, FONT_TITLE_FONT);
+                        this.gameFont.drawString(this.g, lines[i], textX, posY - this.gameFont.getHeight(FONT_TITLE_FONT / 2), areaWidth, 8, FONT_TITLE_FONT);
                         posY += this.gameFont.getHeight(FONT_TITLE_FONT) + 2;
                     }
                 }
                 else
                 {
                     posY += this.gameFont.getHeight(FONT_MENU_FONT) / 2;
-                    this.gameFont.drawStringWrapped(this.g, this.endingStr1.ToUpper(), (int)this.monTileLeft.Width, posY - this.gameFont.getHeight(FONT_TITLE_FONT / 2), num2, 8, FONT_TITLE_FONT, this.gameFont.getHeight(FONT_TITLE_FONT) + 2, true);
+                    this.gameFont.drawStringWrapped(this.g, this.endingStr1.ToUpper(), (int)this.monTileLeft.Width, posY - this.gameFont.getHeight(FONT_TITLE_FONT / 2), areaWidth, 8, FONT_TITLE_FONT, this.gameFont.getHeight(FONT_TITLE_FONT) + 2, true);
                 }
                 this.resetClip();
             }
             else if ((int)this.gameSubState == 2)
             {
-                int num6 = (int)this.monTileTop.Height + Bionic.Layout.ENDING_TEXT_OFFSET;
-                array = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
-                for (int j = 0; j < array.Length; j++)
+                int textY = (int)this.monTileTop.Height + Bionic.Layout.ENDING_TEXT_OFFSET;
+                lines = this.gameFont.splitString(this.dialogStr, (int)this.dialogTextWidth, FONT_MENU_FONT);
+                for (int j = 0; j < lines.Length; j++)
                 {
                     if (j >= this.dialogScrollIndex && j < this.dialogScrollIndex + this.dialogMaxLines)
                     {
-                        this.gameFont.drawString(this.g, array[j], (int)this.monTileLeft.Width, num6, (int)this.dialogTextWidth, 8, FONT_MENU_FONT);
-                        num6 += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
+                        this.gameFont.drawString(this.g, lines[j], (int)this.monTileLeft.Width, textY, (int)this.dialogTextWidth, 8, FONT_MENU_FONT);
+                        textY += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
                     }
                 }
                 if (this.dialogScrollIndex < this.dialogTotalLines - this.dialogMaxLines && this.runCounter % 15 < 8)
                 {
-                    FennefenUtilities.drawArrow(this.g, this.scr_width / 2, this.scr_height - num - (int)this.monTileTop.Height - 2 - 5, 1, 5, 13742429);
+                    FennefenUtilities.drawArrow(this.g, this.scr_width / 2, this.scr_height - bottomHeight - (int)this.monTileTop.Height - 2 - 5, 1, 5, 13742429);
                 }
             }
             else if ((int)this.gameSubState == 3)
             {
-                this.gameFont.drawStringWrapped(this.g, this.endingStr3, (int)this.monTileLeft.Width, this.scr_height / 2 - num / 2, (int)this.dialogTextWidth, 8, FONT_MENU_FONT, this.gameFont.getHeight(FONT_MENU_FONT) + 2, true);
+                this.gameFont.drawStringWrapped(this.g, this.endingStr3, (int)this.monTileLeft.Width, this.scr_height / 2 - bottomHeight / 2, (int)this.dialogTextWidth, 8, FONT_MENU_FONT, this.gameFont.getHeight(FONT_MENU_FONT) + 2, true);
             }
             if (this.commBottom != null)
             {
@@ -433,10 +433,10 @@ namespace Bionic
 
             this.g.setColor(13160608);
             this.drawMenuHeader(this.text[145]);
-            int num = this.gameFont.getHeight(FONT_MENU_FONT);
-            this.drawSelectionHighlighter(this.scr_height / 2 + num / 2, num, 0, 13160608);
-            int num2 = this.scr_width * 30 / 100;
-            int num3 = this.scr_width * 10 / 100;
+            int fontHeight = this.gameFont.getHeight(FONT_MENU_FONT);
+            this.drawSelectionHighlighter(this.scr_height / 2 + fontHeight / 2, fontHeight, 0, 13160608);
+            int nameWidth = this.scr_width * 30 / 100;
+            int nameGap = this.scr_width * 10 / 100;
             switch ((int)this.gameSubState)
             {
                 case 0:
@@ -446,9 +446,9 @@ namespace Bionic
                     // binding, so no key names are drawn for it.
                     if (this.keyConfigIndex != this.keyActions.Length)
                     {
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - num3 / 2 - num2, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - nameGap / 2 - nameWidth, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, nameWidth, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + num3 / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + nameGap / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), nameWidth, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
                     }
                     break;
@@ -457,21 +457,21 @@ namespace Bionic
                     this.gameFont.drawString(this.g, this.keyLabels[(int)this.keyConfigIndex], 0, this.scr_height / 2, this.scr_width, 8, FONT_MENU_FONT);
                     if (this.keyConfigIndex != this.keyActions.Length)
                     {
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - num3 / 2 - num2, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][0]), this.scr_width / 2 - nameGap / 2 - nameWidth, this.scr_height / 2 + this.gameFont.getHeight(FONT_MENU_FONT) + 6, nameWidth, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
-                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + num3 / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), num2, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
+                        this.gameFont.drawStringScrolled(this.g, this.getKeyName(this.keyActions[(int)this.keyConfigIndex][1]), this.scr_width / 2 + nameGap / 2, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 6), nameWidth, 8, FONT_MENU_FONT, this.runCounter, 20, 5);
                         this.resetClip();
                     }
                     break;
                 case 2:
                     string text = this.readTaggedString(this.text[151] + " " + this.text[152]);
-                    string[] array = this.gameFont.splitString(text, this.scr_width * 80 / 100, FONT_MENU_FONT);
+                    string[] lines = this.gameFont.splitString(text, this.scr_width * 80 / 100, FONT_MENU_FONT);
                     this.g.setColor(0);
-                    this.g.fillRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length + 10 + 10);
+                    this.g.fillRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * lines.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * lines.Length + 10 + 10);
                     this.g.setColor(13160608);
-                    this.g.drawRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length + 10 + 10);
-                    int num4 = this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * array.Length / 2;
-                    this.gameFont.drawStringWrapped(this.g, text, this.scr_width / 2 - this.scr_width * 40 / 100 + 2, num4, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT, this.gameFont.getHeight(FONT_MENU_FONT) + 2, true);
+                    this.g.drawRect(this.scr_width / 2 - this.scr_width * 40 / 100, this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * lines.Length / 2 - 5, this.scr_width * 80 / 100, (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * lines.Length + 10 + 10);
+                    int textY = this.scr_height / 2 - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) * lines.Length / 2;
+                    this.gameFont.drawStringWrapped(this.g, text, this.scr_width / 2 - this.scr_width * 40 / 100 + 2, textY, this.scr_width * 80 / 100 - 4, 8, FONT_MENU_FONT, this.gameFont.getHeight(FONT_MENU_FONT) + 2, true);
                     break;
             }
             this.resetClip();
@@ -492,30 +492,30 @@ namespace Bionic
 
         private void drawPrologue()
         {
-            int num = (this.commBottom != null) ? this.commBottom.Height : 0;
+            int bottomHeight = (this.commBottom != null) ? this.commBottom.Height : 0;
             this.g.setClip(0, 0, this.scr_width, this.scr_height);
             this.g.setColor(0);
             this.g.fillRect(0, 0, this.scr_width, this.scr_height);
-            this.drawMonitor(0, 0, this.scr_width, this.scr_height - num);
+            this.drawMonitor(0, 0, this.scr_width, this.scr_height - bottomHeight);
             this.g.setColor(13160608);
             int x = (int)(this.monTileLeft.Width + 2);
             int y = (int)this.monTileTop.Height;
-            int num2 = this.scr_width - ((int)(this.monTileLeft.Width + 2) * 2);
-            int num3 = this.scr_height - num - (int)this.monTileTop.Height * 2;
-            this.g.setClip(x, y, num2, num3);
+            int clipWidth = this.scr_width - ((int)(this.monTileLeft.Width + 2) * 2);
+            int clipHeight = this.scr_height - bottomHeight - (int)this.monTileTop.Height * 2;
+            this.g.setClip(x, y, clipWidth, clipHeight);
             string text = this.text[0];
-            string[] array = this.gameFont.splitString(text, this.scr_width - ((int)(this.monTileLeft.Width + 2) * 2), FONT_MENU_FONT);
-            int num4 = 0;
-            for (int i = 0; i < array.Length; i++)
+            string[] lines = this.gameFont.splitString(text, this.scr_width - ((int)(this.monTileLeft.Width + 2) * 2), FONT_MENU_FONT);
+            int lineOffset = 0;
+            for (int i = 0; i < lines.Length; i++)
             {
                 // A prologue line is drawn only when its y lies between one line above the monitor
                 // top and the bottom of the visible area. Skipped lines still move the offset on,
                 // so scrolling stays even.
-                if ((int)this.prologueYPos + i * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) >= (int)this.monTileTop.Height - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) && (int)this.prologueYPos + i * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) < (int)this.monTileTop.Height + this.scr_height - num - (int)this.monTileTop.Height)
+                if ((int)this.prologueYPos + i * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) >= (int)this.monTileTop.Height - (this.gameFont.getHeight(FONT_MENU_FONT) + 2) && (int)this.prologueYPos + i * (this.gameFont.getHeight(FONT_MENU_FONT) + 2) < (int)this.monTileTop.Height + this.scr_height - bottomHeight - (int)this.monTileTop.Height)
                 {
-                    this.gameFont.drawString(this.g, array[i], 0, (int)this.prologueYPos + num4, this.scr_width, 8, FONT_MENU_FONT);
+                    this.gameFont.drawString(this.g, lines[i], 0, (int)this.prologueYPos + lineOffset, this.scr_width, 8, FONT_MENU_FONT);
                 }
-                num4 += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
+                lineOffset += this.gameFont.getHeight(FONT_MENU_FONT) + 2;
             }
             this.resetClip();
             if (this.commBottom != null)
@@ -572,21 +572,21 @@ namespace Bionic
 		}), 0, this.scr_height / 4 * 2 + this.gameFont.getHeight(FONT_MENU_FONT), this.scr_width, 8, FONT_MENU_FONT);
             if ((int)this.selectionIndex == 2)
             {
-                bool flag = true;
+                bool allUnlocked = true;
                 for (int i = 0; i < item_list[0].Length; i++)
                 {
                     if ((int)item_list[0][i] != 1)
                     {
-                        flag = false;
+                        allUnlocked = false;
                     }
                 }
                 // The unlock entry turns green only when the whole first item row and these listed
                 // slots are all 1.
                 if ((int)item_list[1][2] != 1 || (int)item_list[2][3] != 1 || (int)item_list[3][0] != 1 || (int)item_list[3][1] != 1 || (int)item_list[3][2] != 1 || (int)item_list[3][3] != 1 || (int)item_list[3][4] != 1)
                 {
-                    flag = false;
+                    allUnlocked = false;
                 }
-                if (flag)
+                if (allUnlocked)
                 {
                     this.g.setColor(65280);
                 }
@@ -711,10 +711,10 @@ namespace Bionic
                         // The tutorial events are appended after the main event list, so every
                         // existing event index stays unchanged and tutorial events start at the
                         // old list length.
-                        short[][] array = new short[this.event_list.Length + tutorialEvents.Length][];
-                        Array.Copy(this.event_list, 0, array, 0, this.event_list.Length);
-                        Array.Copy(tutorialEvents, 0, array, this.event_list.Length, tutorialEvents.Length);
-                        this.event_list = array;
+                        short[][] mergedEvents = new short[this.event_list.Length + tutorialEvents.Length][];
+                        Array.Copy(this.event_list, 0, mergedEvents, 0, this.event_list.Length);
+                        Array.Copy(tutorialEvents, 0, mergedEvents, this.event_list.Length, tutorialEvents.Length);
+                        this.event_list = mergedEvents;
                         // These entries of the merged list are patched after loading and override
                         // the values read from the data file. They depend on the indices 22, 26,
                         // 27 and 29 staying in the main list.
@@ -781,15 +781,15 @@ namespace Bionic
                         // script holds 4-byte ints, so a 12-byte resource gives 3 commands.
                         while ((int)this.i0 < 84)
                         {
-                            sbyte[] array2 = this.spdLoadData("biob", 304 + (int)this.i0);
-                            if (array2 != null)
+                            sbyte[] script = this.spdLoadData("biob", 304 + (int)this.i0);
+                            if (script != null)
                             {
-                                this.i2 = array2.Length / 4;
+                                this.i2 = script.Length / 4;
                                 this.enemy_script[(int)this.i0] = new int[this.i2];
                                 this.i1 = 0;
                                 while (this.i1 < this.i2)
                                 {
-                                    this.enemy_script[(int)this.i0][(int)this.i1] = (int)this.spdByteToLong(array2, (int)this.i1 * 4, (int)4);
+                                    this.enemy_script[(int)this.i0][(int)this.i1] = (int)this.spdByteToLong(script, (int)this.i1 * 4, (int)4);
                                     this.i1++;
                                 }
                             }
@@ -804,11 +804,11 @@ namespace Bionic
                     }
                     // A non-null save record means a saved game exists, and this turns on the load
                     // option for the title screen.
-                    sbyte[] array3 = this.readTimes(65, "save_data");
-                    if (array3 != null)
+                    sbyte[] saveData = this.readTimes(65, "save_data");
+                    if (saveData != null)
                     {
                         load_game = 1;
-                        save_data = array3;
+                        save_data = saveData;
                     }
                     this.updateProgress();
                     this.offSprite();
