@@ -172,13 +172,13 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
             }
             int height = commBottom == null ? 0 : commBottom.Height;
             dialogTextWidth = (short) (scr_width - monTileLeft.Width * 2);
-            String[] array2 = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
+            String[] lines = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
             // Dialog area height is the screen height minus the title block, the portrait image,
             // the frame tiles and the bottom bar; dividing it by the line height gives how many
             // lines fit per page.
             dialogHeight = (short) (scr_height - (50 + (gameFont.getHeight(FONT_TITLE_FONT) + 2) * gameFont.splitString((text[96] + "...").ToUpper(), scr_width, FONT_TITLE_FONT).Length + imageHeight + monTileTop.Height * 2 + height + 2 + 5 + 2));
             dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
-            dialogTotalLines = (sbyte) array2.Length;
+            dialogTotalLines = (sbyte) lines.Length;
             if (BionicWM.isTrgPressed(key_fire) || BionicWM.isTrgPressed(Key_SEL) || BionicWM.isTrgPressed(BionicWM.Key_SOFT1) || BionicWM.isTrgPressed(Key_DOWN)) {
                 // Advance to the next event only when the last page is already flagged, or when
                 // all lines fit on one page. Otherwise scroll by one page, keeping one line of
@@ -250,8 +250,8 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 }
                 if (levelImg == null) {
                     levelImg = new CCImage[12];
-                    for (int b2 = 0; b2 < levelImg.Length; b2++) {
-                        levelImg[b2] = BionicWM.createImageFromResource("l_" + (b2 + 1) + ".png");
+                    for (int level = 0; level < levelImg.Length; level++) {
+                        levelImg[level] = BionicWM.createImageFromResource("l_" + (level + 1) + ".png");
                     }
                 }
             }
@@ -259,13 +259,13 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 BionicWM.print("LI: " + ex);
             }
             move_cur_pos = loadShortData("move_cur_pos.dat", 2);
-            int i;
+            int scale;
             // Scale factor in percent. At 100, positions are left unchanged. Another value scales
             // the map offsets, for example 150 turns 40 into 60.
-            i = 100;
-            for (int b2 = 0; b2 < move_cur_pos.Length; b2++) {
-                for (int i2 = 0; i2 < move_cur_pos[b2].Length; i2++) {
-                    move_cur_pos[b2][i2] = (short) (move_cur_pos[b2][i2] * i / 100);
+            scale = 100;
+            for (int stage = 0; stage < move_cur_pos.Length; stage++) {
+                for (int axis = 0; axis < move_cur_pos[stage].Length; axis++) {
+                    move_cur_pos[stage][axis] = (short) (move_cur_pos[stage][axis] * scale / 100);
                 }
             }
             stage_start = spdLoadData("biob", 273);
@@ -511,9 +511,9 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
             int ecH = commBottom == null ? 0 : commBottom.Height;
             dialogHeight = (short) (scr_height - (ecH + monTileTop.Height * 2 + 5 + 4));
             dialogTextWidth = (short) (scr_width - monTileLeft.Width * 2);
-            String[] array = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
+            String[] lines = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
             dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
-            dialogTotalLines = (sbyte) array.Length;
+            dialogTotalLines = (sbyte) lines.Length;
             if (isTrgPressed(key_fire) || isTrgPressed(key_down) || isTrgPressed(Key_SOFT1)) {
                 if (dialogNext || dialogMaxLines >= dialogTotalLines) {
                     gameSubState = 3;
