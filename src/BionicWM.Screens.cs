@@ -28,11 +28,11 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
             // briefing moves to state 4 on its own.
             if (runCounter % str.Length >= str.Length - 1) {
                 gameState = 4;
-                gameSubState = KEY_POUND;
+                gameSubState = 11;
             }
             if (BionicWM.isTrgPressed(key_fire) || BionicWM.isTrgPressed(Key_SEL) || BionicWM.isTrgPressed(BionicWM.Key_SOFT1)) {
                 gameState = 4;
-                gameSubState = KEY_POUND;
+                gameSubState = 11;
                 // The soft key bit is cleared so the same press is not seen again by the next
                 // state's handler in the same frame.
                 BionicWM.iKeyState &= ~Key_SOFT1;
@@ -92,7 +92,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     // in column 6, and the handler re-enters the 10/11 setup for the chained
                     // event.
                     event_no += event_list[(int) event_no][4];
-                    gameSubState = KEY_POUND;
+                    gameSubState = 11;
                     return;
                 }
                 // Event 59 ends the tutorial and starts play in area 0 with full HP. Event 1
@@ -108,7 +108,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 else if (event_no == 1) {
                     if (tutorial) {
                         gameState = 4;
-                        gameSubState = KEY_STAR;
+                        gameSubState = 10;
                         event_no = 59;
                         runCounter = 0;
                     }
@@ -172,13 +172,13 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
             }
             int height = commBottom == null ? 0 : commBottom.Height;
             dialogTextWidth = (short) (scr_width - monTileLeft.Width * 2);
-            String[] array2 = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
+            String[] lines = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
             // Dialog area height is the screen height minus the title block, the portrait image,
             // the frame tiles and the bottom bar; dividing it by the line height gives how many
             // lines fit per page.
             dialogHeight = (short) (scr_height - (50 + (gameFont.getHeight(FONT_TITLE_FONT) + 2) * gameFont.splitString((text[96] + "...").ToUpper(), scr_width, FONT_TITLE_FONT).Length + imageHeight + monTileTop.Height * 2 + height + 2 + 5 + 2));
             dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
-            dialogTotalLines = (sbyte) array2.Length;
+            dialogTotalLines = (sbyte) lines.Length;
             if (BionicWM.isTrgPressed(key_fire) || BionicWM.isTrgPressed(Key_SEL) || BionicWM.isTrgPressed(BionicWM.Key_SOFT1) || BionicWM.isTrgPressed(Key_DOWN)) {
                 // Advance to the next event only when the last page is already flagged, or when
                 // all lines fit on one page. Otherwise scroll by one page, keeping one line of
@@ -250,8 +250,8 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 }
                 if (levelImg == null) {
                     levelImg = new CCImage[12];
-                    for (int b2 = 0; b2 < levelImg.Length; b2++) {
-                        levelImg[b2] = BionicWM.createImageFromResource("l_" + (b2 + 1) + ".png");
+                    for (int level = 0; level < levelImg.Length; level++) {
+                        levelImg[level] = BionicWM.createImageFromResource("l_" + (level + 1) + ".png");
                     }
                 }
             }
@@ -259,13 +259,13 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 BionicWM.print("LI: " + ex);
             }
             move_cur_pos = loadShortData("move_cur_pos.dat", 2);
-            int i;
+            int scale;
             // Scale factor in percent. At 100, positions are left unchanged. Another value scales
             // the map offsets, for example 150 turns 40 into 60.
-            i = 100;
-            for (int b2 = 0; b2 < move_cur_pos.Length; b2++) {
-                for (int i2 = 0; i2 < move_cur_pos[b2].Length; i2++) {
-                    move_cur_pos[b2][i2] = (short) (move_cur_pos[b2][i2] * i / 100);
+            scale = 100;
+            for (int stage = 0; stage < move_cur_pos.Length; stage++) {
+                for (int axis = 0; axis < move_cur_pos[stage].Length; axis++) {
+                    move_cur_pos[stage][axis] = (short) (move_cur_pos[stage][axis] * scale / 100);
                 }
             }
             stage_start = spdLoadData("biob", 273);
@@ -346,7 +346,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                         return;
                     }
                 }
-                if (target == BionicWM.KEY_STAR) {
+                if (target == 10) {
                     if ((stage_flg[9] & 1) == 0 || item_list[2][3] == 0) {
                         gameSubState = 4;
                         inTime = System.Environment.TickCount;
@@ -355,7 +355,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     }
                 }
                 if (target == 12) {
-                    if ((BionicWM.stage_flg[BionicWM.KEY_STAR] & 1) == 0 || (BionicWM.stage_flg[BionicWM.KEY_POUND] & 1) == 0) {
+                    if ((BionicWM.stage_flg[10] & 1) == 0 || (BionicWM.stage_flg[11] & 1) == 0) {
                         gameSubState = 4;
                         inTime = System.Environment.TickCount;
                         runCounter = 0;
@@ -511,9 +511,9 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
             int ecH = commBottom == null ? 0 : commBottom.Height;
             dialogHeight = (short) (scr_height - (ecH + monTileTop.Height * 2 + 5 + 4));
             dialogTextWidth = (short) (scr_width - monTileLeft.Width * 2);
-            String[] array = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
+            String[] lines = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
             dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
-            dialogTotalLines = (sbyte) array.Length;
+            dialogTotalLines = (sbyte) lines.Length;
             if (isTrgPressed(key_fire) || isTrgPressed(key_down) || isTrgPressed(Key_SOFT1)) {
                 if (dialogNext || dialogMaxLines >= dialogTotalLines) {
                     gameSubState = 3;
@@ -740,7 +740,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     tutorial = true;
                 }
                 gameState = 4;
-                gameSubState = BionicWM.KEY_STAR;
+                gameSubState = 10;
                 event_no = (short) 0;
             }
             break;
@@ -750,7 +750,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 tutorial = true;
             }
             gameState = 4;
-            gameSubState = BionicWM.KEY_STAR;
+            gameSubState = 10;
             event_no = (short) 0;
             iKeyState &= ~Key_SOFT1;
             // Both keys are cleared because either one may have triggered the skip, and the
