@@ -1309,18 +1309,18 @@ namespace Bionic
 						{
 							// The tap is judged against the player's position on screen (player
 							// coordinates minus map scroll plus XO). The horizontal dead zone
-							// differs with facing: offsets -10..16 when player_dir is 1, and
+							// differs with facing: offsets -10..18 when player_dir is 1, and
 							// -18..10 otherwise.
 							int candSecond = 0;
 							int candFirst = 0;
 							if (player_dir == 1)
 							{
-								candSecond = KEY_RIGHT;
+								candSecond = 18;
 								candFirst = -10;
 							}
 							else
 							{
-								candSecond = KEY_STAR;
+								candSecond = 10;
 								candFirst = -18;
 							}
 							int candThird = 0;
