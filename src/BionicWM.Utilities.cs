@@ -336,8 +336,8 @@ namespace Bionic
             prev_pad_data = 0;
             trigger_data = 0;
             proc_pad_data = 0;
-            lastPressedKey = -11223;
-            lastReleasedKey = -11223;
+            lastPressedKey = Canvas.KEY_NONE;
+            lastReleasedKey = Canvas.KEY_NONE;
         }
 
         #endregion

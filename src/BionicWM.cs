@@ -166,9 +166,9 @@ namespace Bionic
 
 		private bool bLoopSong;
 
-		private int lastPressedKey = -11223;
+		private int lastPressedKey = Canvas.KEY_NONE;
 
-		private int lastReleasedKey = -11223;
+		private int lastReleasedKey = Canvas.KEY_NONE;
 
 		private int[] keyMap;
 
@@ -843,13 +843,13 @@ namespace Bionic
 
 		bool bCanTouchThis = true;
 
-		int[] touchBoxLocX = new int[22];
+		int[] touchBoxLocX = new int[MAX_NUM_TOUCH];
 
-		int[] touchBoxLocY = new int[22];
+		int[] touchBoxLocY = new int[MAX_NUM_TOUCH];
 
-		int[] touchBoxSizeX = new int[22];
+		int[] touchBoxSizeX = new int[MAX_NUM_TOUCH];
 
-		int[] touchBoxSizeY = new int[22];
+		int[] touchBoxSizeY = new int[MAX_NUM_TOUCH];
 
 		bool touchScroll;
 
