@@ -1095,8 +1095,8 @@ namespace Bionic
 			// the resource is missing, the stream is null and it is passed on to createImage as it
 			// is.
 			System.IO.Stream resourceAsStream = BionicWM.sBionicWM.GetType().Assembly.GetManifestResourceStream(BionicWM.RESOURCE_PREFIX + BionicWM.PROJECT_PREFIX + uri);
-			CCImage CCImage = CCImage.createImage(resourceAsStream);
-			return CCImage;
+			CCImage image = CCImage.createImage(resourceAsStream);
+			return image;
 		}
 
 		public static Stream getResourceAsStream(string uri)
@@ -1311,49 +1311,49 @@ namespace Bionic
 							// coordinates minus map scroll plus XO). The horizontal dead zone
 							// differs with facing: offsets -10..18 when player_dir is 1, and
 							// -18..10 otherwise.
-							int candSecond = 0;
-							int candFirst = 0;
+							int deadZoneRight = 0;
+							int deadZoneLeft = 0;
 							if (player_dir == 1)
 							{
-								candSecond = 18;
-								candFirst = -10;
+								deadZoneRight = 18;
+								deadZoneLeft = -10;
 							}
 							else
 							{
-								candSecond = 10;
-								candFirst = -18;
+								deadZoneRight = 10;
+								deadZoneLeft = -18;
 							}
-							int candThird = 0;
+							int landscapeShift = 0;
 							// In landscape mode the vertical bands shift up by 28 pixels, but only
 							// while player_wire is 0.
 							if (bLandscapeMode)
 							{
-								candThird = 28;
+								landscapeShift = 28;
 							}
 							if (player_wire == 0)
 							{
-								if (touchPosX > (((player_x - map_x) + XO + candSecond) / 1))
+								if (touchPosX > (((player_x - map_x) + XO + deadZoneRight) / 1))
 								{
 									keyPressed((int)Keys.Right);
 								}
-								else if (touchPosX < (((player_x - map_x) + XO + candFirst) / 1))
+								else if (touchPosX < (((player_x - map_x) + XO + deadZoneLeft) / 1))
 								{
 									keyPressed((int)Keys.Left);
 								}
-								else if (touchPosY < ((((player_y - map_y) + 60) / 1) - candThird) && touchPosY > ((((player_y - map_y) + 0x1e) / 1) - candThird))
+								else if (touchPosY < ((((player_y - map_y) + 60) / 1) - landscapeShift) && touchPosY > ((((player_y - map_y) + 0x1e) / 1) - landscapeShift))
 								{
 									keyPressed((int)Keys.Down);
 								}
-								else if (touchPosY < (((player_y - map_y) / 1) - candThird))
+								else if (touchPosY < (((player_y - map_y) / 1) - landscapeShift))
 								{
 									keyPressed((int)Keys.Up);
 								}
 							}
-							else if (touchPosX > (((player_x - map_x) + XO + candSecond) / 1))
+							else if (touchPosX > (((player_x - map_x) + XO + deadZoneRight) / 1))
 							{
 								keyPressed((int)Keys.Right);
 							}
-							else if (touchPosX < (((player_x - map_x) + XO + candFirst) / 1))
+							else if (touchPosX < (((player_x - map_x) + XO + deadZoneLeft) / 1))
 							{
 								keyPressed((int)Keys.Left);
 							}
