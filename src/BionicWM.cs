@@ -1271,8 +1271,7 @@ namespace Bionic
 			}
 			else
 			{
-				sbyte pressState = gameState;
-				switch (pressState)
+				switch (gameState)
 				{
 					case 1:
 					case 12:
@@ -1541,8 +1540,7 @@ namespace Bionic
 			touchDragPosX = x;
 			touchDragPosY = y;
 
-			sbyte dragState = gameState;
-			if (dragState == 2)
+			if (gameState == 2)
 			{
 				// Squared distance from the press point, compared with 1600 (40 squared) so no
 				// square root is needed; a move of 30 right and 30 down gives 900 + 900 = 1800,
@@ -1650,8 +1648,7 @@ namespace Bionic
 			penSlope = 0;
 			touchDrawCounter = 0;
 			iKeyState = 0;
-			sbyte releaseState = gameState;
-			if (releaseState == 2)
+			if (gameState == 2)
 			{
 				// Release repeats the swipe test for a fast flick that ended before any drag event
 				// recognised it. Unlike the drag path, a flat swipe here produces no command.

@@ -34,8 +34,7 @@ namespace Bionic
         /// </summary>
         public static int getGameAction(int keyCode)
         {
-            int keyCodeModded = keyCode;
-            switch (keyCodeModded) {
+            switch (keyCode) {
                 case UP: return UP;
                 case DOWN: return DOWN;
                 case LEFT: return LEFT;
