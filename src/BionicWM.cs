@@ -861,7 +861,7 @@ namespace Bionic
 		
 		private static int timer = 0; 
 
-		private System.ComponentModel.IContainer components;
+		private IContainer components;
 
 		private MainMenu mainMenu1; 
 		
@@ -1094,7 +1094,7 @@ namespace Bionic
 			// Resource names are the prefix, the project prefix and the path joined together. If
 			// the resource is missing, the stream is null and it is passed on to createImage as it
 			// is.
-			System.IO.Stream resourceAsStream = BionicWM.sBionicWM.GetType().Assembly.GetManifestResourceStream(BionicWM.RESOURCE_PREFIX + BionicWM.PROJECT_PREFIX + uri);
+			Stream resourceAsStream = BionicWM.sBionicWM.GetType().Assembly.GetManifestResourceStream(BionicWM.RESOURCE_PREFIX + BionicWM.PROJECT_PREFIX + uri);
 			CCImage image = CCImage.createImage(resourceAsStream);
 			return image;
 		}
@@ -1210,7 +1210,7 @@ namespace Bionic
 
 		#region Input
 		
-		protected void pointerPressed(System.Object sender, MouseEventArgs e)
+		protected void pointerPressed(Object sender, MouseEventArgs e)
 		{
 			// The mouse handlers only store coordinates; the handlePointer methods do the
 			// interpretation.
@@ -1218,7 +1218,7 @@ namespace Bionic
 			ptPressedY = e.Y;
 		}
 
-		protected void pointerDragged(System.Object sender, MouseEventArgs e)
+		protected void pointerDragged(Object sender, MouseEventArgs e)
 		{
 			ptDraggedX = e.X;
 			ptDraggedY = e.Y;
@@ -1248,7 +1248,7 @@ namespace Bionic
 			touchPosX = x;
 			touchPosY = y;
 			touchDrawCounter = 0;
-			touchTime = System.Environment.TickCount;
+			touchTime = Environment.TickCount;
 			// The first box that contains the point wins, so the order of boxes sets the priority
 			// where boxes overlap. Edges are exclusive.
 			for (int touchPad = 0; touchPad < touchBoxNum; touchPad++)
@@ -1444,42 +1444,42 @@ namespace Bionic
 								if ((target == 2 || target == 14) && BionicWM.item_list[3][1] == 0)
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if (((target == 3 || target == 4 || target == 5) || target == 6) && BionicWM.item_list[2][1] == 0)
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if (target == 15 && BionicWM.item_list[3][2] == 0)
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if ((((target == 7 || target == 8) || target == 9) || target == 16) && ((BionicWM.stage_flg[5] & 1) == 0 || BionicWM.item_list[2][2] == 0))
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if ((target == 10 || target == 11) && ((BionicWM.stage_flg[9] & 1) == 0 || BionicWM.item_list[2][3] == 0))
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if (target == 12 && ((BionicWM.stage_flg[10] & 1) == 0 || (BionicWM.stage_flg[11] & 1) == 0))
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
@@ -1548,7 +1548,7 @@ namespace Bionic
 				penDistance = ((touchDragPosX - touchPosX) * (touchDragPosX - touchPosX)) + ((touchDragPosY - touchPosY) * (touchDragPosY - touchPosY));
 				// A swipe is recognised only once per press (bDragTakenCareOf) and only within 500
 				// ms of the press; slower drags never become commands.
-				if ((penDistance > 1600) && (bDragTakenCareOf == false) && ((System.Environment.TickCount - touchTime) < 500L ))
+				if ((penDistance > 1600) && (bDragTakenCareOf == false) && ((Environment.TickCount - touchTime) < 500L ))
 				{
 					bPenDraggedLongEnough = true;
 					if (touchDragPosX > touchPosX)
@@ -1655,7 +1655,7 @@ namespace Bionic
 				penDistance = ((touchReleasePosX - touchPosX) * (touchReleasePosX - touchPosX)) + ((touchReleasePosY - touchPosY) * (touchReleasePosY - touchPosY));
 				if ((penDistance > 1600) && (bDragTakenCareOf == false))
 				{
-					if ((System.Environment.TickCount - touchTime) < 500L)
+					if ((Environment.TickCount - touchTime) < 500L)
 					{
 						bPenDraggedLongEnough = true;
 						if (touchReleasePosX > touchPosX)

@@ -12,7 +12,7 @@ namespace Bionic
         static void Main()
         {
             // Runs the main window's message loop until the form closes.
-            Application.Run(new Bionic.BionicWM());
+            Application.Run(new BionicWM());
         }
     }
 }
