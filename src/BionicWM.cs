@@ -166,9 +166,9 @@ namespace Bionic
 
 		private bool bLoopSong;
 
-		private int lastPressedKey = -11223;
+		private int lastPressedKey = Canvas.KEY_NONE;
 
-		private int lastReleasedKey = -11223;
+		private int lastReleasedKey = Canvas.KEY_NONE;
 
 		private int[] keyMap;
 
@@ -843,13 +843,13 @@ namespace Bionic
 
 		bool bCanTouchThis = true;
 
-		int[] touchBoxLocX = new int[22];
+		int[] touchBoxLocX = new int[MAX_NUM_TOUCH];
 
-		int[] touchBoxLocY = new int[22];
+		int[] touchBoxLocY = new int[MAX_NUM_TOUCH];
 
-		int[] touchBoxSizeX = new int[22];
+		int[] touchBoxSizeX = new int[MAX_NUM_TOUCH];
 
-		int[] touchBoxSizeY = new int[22];
+		int[] touchBoxSizeY = new int[MAX_NUM_TOUCH];
 
 		bool touchScroll;
 
@@ -861,7 +861,7 @@ namespace Bionic
 		
 		private static int timer = 0; 
 
-		private System.ComponentModel.IContainer components;
+		private IContainer components;
 
 		private MainMenu mainMenu1; 
 		
@@ -1094,9 +1094,9 @@ namespace Bionic
 			// Resource names are the prefix, the project prefix and the path joined together. If
 			// the resource is missing, the stream is null and it is passed on to createImage as it
 			// is.
-			System.IO.Stream resourceAsStream = BionicWM.sBionicWM.GetType().Assembly.GetManifestResourceStream(BionicWM.RESOURCE_PREFIX + BionicWM.PROJECT_PREFIX + uri);
-			CCImage CCImage = CCImage.createImage(resourceAsStream);
-			return CCImage;
+			Stream resourceAsStream = BionicWM.sBionicWM.GetType().Assembly.GetManifestResourceStream(BionicWM.RESOURCE_PREFIX + BionicWM.PROJECT_PREFIX + uri);
+			CCImage image = CCImage.createImage(resourceAsStream);
+			return image;
 		}
 
 		public static Stream getResourceAsStream(string uri)
@@ -1210,7 +1210,7 @@ namespace Bionic
 
 		#region Input
 		
-		protected void pointerPressed(System.Object sender, MouseEventArgs e)
+		protected void pointerPressed(Object sender, MouseEventArgs e)
 		{
 			// The mouse handlers only store coordinates; the handlePointer methods do the
 			// interpretation.
@@ -1218,7 +1218,7 @@ namespace Bionic
 			ptPressedY = e.Y;
 		}
 
-		protected void pointerDragged(System.Object sender, MouseEventArgs e)
+		protected void pointerDragged(Object sender, MouseEventArgs e)
 		{
 			ptDraggedX = e.X;
 			ptDraggedY = e.Y;
@@ -1248,7 +1248,7 @@ namespace Bionic
 			touchPosX = x;
 			touchPosY = y;
 			touchDrawCounter = 0;
-			touchTime = System.Environment.TickCount;
+			touchTime = Environment.TickCount;
 			// The first box that contains the point wins, so the order of boxes sets the priority
 			// where boxes overlap. Edges are exclusive.
 			for (int touchPad = 0; touchPad < touchBoxNum; touchPad++)
@@ -1271,8 +1271,7 @@ namespace Bionic
 			}
 			else
 			{
-				sbyte pressState = gameState;
-				switch (pressState)
+				switch (gameState)
 				{
 					case 1:
 					case 12:
@@ -1309,51 +1308,51 @@ namespace Bionic
 						{
 							// The tap is judged against the player's position on screen (player
 							// coordinates minus map scroll plus XO). The horizontal dead zone
-							// differs with facing: offsets -10..16 when player_dir is 1, and
+							// differs with facing: offsets -10..18 when player_dir is 1, and
 							// -18..10 otherwise.
-							int candSecond = 0;
-							int candFirst = 0;
+							int deadZoneRight = 0;
+							int deadZoneLeft = 0;
 							if (player_dir == 1)
 							{
-								candSecond = KEY_RIGHT;
-								candFirst = -10;
+								deadZoneRight = 18;
+								deadZoneLeft = -10;
 							}
 							else
 							{
-								candSecond = KEY_STAR;
-								candFirst = -18;
+								deadZoneRight = 10;
+								deadZoneLeft = -18;
 							}
-							int candThird = 0;
+							int landscapeShift = 0;
 							// In landscape mode the vertical bands shift up by 28 pixels, but only
 							// while player_wire is 0.
 							if (bLandscapeMode)
 							{
-								candThird = 28;
+								landscapeShift = 28;
 							}
 							if (player_wire == 0)
 							{
-								if (touchPosX > (((player_x - map_x) + XO + candSecond) / 1))
+								if (touchPosX > (((player_x - map_x) + XO + deadZoneRight) / 1))
 								{
 									keyPressed((int)Keys.Right);
 								}
-								else if (touchPosX < (((player_x - map_x) + XO + candFirst) / 1))
+								else if (touchPosX < (((player_x - map_x) + XO + deadZoneLeft) / 1))
 								{
 									keyPressed((int)Keys.Left);
 								}
-								else if (touchPosY < ((((player_y - map_y) + 60) / 1) - candThird) && touchPosY > ((((player_y - map_y) + 0x1e) / 1) - candThird))
+								else if (touchPosY < ((((player_y - map_y) + 60) / 1) - landscapeShift) && touchPosY > ((((player_y - map_y) + 0x1e) / 1) - landscapeShift))
 								{
 									keyPressed((int)Keys.Down);
 								}
-								else if (touchPosY < (((player_y - map_y) / 1) - candThird))
+								else if (touchPosY < (((player_y - map_y) / 1) - landscapeShift))
 								{
 									keyPressed((int)Keys.Up);
 								}
 							}
-							else if (touchPosX > (((player_x - map_x) + XO + candSecond) / 1))
+							else if (touchPosX > (((player_x - map_x) + XO + deadZoneRight) / 1))
 							{
 								keyPressed((int)Keys.Right);
 							}
-							else if (touchPosX < (((player_x - map_x) + XO + candFirst) / 1))
+							else if (touchPosX < (((player_x - map_x) + XO + deadZoneLeft) / 1))
 							{
 								keyPressed((int)Keys.Left);
 							}
@@ -1445,42 +1444,42 @@ namespace Bionic
 								if ((target == 2 || target == 14) && BionicWM.item_list[3][1] == 0)
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if (((target == 3 || target == 4 || target == 5) || target == 6) && BionicWM.item_list[2][1] == 0)
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if (target == 15 && BionicWM.item_list[3][2] == 0)
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if ((((target == 7 || target == 8) || target == 9) || target == 16) && ((BionicWM.stage_flg[5] & 1) == 0 || BionicWM.item_list[2][2] == 0))
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if ((target == 10 || target == 11) && ((BionicWM.stage_flg[9] & 1) == 0 || BionicWM.item_list[2][3] == 0))
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
 								if (target == 12 && ((BionicWM.stage_flg[10] & 1) == 0 || (BionicWM.stage_flg[11] & 1) == 0))
 								{
 									gameSubState = 4;
-									inTime = System.Environment.TickCount;
+									inTime = Environment.TickCount;
 									runCounter = 0;
 									break;
 								}
@@ -1541,8 +1540,7 @@ namespace Bionic
 			touchDragPosX = x;
 			touchDragPosY = y;
 
-			sbyte dragState = gameState;
-			if (dragState == 2)
+			if (gameState == 2)
 			{
 				// Squared distance from the press point, compared with 1600 (40 squared) so no
 				// square root is needed; a move of 30 right and 30 down gives 900 + 900 = 1800,
@@ -1550,7 +1548,7 @@ namespace Bionic
 				penDistance = ((touchDragPosX - touchPosX) * (touchDragPosX - touchPosX)) + ((touchDragPosY - touchPosY) * (touchDragPosY - touchPosY));
 				// A swipe is recognised only once per press (bDragTakenCareOf) and only within 500
 				// ms of the press; slower drags never become commands.
-				if ((penDistance > 1600) && (bDragTakenCareOf == false) && ((System.Environment.TickCount - touchTime) < 500L ))
+				if ((penDistance > 1600) && (bDragTakenCareOf == false) && ((Environment.TickCount - touchTime) < 500L ))
 				{
 					bPenDraggedLongEnough = true;
 					if (touchDragPosX > touchPosX)
@@ -1650,15 +1648,14 @@ namespace Bionic
 			penSlope = 0;
 			touchDrawCounter = 0;
 			iKeyState = 0;
-			sbyte releaseState = gameState;
-			if (releaseState == 2)
+			if (gameState == 2)
 			{
 				// Release repeats the swipe test for a fast flick that ended before any drag event
 				// recognised it. Unlike the drag path, a flat swipe here produces no command.
 				penDistance = ((touchReleasePosX - touchPosX) * (touchReleasePosX - touchPosX)) + ((touchReleasePosY - touchPosY) * (touchReleasePosY - touchPosY));
 				if ((penDistance > 1600) && (bDragTakenCareOf == false))
 				{
-					if ((System.Environment.TickCount - touchTime) < 500L)
+					if ((Environment.TickCount - touchTime) < 500L)
 					{
 						bPenDraggedLongEnough = true;
 						if (touchReleasePosX > touchPosX)
