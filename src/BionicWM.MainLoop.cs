@@ -123,7 +123,7 @@ namespace Bionic
 		    gameFont = new FennefenFont(TOTAL_NUM_FONTS);
 		    
 		    sbyte fontWeirdCharMode = 7;
-		    sbyte weirdChar = KEY_POUND;
+		    sbyte weirdChar = 11;
 		    sbyte properties = 1;
 		    gameFont.addFont(FONT_MENU_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.fontlib", properties, fontWeirdCharMode, weirdChar, 56, 1);
 		    
@@ -148,7 +148,7 @@ namespace Bionic
 		    image_data = new CCImage[160];
 
 		    // Tables that the game fills in as it runs; the save stays blank until one is read.
-		    spr = Utilities.create2DJaggedIntegerArray(136, KEY_FIRE);
+		    spr = Utilities.create2DJaggedIntegerArray(136, 20);
 		    spr_disp = new int[136];
 		    item_list = Utilities.create2DJaggedSByteArray(4, 5);
 		    stage_flg = new sbyte[20];
@@ -176,8 +176,8 @@ namespace Bionic
 		    
 		    // load text
 		    loadLanguages();
-		    bootText = new string[KEY_RIGHT];
-		    loadText(bootText, "boot.txt", 1, KEY_RIGHT);
+		    bootText = new string[BootConstants.ITEM_COUNT];
+		    loadText(bootText, "boot.txt", BootConstants.LOCALE_COUNT, BootConstants.ITEM_COUNT);
 		    warningString = new string[1];
 		    for (int i = 0; i < warningString.Length; i++) {
 		        // Warning text is taken from boot text entry 13, so boot.txt must hold at least 14
@@ -554,7 +554,7 @@ namespace Bionic
 			                        prevGameState = nextGameState;
 			                        prevGameSubState = nextGameSubState;
 			                    }
-			                    if (nextGameState != KEY_STAR) {
+			                    if (nextGameState != GAMESTATE_LOADING) {
 			                        resumeSprite();
 			                    }
 			                    stopAllSound();
@@ -584,8 +584,8 @@ namespace Bionic
 			                    keys[7] = text[123];
 			                    keys[8] = text[124];
 			                    keys[9] = text[125];
-			                    keys[KEY_STAR] = text[126];
-			                    keys[KEY_POUND] = text[127];
+			                    keys[10] = text[126];
+			                    keys[11] = text[127];
 			                    keyLabels = keys;
 			                    lastKey0 = 0;
 			                    lastKey1 = 0;
@@ -817,7 +817,7 @@ namespace Bionic
 		        // don't draw softkeys in landscape mode
 		        return;
 		    }
-		    int offset = KEY_STAR;
+		    int offset = 10;
 		    int leftX, leftY;
 		    int rightX, rightY;
 		    leftX = leftY = rightX = rightY = offset;
@@ -827,17 +827,17 @@ namespace Bionic
 		    int downOffset = 0;
 		    // During play the soft keys are raised and shifted inward by this offset.
 		    if (gameState == 2) {
-		        downOffset = KEY_STAR;
+		        downOffset = 10;
 		    }
 		    if (softLabels[0] != - 1)
 		    {
-		        g.drawImage(softKeyImages[softLabels[0]], downOffset, (scr_height + 1) - downOffset, KEY_RIGHT);
+		        g.drawImage(softKeyImages[softLabels[0]], downOffset, (scr_height + 1) - downOffset, 18);
 		    }
 		    if (softLabels[1] != - 1)
 		    {
 		        if (softLabels[1] == 4)
 		        {
-		            g.drawImage(softKeyImages[softLabels[1]], (scr_width + KEY_UP), (scr_height + 1) -downOffset, 34);
+		            g.drawImage(softKeyImages[softLabels[1]], (scr_width + 17), (scr_height + 1) -downOffset, 34);
 		        }
 		        else
 		        {
@@ -917,9 +917,9 @@ namespace Bionic
                 }
 		        
 		        if (bAutoFire) {
-		            g.drawImage(gunIcons[1], rightX, rightY, KEY_RIGHT);
+		            g.drawImage(gunIcons[1], rightX, rightY, 18);
 		        } else {
-		            g.drawImage(gunIcons[0], rightX, rightY, KEY_RIGHT);
+		            g.drawImage(gunIcons[0], rightX, rightY, 18);
 		        
 		        }
 		        if (player_wire != 0)
@@ -930,7 +930,7 @@ namespace Bionic
 		                vertGrappleState = 1;
 		            }
 		        }
-		        g.drawImage(grappleVerticalIcons[vertGrappleState], leftX, leftY, KEY_RIGHT);
+		        g.drawImage(grappleVerticalIcons[vertGrappleState], leftX, leftY, 18);
 		        
 		        touchBoxLocX[2] = rightX;
 		        touchBoxLocY[2] = rightY - gunIcons[0].Height;
@@ -992,7 +992,7 @@ namespace Bionic
             
             g.setClip(0, 0, scr_width, scr_height);
             g.setColor(0x00D1B15D);
-            gameFont.drawString(g, bootText[0], 0, scr_height / 2 - KEY_FIRE - gameFont.getHeight(0) * 2, scr_width, 8, FONT_MENU_FONT);
+            gameFont.drawString(g, bootText[0], 0, scr_height / 2 - 20 - gameFont.getHeight(0) * 2, scr_width, 8, FONT_MENU_FONT);
         }
         
         private void drawTitle() {
@@ -1039,7 +1039,7 @@ namespace Bionic
                 // With cheats on, the logo is drawn with transform 2 instead of 0.
                 cheatOffset = 2;
             }
-            g.drawRegion(titleLogo, 0, 0, titleLogo.Width, titleLogo.Height, cheatOffset, scr_width/2, scr_height - 0x0004, KEY_STAR);
+            g.drawRegion(titleLogo, 0, 0, titleLogo.Width, titleLogo.Height, cheatOffset, scr_width/2, scr_height - 0x0004, 10);
         }
         
         private void drawOptions() {
@@ -1053,7 +1053,7 @@ namespace Bionic
             }
             // Centres the options list in the space between the header and the bottom soft-key
             // area.
-            int offset = (KEY_FIRE + gameFont.getHeight(FONT_MENU_FONT) + (scr_height - (KEY_FIRE + gameFont.getHeight(FONT_MENU_FONT) * 2) - 4)) / 2;
+            int offset = (20 + gameFont.getHeight(FONT_MENU_FONT) + (scr_height - (20 + gameFont.getHeight(FONT_MENU_FONT) * 2) - 4)) / 2;
             drawMenuSelection(selectionItems, 0, offset, selectionIndex, 5, 0, 9868950, 0x00C8D0A0);
         }
         
@@ -1129,7 +1129,7 @@ namespace Bionic
             }
             // The scrolling address appears only once the last page of text is reached.
             if (aboutScrollIndex >= aboutTotalLines - aboutMaxLines) {
-                gameFont.drawStringScrolled(g, "support@games.example", 0, y, scr_width, 8, FONT_MENU_FONT, runCounter, KEY_FIRE, 5);
+                gameFont.drawStringScrolled(g, "support@games.example", 0, y, scr_width, 8, FONT_MENU_FONT, runCounter, 20, 5);
             }
             resetClip();
             if (aboutScrollIndex != 0)

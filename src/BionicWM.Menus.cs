@@ -616,7 +616,7 @@ namespace Bionic
 					+ '⛽' + ".$$The Left soft key confirms your selection in the menu and grapples in game. The Right soft key function as back in the menu and bring up the menu in the game.");
 				
 				dialogTextWidth = (short)(scr_width - 6);
-				dialogHeight = (short)(scr_height - (softKeyHeight + textBar.Height + (9 + 2) + KEY_STAR + 4));
+				dialogHeight = (short)(scr_height - (softKeyHeight + textBar.Height + (9 + 2) + 10 + 4));
 				
 				dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
 				
@@ -677,7 +677,7 @@ namespace Bionic
 			
 			string[] splitAbout = gameFont.splitString(aboutStr, scr_width, FONT_MENU_FONT);
 			int softKeyHeight = softKeyImages[0].Height * 36 / 100;
-			aboutTextHeight = scr_height - (textBar.Height + (2 * 20) + softKeyHeight + KEY_STAR + 8);
+			aboutTextHeight = scr_height - (textBar.Height + (2 * 20) + softKeyHeight + 10 + 8);
 			// One extra line is counted beyond the split text, giving room for a trailing blank.
 			aboutTotalLines = (sbyte) (splitAbout.Length + 1);
 			aboutMaxLines = (sbyte) (aboutTextHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
@@ -991,7 +991,7 @@ namespace Bionic
 				
 				loadText(this.text, "all.txt", 1, 188);
 				
-				loadText(this.bootText, "boot.txt", 1, KEY_RIGHT);
+				loadText(this.bootText, "boot.txt", BootConstants.LOCALE_COUNT, BootConstants.ITEM_COUNT);
 				
 				
 				this.option_data[4] = this.languageSelected;
@@ -1072,7 +1072,7 @@ namespace Bionic
 				
 				case 1: 
 					// Pads single-digit stage numbers with a leading zero.
-					sNo = stage_no < KEY_STAR?"0":"";
+					sNo = stage_no < 10?"0":"";
 					
 					
 					dialogStr = dialogStr + text[148] + " " + sNo + stage_no + " " 
@@ -1108,7 +1108,7 @@ namespace Bionic
 					
 					
 					// Experience is capped at 300.
-					player_exp += KEY_STAR;
+					player_exp += 10;
 					if (player_exp > 300)
 					{
 						
@@ -1120,7 +1120,7 @@ namespace Bionic
 					dialogTextWidth = (short) ((scr_width * 66 / 100) - 8);
 					// The text height is derived from the panel width, so the panel stays roughly
 					// square.
-					dialogHeight = (short) ((dialogTextWidth - 2) - 5 - 2 - KEY_STAR);
+					dialogHeight = (short) ((dialogTextWidth - 2) - 5 - 2 - 10);
 					
 					dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
 					
@@ -1369,11 +1369,11 @@ namespace Bionic
 						// Event 30 uses the full width with no portrait.
 						if (event_no == 30)
 						{
-							dialogTextWidth = (short) ((scr_width) - KEY_STAR);
+							dialogTextWidth = (short) ((scr_width) - 10);
 						}
 						else
 						{
-							dialogTextWidth = (short) ((scr_width) - KEY_STAR - imageWidth);
+							dialogTextWidth = (short) ((scr_width) - 10 - imageWidth);
 						}
 						
 						string[] splitChat = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
