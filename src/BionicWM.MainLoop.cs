@@ -47,7 +47,7 @@ namespace Bionic
 	    
 	    private void resetTouchBoxes()
 		{
-		    for (int i = 0; i < 22; i++) {
+		    for (int i = 0; i < MAX_NUM_TOUCH; i++) {
 		        touchBoxLocX[i] = -1;
 		        touchBoxLocY[i] = -1;
 		        touchBoxSizeX[i] = 0;

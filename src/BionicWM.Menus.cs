@@ -256,7 +256,7 @@ namespace Bionic
 							cheatIndex = 0;
 						}
 					}
-					else if (lastPressedKey != -11223)
+					else if (lastPressedKey != Canvas.KEY_NONE)
 					{
 						cheatIndex = (sbyte) (lastPressedKey == cheatKeys[0] ? 1 : 0);
 					}
