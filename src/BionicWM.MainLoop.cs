@@ -122,16 +122,16 @@ namespace Bionic
 		    // setup font
 		    gameFont = new FennefenFont(TOTAL_NUM_FONTS);
 		    
-		    sbyte fontWeirdCharMode = 7;
-		    sbyte weirdChar = 11;
-		    sbyte properties = 1;
-		    gameFont.addFont(FONT_MENU_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.fontlib", properties, fontWeirdCharMode, weirdChar, 56, 1);
+		    sbyte spaceWidth = 7;
+		    sbyte fontHeight = 11;
+		    sbyte charSpacing = 1;
+		    gameFont.addFont(FONT_MENU_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.fontlib", charSpacing, spaceWidth, fontHeight, 56, 1);
 		    
-		    fontWeirdCharMode = 7;
-		    weirdChar = 16;
-		    sbyte letterSpacing = 120;
-		    properties = -1;
-		    gameFont.addFont(FONT_TITLE_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.BCTitleFont", properties, fontWeirdCharMode, weirdChar, letterSpacing, 0);
+		    spaceWidth = 7;
+		    fontHeight = 16;
+		    sbyte rowWidth = 120;
+		    charSpacing = -1;
+		    gameFont.addFont(FONT_TITLE_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.BCTitleFont", charSpacing, spaceWidth, fontHeight, rowWidth, 0);
 		    
 		    // Applied right after the fonts are added and before the off-screen buffers are
 		    // created.
