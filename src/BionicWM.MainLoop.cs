@@ -998,7 +998,7 @@ namespace Bionic
         private void drawTitle() {
             g.setColor(0);
             g.fillRect(0, 0, scr_width, scr_height);
-            int menuImgOffset = 0x00C8D0A0;
+            int highlightColour = 0x00C8D0A0;
             if (titleIntro) {
                 // The intro reveals the title image left to right by clipping its width to
                 // introPercentage.
@@ -1025,7 +1025,7 @@ namespace Bionic
                     g.drawImage(titleAnim[2], scr_width/2, 0, 136);
                 }
                 if ((runCounter%(cntTemp*flashTemp+cntTemp/5*4)) > cntTemp*flashTemp+cntTemp/5*3) {
-                    menuImgOffset = 0x00EBF1C5;
+                    highlightColour = 0x00EBF1C5;
                 }
             }
             int titleScreenGap = scr_height - titleLogo.Height - 0x0002;
@@ -1033,13 +1033,13 @@ namespace Bionic
             int selectionPos = titleScreenGap - ((titleScreenGap-titleScreenImageHeight)/2);
             if (bLandscapeMode)
                 selectionPos = (scr_height / 2);
-            drawMenuSelection(selectionItems, 0, selectionPos, selectionIndex, 5, 0, 9868950, menuImgOffset);
-            sbyte cheatOffset = 0;
+            drawMenuSelection(selectionItems, 0, selectionPos, selectionIndex, 5, 0, 9868950, highlightColour);
+            sbyte logoTransform = 0;
             if (cheat) {
                 // With cheats on, the logo is drawn with transform 2 instead of 0.
-                cheatOffset = 2;
+                logoTransform = 2;
             }
-            g.drawRegion(titleLogo, 0, 0, titleLogo.Width, titleLogo.Height, cheatOffset, scr_width/2, scr_height - 0x0004, 10);
+            g.drawRegion(titleLogo, 0, 0, titleLogo.Width, titleLogo.Height, logoTransform, scr_width/2, scr_height - 0x0004, 10);
         }
         
         private void drawOptions() {
