@@ -58,7 +58,7 @@ namespace Bionic
 						}
 						
 						this.stopAllSound();
-						this.playSound((sbyte) 8);
+						this.playSound(8);
 					}
 					
 					if (isTrgPressed(Key_DOWN))
@@ -71,7 +71,7 @@ namespace Bionic
 						}
 						
 						this.stopAllSound();
-						this.playSound((sbyte) 8);
+						this.playSound(8);
 					}
 					
 					if (isTrgPressed(Key_SEL) || isTrgPressed(Key_SOFT1))
@@ -95,7 +95,7 @@ namespace Bionic
 								player_exp = 0;
 								player_next_exp = 0;
 								
-								weapon_id = (sbyte) 0;
+								weapon_id = 0;
 								
 								// A fresh all-zero buffer is used only as a source of zeros. Five
 								// entries are cleared per item row and twenty per stage flag.
@@ -121,9 +121,9 @@ namespace Bionic
 								}
 								
 								
-								area_no = (sbyte) (0);
-								stage_no = (sbyte) 0;
-								event_no = (sbyte) 0;
+								area_no = 0;
+								stage_no = 0;
+								event_no = 0;
 								
 								
 								gameState = 21;
@@ -150,7 +150,7 @@ namespace Bionic
 									
 									// The weapon is not stored in the save, so it is always reset
 									// to the first weapon.
-									weapon_id = (sbyte) 0;
+									weapon_id = 0;
 									
 									i2 = 5;
 									
@@ -170,7 +170,7 @@ namespace Bionic
 									
 									
 									
-									area_no = (sbyte) (0);
+									area_no = 0;
 									
 									gameState = 3;
 									gameSubState = (sbyte) 0;
@@ -240,7 +240,7 @@ namespace Bionic
 						questionTitle = text[153];
 						questionStr = text[154];
 						
-						playSound((sbyte) 8);
+						playSound(8);
 						// The key is cleared here so the yes/no prompt just opened does not see
 						// the same press on its first frame.
 						iKeyState &= ~Key_SOFT2;
@@ -332,7 +332,7 @@ namespace Bionic
 				{
 					this.selectionIndex = (sbyte) (selectionItems.Length - 1);
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			if (isTrgPressed(Key_DOWN))
 			{
@@ -341,7 +341,7 @@ namespace Bionic
 				{
 					this.selectionIndex = (sbyte) 0;
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			
 			if (isTrgPressed(Key_SEL) || isTrgPressed(Key_SOFT1))
@@ -396,7 +396,7 @@ namespace Bionic
 							if (option_data[1] == (sbyte) 0)
 							{
 								
-								playSound((sbyte) 7);
+								playSound(7);
 							}
 							writeTimes(option_data, "option_data");
 							break;
@@ -515,7 +515,7 @@ namespace Bionic
 							if (option_data[1] == (sbyte) 0)
 							{
 								
-								playSound((sbyte) 7);
+								playSound(7);
 							}
 							writeTimes(option_data, "option_data");
 							break;
@@ -771,7 +771,7 @@ namespace Bionic
 				{
 					selectionIndex = (sbyte) (selectionItems.Length - 1);
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			
 			if (isTrgPressed(Key_DOWN))
@@ -780,7 +780,7 @@ namespace Bionic
 				{
 					selectionIndex = (sbyte) 0;
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			
 			if (isTrgPressed(Key_SEL) || isTrgPressed(Key_SOFT1))
@@ -954,7 +954,7 @@ namespace Bionic
 				}
 				if (prevGameState != 0)
 				{
-					playSound((sbyte) 8);
+					playSound(8);
 				}
 				this.runCounter = 0;
 			}
@@ -970,7 +970,7 @@ namespace Bionic
 				}
 				if (prevGameState != 0)
 				{
-					playSound((sbyte) 8);
+					playSound(8);
 				}
 				this.runCounter = 0;
 			}
@@ -1112,7 +1112,7 @@ namespace Bionic
 					if (player_exp > 300)
 					{
 						
-						player_exp = (short) 300;
+						player_exp = 300;
 					}
 					
 					
@@ -1160,7 +1160,7 @@ namespace Bionic
 							// Clearing stage 9 plays event 15 once before stage select.
 							if (stage_no == 9 && event_list[15][6] == 0)
 							{
-								event_no = (sbyte) 15;
+								event_no = 15;
 								gameState = 4;
 								gameSubState = (sbyte) 10;
 								prevGameState = 3;
@@ -1255,7 +1255,7 @@ namespace Bionic
 					}
 					
 					
-					i1 = (int) event_list[event_no][1];
+					i1 = event_list[event_no][1];
 					
 					
 					dialogStr = "";
@@ -1288,7 +1288,7 @@ namespace Bionic
 				case 2: 
 					if (event_no == 27)
 					{
-						weapon_id = (sbyte) 2;
+						weapon_id = 2;
 					}
 					
 					// i0 reaches the line count only after the dialogue is confirmed. Then a
@@ -1387,7 +1387,7 @@ namespace Bionic
 						{
 							if (dialogNext || dialogMaxLines >= dialogTotalLines)
 							{
-								i0 += (int) event_list[event_no][1];
+								i0 += event_list[event_no][1];
 								gameSubState = (sbyte) 2;
 								dialogNext = false;
 							}
