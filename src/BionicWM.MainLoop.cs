@@ -72,7 +72,7 @@ namespace Bionic
 		{
 		    // Memory is checked before the collection, not after.
 		    checkMemory();
-		    System.GC.Collect();
+		    GC.Collect();
 		}
 		
 		private static String getAppProperty(String property)
@@ -287,20 +287,20 @@ namespace Bionic
 		public void  loadLanguages()
 		{
 		    System.IO.Stream stream = null;
-		    languages = new System.String[1];
+		    languages = new string[1];
 		    try {
 		        stream = getResourceAsStream("all.txt");
 		        DataInputStream ds = new DataInputStream(stream);
 		        for (int i = 0; i < 1; i++) {
 		            languages[i] = ds.readUTF();
 		        }
-		    } catch (System.Exception e) {
+		    } catch (Exception e) {
 		        print("loadLanguages "+e);
 		    } finally {
 		        if (stream != null) {
 		            try {
 		                stream.Close();
-		            } catch (System.Exception e) {
+		            } catch (Exception e) {
 		                print("loadLanguages - finally "+e);
 		            }
 		        }
@@ -671,13 +671,13 @@ namespace Bionic
 					    }
 
 				    }
-			        catch (System.Exception e)
+			        catch (Exception e)
 			        {
 			            print("run inner: "+e);
 			            alert("ERROR: "+e);
 			        }
 			    }
-		    } catch (System.Exception e) {
+		    } catch (Exception e) {
 		        print("run outer: "+e);
 		    }
 		}
@@ -718,7 +718,7 @@ namespace Bionic
 		            y_curr *= - 1;
 		            for (i = 0; i < warningString.Length; i++)
 		            {
-		                System.String[] lines = gameFont.splitString(warningString[i], getWidth(), FONT_MENU_FONT);
+		                string[] lines = gameFont.splitString(warningString[i], getWidth(), FONT_MENU_FONT);
 		                for (j = 0; j < lines.Length; j++)
 		                {
 		                    gameFont.drawString(g, lines[j], 0, getHeight() / 2 + y_curr, getWidth(), 8, FONT_MENU_FONT);
@@ -1061,7 +1061,7 @@ namespace Bionic
             drawGradient();
             g.setColor(0x00C8D0A0);
             drawMenuHeader(text[131]);
-            System.String[] lines = gameFont.splitString(dialogStr, scr_width - 6, FONT_MENU_FONT);
+            string[] lines = gameFont.splitString(dialogStr, scr_width - 6, FONT_MENU_FONT);
             int arrowHeight = softKeyImages[0].Height*36/100;
             int y = textBar.Height + 9 + 5 + 2;
             for (int i = 0; i < lines.Length; i++)
@@ -1118,7 +1118,7 @@ namespace Bionic
             drawGradient();
             g.setColor(0x00C8D0A0);
             drawMenuHeader(text[132]);
-            System.String[] lines = gameFont.splitString(aboutStr, scr_width, FONT_MENU_FONT);
+            string[] lines = gameFont.splitString(aboutStr, scr_width, FONT_MENU_FONT);
             int arrowHeight = softKeyImages[0].Height*36/100;
             int y = textBar.Height + 2 + 5 + 2 + 40;
             for (int i = 0; i < lines.Length; i++)

@@ -1349,7 +1349,7 @@ namespace Bionic
 									
 									lastDialogImageId = event_list[event_no][2];
 								}
-								catch (System.Exception e)
+								catch (Exception e)
 								{
 									print("Failed to load dialog image: " + e);
 								}
