@@ -302,15 +302,15 @@ namespace Bionic
 			
 			for (int i = 0; i < selectionItems.Length; i++)
 			{
-				string[] arrayTemp = new string[items.Length + 1];
-				string sTemp = "";
+				string[] longer = new string[items.Length + 1];
+				string suffix = "";
 				
 				// The sound row gets its on/off suffix appended. It is row 1 in the pause list and
 				// row 0 in the title list.
 				if (i == 1 - (gameSubState == 2?1:0))
 				{
 					// Any value other than 0 shows the same suffix as 1.
-					sTemp = (option_data[1] == (sbyte) 0)?text[142]:(option_data[1] == (sbyte) 1)?text[143]:text[143];
+					suffix = (option_data[1] == (sbyte) 0)?text[142]:(option_data[1] == (sbyte) 1)?text[143]:text[143];
 				}
 				
 				// The row after the sound row is dropped from the displayed list, so the visible
@@ -318,9 +318,9 @@ namespace Bionic
 				// shortened list.
 				if (i != 2 - (gameSubState == 2?1:0))
 				{
-					Array.Copy(items, 0, arrayTemp, 0, items.Length);
-					arrayTemp[arrayTemp.Length - 1] = selectionItems[i] + sTemp;
-					items = arrayTemp;
+					Array.Copy(items, 0, longer, 0, items.Length);
+					longer[longer.Length - 1] = selectionItems[i] + suffix;
+					items = longer;
 				}
 			}
 			selectionItems = items;
