@@ -47,7 +47,7 @@ namespace Bionic
 	    
 	    private void resetTouchBoxes()
 		{
-		    for (int i = 0; i < 22; i++) {
+		    for (int i = 0; i < MAX_NUM_TOUCH; i++) {
 		        touchBoxLocX[i] = -1;
 		        touchBoxLocY[i] = -1;
 		        touchBoxSizeX[i] = 0;
@@ -72,7 +72,7 @@ namespace Bionic
 		{
 		    // Memory is checked before the collection, not after.
 		    checkMemory();
-		    System.GC.Collect();
+		    GC.Collect();
 		}
 		
 		private static String getAppProperty(String property)
@@ -122,16 +122,16 @@ namespace Bionic
 		    // setup font
 		    gameFont = new FennefenFont(TOTAL_NUM_FONTS);
 		    
-		    sbyte fontWeirdCharMode = 7;
-		    sbyte weirdChar = KEY_POUND;
-		    sbyte properties = 1;
-		    gameFont.addFont(FONT_MENU_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.fontlib", properties, fontWeirdCharMode, weirdChar, 56, 1);
+		    sbyte spaceWidth = 7;
+		    sbyte fontHeight = 11;
+		    sbyte charSpacing = 1;
+		    gameFont.addFont(FONT_MENU_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.fontlib", charSpacing, spaceWidth, fontHeight, 56, 1);
 		    
-		    fontWeirdCharMode = 7;
-		    weirdChar = 16;
-		    sbyte letterSpacing = 120;
-		    properties = -1;
-		    gameFont.addFont(FONT_TITLE_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.BCTitleFont", properties, fontWeirdCharMode, weirdChar, letterSpacing, 0);
+		    spaceWidth = 7;
+		    fontHeight = 16;
+		    sbyte rowWidth = 120;
+		    charSpacing = -1;
+		    gameFont.addFont(FONT_TITLE_FONT, RESOURCE_PREFIX + PROJECT_PREFIX + "Font.BCTitleFont", charSpacing, spaceWidth, fontHeight, rowWidth, 0);
 		    
 		    // Applied right after the fonts are added and before the off-screen buffers are
 		    // created.
@@ -148,7 +148,7 @@ namespace Bionic
 		    image_data = new CCImage[160];
 
 		    // Tables that the game fills in as it runs; the save stays blank until one is read.
-		    spr = Utilities.create2DJaggedIntegerArray(136, KEY_FIRE);
+		    spr = Utilities.create2DJaggedIntegerArray(136, 20);
 		    spr_disp = new int[136];
 		    item_list = Utilities.create2DJaggedSByteArray(4, 5);
 		    stage_flg = new sbyte[20];
@@ -176,8 +176,8 @@ namespace Bionic
 		    
 		    // load text
 		    loadLanguages();
-		    bootText = new string[KEY_RIGHT];
-		    loadText(bootText, "boot.txt", 1, KEY_RIGHT);
+		    bootText = new string[BootConstants.ITEM_COUNT];
+		    loadText(bootText, "boot.txt", BootConstants.LOCALE_COUNT, BootConstants.ITEM_COUNT);
 		    warningString = new string[1];
 		    for (int i = 0; i < warningString.Length; i++) {
 		        // Warning text is taken from boot text entry 13, so boot.txt must hold at least 14
@@ -287,20 +287,20 @@ namespace Bionic
 		public void  loadLanguages()
 		{
 		    System.IO.Stream stream = null;
-		    languages = new System.String[1];
+		    languages = new string[1];
 		    try {
 		        stream = getResourceAsStream("all.txt");
 		        DataInputStream ds = new DataInputStream(stream);
 		        for (int i = 0; i < 1; i++) {
 		            languages[i] = ds.readUTF();
 		        }
-		    } catch (System.Exception e) {
+		    } catch (Exception e) {
 		        print("loadLanguages "+e);
 		    } finally {
 		        if (stream != null) {
 		            try {
 		                stream.Close();
-		            } catch (System.Exception e) {
+		            } catch (Exception e) {
 		                print("loadLanguages - finally "+e);
 		            }
 		        }
@@ -554,7 +554,7 @@ namespace Bionic
 			                        prevGameState = nextGameState;
 			                        prevGameSubState = nextGameSubState;
 			                    }
-			                    if (nextGameState != KEY_STAR) {
+			                    if (nextGameState != GAMESTATE_LOADING) {
 			                        resumeSprite();
 			                    }
 			                    stopAllSound();
@@ -584,8 +584,8 @@ namespace Bionic
 			                    keys[7] = text[123];
 			                    keys[8] = text[124];
 			                    keys[9] = text[125];
-			                    keys[KEY_STAR] = text[126];
-			                    keys[KEY_POUND] = text[127];
+			                    keys[10] = text[126];
+			                    keys[11] = text[127];
 			                    keyLabels = keys;
 			                    lastKey0 = 0;
 			                    lastKey1 = 0;
@@ -671,13 +671,13 @@ namespace Bionic
 					    }
 
 				    }
-			        catch (System.Exception e)
+			        catch (Exception e)
 			        {
 			            print("run inner: "+e);
 			            alert("ERROR: "+e);
 			        }
 			    }
-		    } catch (System.Exception e) {
+		    } catch (Exception e) {
 		        print("run outer: "+e);
 		    }
 		}
@@ -718,7 +718,7 @@ namespace Bionic
 		            y_curr *= - 1;
 		            for (i = 0; i < warningString.Length; i++)
 		            {
-		                System.String[] lines = gameFont.splitString(warningString[i], getWidth(), FONT_MENU_FONT);
+		                string[] lines = gameFont.splitString(warningString[i], getWidth(), FONT_MENU_FONT);
 		                for (j = 0; j < lines.Length; j++)
 		                {
 		                    gameFont.drawString(g, lines[j], 0, getHeight() / 2 + y_curr, getWidth(), 8, FONT_MENU_FONT);
@@ -817,7 +817,7 @@ namespace Bionic
 		        // don't draw softkeys in landscape mode
 		        return;
 		    }
-		    int offset = KEY_STAR;
+		    int offset = 10;
 		    int leftX, leftY;
 		    int rightX, rightY;
 		    leftX = leftY = rightX = rightY = offset;
@@ -827,17 +827,17 @@ namespace Bionic
 		    int downOffset = 0;
 		    // During play the soft keys are raised and shifted inward by this offset.
 		    if (gameState == 2) {
-		        downOffset = KEY_STAR;
+		        downOffset = 10;
 		    }
 		    if (softLabels[0] != - 1)
 		    {
-		        g.drawImage(softKeyImages[softLabels[0]], downOffset, (scr_height + 1) - downOffset, KEY_RIGHT);
+		        g.drawImage(softKeyImages[softLabels[0]], downOffset, (scr_height + 1) - downOffset, 18);
 		    }
 		    if (softLabels[1] != - 1)
 		    {
 		        if (softLabels[1] == 4)
 		        {
-		            g.drawImage(softKeyImages[softLabels[1]], (scr_width + KEY_UP), (scr_height + 1) -downOffset, 34);
+		            g.drawImage(softKeyImages[softLabels[1]], (scr_width + 17), (scr_height + 1) -downOffset, 34);
 		        }
 		        else
 		        {
@@ -917,9 +917,9 @@ namespace Bionic
                 }
 		        
 		        if (bAutoFire) {
-		            g.drawImage(gunIcons[1], rightX, rightY, KEY_RIGHT);
+		            g.drawImage(gunIcons[1], rightX, rightY, 18);
 		        } else {
-		            g.drawImage(gunIcons[0], rightX, rightY, KEY_RIGHT);
+		            g.drawImage(gunIcons[0], rightX, rightY, 18);
 		        
 		        }
 		        if (player_wire != 0)
@@ -930,7 +930,7 @@ namespace Bionic
 		                vertGrappleState = 1;
 		            }
 		        }
-		        g.drawImage(grappleVerticalIcons[vertGrappleState], leftX, leftY, KEY_RIGHT);
+		        g.drawImage(grappleVerticalIcons[vertGrappleState], leftX, leftY, 18);
 		        
 		        touchBoxLocX[2] = rightX;
 		        touchBoxLocY[2] = rightY - gunIcons[0].Height;
@@ -992,13 +992,13 @@ namespace Bionic
             
             g.setClip(0, 0, scr_width, scr_height);
             g.setColor(0x00D1B15D);
-            gameFont.drawString(g, bootText[0], 0, scr_height / 2 - KEY_FIRE - gameFont.getHeight(0) * 2, scr_width, 8, FONT_MENU_FONT);
+            gameFont.drawString(g, bootText[0], 0, scr_height / 2 - 20 - gameFont.getHeight(0) * 2, scr_width, 8, FONT_MENU_FONT);
         }
         
         private void drawTitle() {
             g.setColor(0);
             g.fillRect(0, 0, scr_width, scr_height);
-            int menuImgOffset = 0x00C8D0A0;
+            int highlightColour = 0x00C8D0A0;
             if (titleIntro) {
                 // The intro reveals the title image left to right by clipping its width to
                 // introPercentage.
@@ -1025,7 +1025,7 @@ namespace Bionic
                     g.drawImage(titleAnim[2], scr_width/2, 0, 136);
                 }
                 if ((runCounter%(cntTemp*flashTemp+cntTemp/5*4)) > cntTemp*flashTemp+cntTemp/5*3) {
-                    menuImgOffset = 0x00EBF1C5;
+                    highlightColour = 0x00EBF1C5;
                 }
             }
             int titleScreenGap = scr_height - titleLogo.Height - 0x0002;
@@ -1033,13 +1033,13 @@ namespace Bionic
             int selectionPos = titleScreenGap - ((titleScreenGap-titleScreenImageHeight)/2);
             if (bLandscapeMode)
                 selectionPos = (scr_height / 2);
-            drawMenuSelection(selectionItems, 0, selectionPos, selectionIndex, 5, 0, 9868950, menuImgOffset);
-            sbyte cheatOffset = 0;
+            drawMenuSelection(selectionItems, 0, selectionPos, selectionIndex, 5, 0, 9868950, highlightColour);
+            sbyte logoTransform = 0;
             if (cheat) {
                 // With cheats on, the logo is drawn with transform 2 instead of 0.
-                cheatOffset = 2;
+                logoTransform = 2;
             }
-            g.drawRegion(titleLogo, 0, 0, titleLogo.Width, titleLogo.Height, cheatOffset, scr_width/2, scr_height - 0x0004, KEY_STAR);
+            g.drawRegion(titleLogo, 0, 0, titleLogo.Width, titleLogo.Height, logoTransform, scr_width/2, scr_height - 0x0004, 10);
         }
         
         private void drawOptions() {
@@ -1053,7 +1053,7 @@ namespace Bionic
             }
             // Centres the options list in the space between the header and the bottom soft-key
             // area.
-            int offset = (KEY_FIRE + gameFont.getHeight(FONT_MENU_FONT) + (scr_height - (KEY_FIRE + gameFont.getHeight(FONT_MENU_FONT) * 2) - 4)) / 2;
+            int offset = (20 + gameFont.getHeight(FONT_MENU_FONT) + (scr_height - (20 + gameFont.getHeight(FONT_MENU_FONT) * 2) - 4)) / 2;
             drawMenuSelection(selectionItems, 0, offset, selectionIndex, 5, 0, 9868950, 0x00C8D0A0);
         }
         
@@ -1061,7 +1061,7 @@ namespace Bionic
             drawGradient();
             g.setColor(0x00C8D0A0);
             drawMenuHeader(text[131]);
-            System.String[] lines = gameFont.splitString(dialogStr, scr_width - 6, FONT_MENU_FONT);
+            string[] lines = gameFont.splitString(dialogStr, scr_width - 6, FONT_MENU_FONT);
             int arrowHeight = softKeyImages[0].Height*36/100;
             int y = textBar.Height + 9 + 5 + 2;
             for (int i = 0; i < lines.Length; i++)
@@ -1118,7 +1118,7 @@ namespace Bionic
             drawGradient();
             g.setColor(0x00C8D0A0);
             drawMenuHeader(text[132]);
-            System.String[] lines = gameFont.splitString(aboutStr, scr_width, FONT_MENU_FONT);
+            string[] lines = gameFont.splitString(aboutStr, scr_width, FONT_MENU_FONT);
             int arrowHeight = softKeyImages[0].Height*36/100;
             int y = textBar.Height + 2 + 5 + 2 + 40;
             for (int i = 0; i < lines.Length; i++)
@@ -1129,7 +1129,7 @@ namespace Bionic
             }
             // The scrolling address appears only once the last page of text is reached.
             if (aboutScrollIndex >= aboutTotalLines - aboutMaxLines) {
-                gameFont.drawStringScrolled(g, "support@games.example", 0, y, scr_width, 8, FONT_MENU_FONT, runCounter, KEY_FIRE, 5);
+                gameFont.drawStringScrolled(g, "support@games.example", 0, y, scr_width, 8, FONT_MENU_FONT, runCounter, 20, 5);
             }
             resetClip();
             if (aboutScrollIndex != 0)

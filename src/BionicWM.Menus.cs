@@ -58,7 +58,7 @@ namespace Bionic
 						}
 						
 						this.stopAllSound();
-						this.playSound((sbyte) 8);
+						this.playSound(8);
 					}
 					
 					if (isTrgPressed(Key_DOWN))
@@ -71,7 +71,7 @@ namespace Bionic
 						}
 						
 						this.stopAllSound();
-						this.playSound((sbyte) 8);
+						this.playSound(8);
 					}
 					
 					if (isTrgPressed(Key_SEL) || isTrgPressed(Key_SOFT1))
@@ -95,7 +95,7 @@ namespace Bionic
 								player_exp = 0;
 								player_next_exp = 0;
 								
-								weapon_id = (sbyte) 0;
+								weapon_id = 0;
 								
 								// A fresh all-zero buffer is used only as a source of zeros. Five
 								// entries are cleared per item row and twenty per stage flag.
@@ -121,9 +121,9 @@ namespace Bionic
 								}
 								
 								
-								area_no = (sbyte) (0);
-								stage_no = (sbyte) 0;
-								event_no = (sbyte) 0;
+								area_no = 0;
+								stage_no = 0;
+								event_no = 0;
 								
 								
 								gameState = 21;
@@ -150,7 +150,7 @@ namespace Bionic
 									
 									// The weapon is not stored in the save, so it is always reset
 									// to the first weapon.
-									weapon_id = (sbyte) 0;
+									weapon_id = 0;
 									
 									i2 = 5;
 									
@@ -170,7 +170,7 @@ namespace Bionic
 									
 									
 									
-									area_no = (sbyte) (0);
+									area_no = 0;
 									
 									gameState = 3;
 									gameSubState = (sbyte) 0;
@@ -240,7 +240,7 @@ namespace Bionic
 						questionTitle = text[153];
 						questionStr = text[154];
 						
-						playSound((sbyte) 8);
+						playSound(8);
 						// The key is cleared here so the yes/no prompt just opened does not see
 						// the same press on its first frame.
 						iKeyState &= ~Key_SOFT2;
@@ -256,7 +256,7 @@ namespace Bionic
 							cheatIndex = 0;
 						}
 					}
-					else if (lastPressedKey != -11223)
+					else if (lastPressedKey != Canvas.KEY_NONE)
 					{
 						cheatIndex = (sbyte) (lastPressedKey == cheatKeys[0] ? 1 : 0);
 					}
@@ -302,15 +302,15 @@ namespace Bionic
 			
 			for (int i = 0; i < selectionItems.Length; i++)
 			{
-				string[] arrayTemp = new string[items.Length + 1];
-				string sTemp = "";
+				string[] longer = new string[items.Length + 1];
+				string suffix = "";
 				
 				// The sound row gets its on/off suffix appended. It is row 1 in the pause list and
 				// row 0 in the title list.
 				if (i == 1 - (gameSubState == 2?1:0))
 				{
 					// Any value other than 0 shows the same suffix as 1.
-					sTemp = (option_data[1] == (sbyte) 0)?text[142]:(option_data[1] == (sbyte) 1)?text[143]:text[143];
+					suffix = (option_data[1] == (sbyte) 0)?text[142]:(option_data[1] == (sbyte) 1)?text[143]:text[143];
 				}
 				
 				// The row after the sound row is dropped from the displayed list, so the visible
@@ -318,9 +318,9 @@ namespace Bionic
 				// shortened list.
 				if (i != 2 - (gameSubState == 2?1:0))
 				{
-					Array.Copy(items, 0, arrayTemp, 0, items.Length);
-					arrayTemp[arrayTemp.Length - 1] = selectionItems[i] + sTemp;
-					items = arrayTemp;
+					Array.Copy(items, 0, longer, 0, items.Length);
+					longer[longer.Length - 1] = selectionItems[i] + suffix;
+					items = longer;
 				}
 			}
 			selectionItems = items;
@@ -332,7 +332,7 @@ namespace Bionic
 				{
 					this.selectionIndex = (sbyte) (selectionItems.Length - 1);
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			if (isTrgPressed(Key_DOWN))
 			{
@@ -341,7 +341,7 @@ namespace Bionic
 				{
 					this.selectionIndex = (sbyte) 0;
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			
 			if (isTrgPressed(Key_SEL) || isTrgPressed(Key_SOFT1))
@@ -396,7 +396,7 @@ namespace Bionic
 							if (option_data[1] == (sbyte) 0)
 							{
 								
-								playSound((sbyte) 7);
+								playSound(7);
 							}
 							writeTimes(option_data, "option_data");
 							break;
@@ -515,7 +515,7 @@ namespace Bionic
 							if (option_data[1] == (sbyte) 0)
 							{
 								
-								playSound((sbyte) 7);
+								playSound(7);
 							}
 							writeTimes(option_data, "option_data");
 							break;
@@ -616,7 +616,7 @@ namespace Bionic
 					+ '⛽' + ".$$The Left soft key confirms your selection in the menu and grapples in game. The Right soft key function as back in the menu and bring up the menu in the game.");
 				
 				dialogTextWidth = (short)(scr_width - 6);
-				dialogHeight = (short)(scr_height - (softKeyHeight + textBar.Height + (9 + 2) + KEY_STAR + 4));
+				dialogHeight = (short)(scr_height - (softKeyHeight + textBar.Height + (9 + 2) + 10 + 4));
 				
 				dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
 				
@@ -677,7 +677,7 @@ namespace Bionic
 			
 			string[] splitAbout = gameFont.splitString(aboutStr, scr_width, FONT_MENU_FONT);
 			int softKeyHeight = softKeyImages[0].Height * 36 / 100;
-			aboutTextHeight = scr_height - (textBar.Height + (2 * 20) + softKeyHeight + KEY_STAR + 8);
+			aboutTextHeight = scr_height - (textBar.Height + (2 * 20) + softKeyHeight + 10 + 8);
 			// One extra line is counted beyond the split text, giving room for a trailing blank.
 			aboutTotalLines = (sbyte) (splitAbout.Length + 1);
 			aboutMaxLines = (sbyte) (aboutTextHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
@@ -771,7 +771,7 @@ namespace Bionic
 				{
 					selectionIndex = (sbyte) (selectionItems.Length - 1);
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			
 			if (isTrgPressed(Key_DOWN))
@@ -780,7 +780,7 @@ namespace Bionic
 				{
 					selectionIndex = (sbyte) 0;
 				}
-				playSound((sbyte) 8);
+				playSound(8);
 			}
 			
 			if (isTrgPressed(Key_SEL) || isTrgPressed(Key_SOFT1))
@@ -954,7 +954,7 @@ namespace Bionic
 				}
 				if (prevGameState != 0)
 				{
-					playSound((sbyte) 8);
+					playSound(8);
 				}
 				this.runCounter = 0;
 			}
@@ -970,7 +970,7 @@ namespace Bionic
 				}
 				if (prevGameState != 0)
 				{
-					playSound((sbyte) 8);
+					playSound(8);
 				}
 				this.runCounter = 0;
 			}
@@ -991,7 +991,7 @@ namespace Bionic
 				
 				loadText(this.text, "all.txt", 1, 188);
 				
-				loadText(this.bootText, "boot.txt", 1, KEY_RIGHT);
+				loadText(this.bootText, "boot.txt", BootConstants.LOCALE_COUNT, BootConstants.ITEM_COUNT);
 				
 				
 				this.option_data[4] = this.languageSelected;
@@ -1072,7 +1072,7 @@ namespace Bionic
 				
 				case 1: 
 					// Pads single-digit stage numbers with a leading zero.
-					sNo = stage_no < KEY_STAR?"0":"";
+					sNo = stage_no < 10?"0":"";
 					
 					
 					dialogStr = dialogStr + text[148] + " " + sNo + stage_no + " " 
@@ -1108,11 +1108,11 @@ namespace Bionic
 					
 					
 					// Experience is capped at 300.
-					player_exp += KEY_STAR;
+					player_exp += 10;
 					if (player_exp > 300)
 					{
 						
-						player_exp = (short) 300;
+						player_exp = 300;
 					}
 					
 					
@@ -1120,7 +1120,7 @@ namespace Bionic
 					dialogTextWidth = (short) ((scr_width * 66 / 100) - 8);
 					// The text height is derived from the panel width, so the panel stays roughly
 					// square.
-					dialogHeight = (short) ((dialogTextWidth - 2) - 5 - 2 - KEY_STAR);
+					dialogHeight = (short) ((dialogTextWidth - 2) - 5 - 2 - 10);
 					
 					dialogMaxLines = (sbyte) (dialogHeight / (gameFont.getHeight(FONT_MENU_FONT) + 2));
 					
@@ -1160,7 +1160,7 @@ namespace Bionic
 							// Clearing stage 9 plays event 15 once before stage select.
 							if (stage_no == 9 && event_list[15][6] == 0)
 							{
-								event_no = (sbyte) 15;
+								event_no = 15;
 								gameState = 4;
 								gameSubState = (sbyte) 10;
 								prevGameState = 3;
@@ -1255,7 +1255,7 @@ namespace Bionic
 					}
 					
 					
-					i1 = (int) event_list[event_no][1];
+					i1 = event_list[event_no][1];
 					
 					
 					dialogStr = "";
@@ -1288,7 +1288,7 @@ namespace Bionic
 				case 2: 
 					if (event_no == 27)
 					{
-						weapon_id = (sbyte) 2;
+						weapon_id = 2;
 					}
 					
 					// i0 reaches the line count only after the dialogue is confirmed. Then a
@@ -1349,7 +1349,7 @@ namespace Bionic
 									
 									lastDialogImageId = event_list[event_no][2];
 								}
-								catch (System.Exception e)
+								catch (Exception e)
 								{
 									print("Failed to load dialog image: " + e);
 								}
@@ -1369,11 +1369,11 @@ namespace Bionic
 						// Event 30 uses the full width with no portrait.
 						if (event_no == 30)
 						{
-							dialogTextWidth = (short) ((scr_width) - KEY_STAR);
+							dialogTextWidth = (short) ((scr_width) - 10);
 						}
 						else
 						{
-							dialogTextWidth = (short) ((scr_width) - KEY_STAR - imageWidth);
+							dialogTextWidth = (short) ((scr_width) - 10 - imageWidth);
 						}
 						
 						string[] splitChat = gameFont.splitString(dialogStr, dialogTextWidth, FONT_MENU_FONT);
@@ -1387,7 +1387,7 @@ namespace Bionic
 						{
 							if (dialogNext || dialogMaxLines >= dialogTotalLines)
 							{
-								i0 += (int) event_list[event_no][1];
+								i0 += event_list[event_no][1];
 								gameSubState = (sbyte) 2;
 								dialogNext = false;
 							}
