@@ -381,7 +381,7 @@ namespace Bionic
 							i1 = enemy_list[i0][5];
 							if (i1 != 0)
 							{
-								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][KEY_SOFT1];
+								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][21];
 								spr[i1][SPR_IDX_PLUS_Y] = enemy_list[i0][22];
 							}
 						}
@@ -587,8 +587,8 @@ namespace Bionic
 								}
 
 								weapon_stat[i0][6] = player_dir;
-								weapon_stat[i0][2] = player_x + KEY_FIRE * i2;
-								weapon_stat[i0][4] = player_x + KEY_RIGHT * i2;
+								weapon_stat[i0][2] = player_x + 20 * i2;
+								weapon_stat[i0][4] = player_x + 18 * i2;
 
 								spr[SPR_IDX_WP_START + i0][0] = 1;
 
@@ -613,7 +613,7 @@ namespace Bionic
 								}
 								else
 								{
-									weapon_stat[i0][3] = player_y - KEY_SOFT1;
+									weapon_stat[i0][3] = player_y - 21;
 								}
 								weapon_stat[i0][5] = weapon_stat[i0][3];
 								weapon_stat[i0][7] = player_weapon[weapon_id][8];
@@ -785,7 +785,7 @@ namespace Bionic
 						case PL_ST_CLIMB: 	// 攻撃（鞭にぶら下がり静止時）
 							if (isPadPressed(key_up))
 							{
-								if (collisionMap(hook_x, hook_y - 15 - 30) == 1 && spr[91][8] <= KEY_FIRE && player_wire == (1 << 15))
+								if (collisionMap(hook_x, hook_y - 15 - 30) == 1 && spr[91][8] <= 20 && player_wire == (1 << 15))
 								{
 									player_stat = PL_ST_FALL;
 									player_wire = 0;
@@ -840,7 +840,7 @@ namespace Bionic
 						case PL_ST_DIE_1:
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 0;
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = 0;
-							if (player_cnt == KEY_STAR)
+							if (player_cnt == 10)
 							{
 								stopAllSound();
 								playSound(EasyPlayContext.SND_PLAYER_DEAD);
@@ -933,7 +933,7 @@ namespace Bionic
 										spr[SPR_IDX_WIRE][SPR_IDX_GIF_TYPE] = 35;
 									}
 									wire_no = 2 + player_dir;
-									player_img = KEY_POUND + player_dir;
+									player_img = 11 + player_dir;
 								}
 							}
 							if (wire_stat == 1)
@@ -1031,7 +1031,7 @@ namespace Bionic
 
 								if (wire_stat == 4)
 								{
-									player_img = KEY_UP + player_dir;
+									player_img = 17 + player_dir;
 									if (isTrgPressed(key_down))
 									{
 										player_wire = 0;
@@ -1068,7 +1068,7 @@ namespace Bionic
 											player_stat = 32;
 											player_wire = 1 << 15;
 										}
-										else if (spr[91][8] < KEY_FIRE)
+										else if (spr[91][8] < 20)
 										{
 											player_stat = 32;
 											player_wire = 1 << 15;
@@ -1076,16 +1076,16 @@ namespace Bionic
 										else
 										{
 											// Climbing moves 8 px per frame. When the remaining
-											// length drops under KEY_FIRE, the player and wire are
-											// pushed back so the wire is exactly KEY_FIRE.
+											// length drops under 20 px, the player and wire are
+											// pushed back so the wire is exactly 20 px.
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] -= 8;
 											spr[91][8] -= 8;
-											if (spr[91][8] < KEY_FIRE)
+											if (spr[91][8] < 20)
 											{
 												if (player_stat == 32)
 												{
-													spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += KEY_FIRE - spr[91][8];
-													spr[91][8] += KEY_FIRE - spr[91][8];
+													spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += 20 - spr[91][8];
+													spr[91][8] += 20 - spr[91][8];
 												}
 												player_stat = 32;
 												player_wire = 1 << 15;
@@ -1170,9 +1170,9 @@ namespace Bionic
 										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = hook_y + pl_roll[wire_cnt][3] * wire_len / 100 + pl_roll[wire_cnt][5];
 
 										// 巻き付き
-										if (wire_len <= KEY_FIRE)
+										if (wire_len <= 20)
 										{
-											if (wire_cnt == 3 || wire_cnt == KEY_STAR)
+											if (wire_cnt == 3 || wire_cnt == 10)
 											{
 												player_stat = PL_ST_CLIMB;
 												player_wire = 1 << 15;
@@ -1317,7 +1317,7 @@ namespace Bionic
 									if (x0 <= x3 && x1 >= x2 && y0 <= y3 && y1 >= y2)
 									{
 										// These specific hits (weapon 2 in area 15, weapon 3 in
-										// area KEY_RIGHT on type 34) remove the target and set
+										// area 18 on type 34) remove the target and set
 										// stage flag bit 2.
 										if (area_no == 15 && weapon_stat[i1][0] == 2 && enemy_list[i0][2] == 34)
 										{
@@ -1326,7 +1326,7 @@ namespace Bionic
 											stage_flg[stage_no] |= 0x0004;
 										}
 
-										if (area_no == KEY_RIGHT && weapon_stat[i1][0] == 3 && enemy_list[i0][2] == 34)
+										if (area_no == 18 && weapon_stat[i1][0] == 3 && enemy_list[i0][2] == 34)
 										{
 											enemy_list[i0][0] = 0;
 											spr[enemy_list[i0][4]][0] = 0;
@@ -1371,7 +1371,7 @@ namespace Bionic
 													spr[SPR_IDX_WP_START + i1][0] = 0;
 												}
 												enemy_list[i0][ENEMY_LIST_LIFE] -= player_weapon[weapon_stat[i1][0]][0];
-												enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+												enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 												enemy_list[i0][3] = 256;
 
 												if (enemy_list[i0][ENEMY_LIST_LIFE] <= 0)
@@ -1381,7 +1381,7 @@ namespace Bionic
 													// knock-back arc away from the shot.
 													if (enemy_list[i0][2] == 22)
 													{
-														enemy_list[i0][KEY_STAR] = q;
+														enemy_list[i0][10] = q;
 													}
 													else
 													{
@@ -1390,7 +1390,7 @@ namespace Bionic
 														{
 															spr[enemy_list[i0][4]][15] = -400;
 															spr[enemy_list[i0][4]][14] = 300 * (q * 2 - 1);
-															enemy_list[i0][KEY_STAR] = 1 - q;
+															enemy_list[i0][10] = 1 - q;
 															moveSpriteXY(enemy_list[i0][4]);
 														}
 													}
@@ -1420,13 +1420,13 @@ namespace Bionic
 								if (enemy_list[i0][2] == 36)
 								{
 									// Type 36 with FIRE_STAT set acts as a platform: the player is
-									// placed KEY_SOFT1 above it.
+									// placed 21 px above it.
 									if (player_hp >= 0 && enemy_list[i0][FIRE_STAT] != 0)
 									{
 										player_fall = 1;
 										if (player_stat != PL_ST_CROUCH)
 											player_stat = PL_ST_STAND;
-										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - KEY_SOFT1;
+										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - 21;
 										player_y = spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y];
 									}
 								}
@@ -1472,7 +1472,7 @@ namespace Bionic
 												// 薙刀
 												if (player_stat == PL_ST_SWING || (player_wire == 1 << 16 && wire_stat == 4))
 												{
-													if (enemy_data[enemy_list[i0][2]][KEY_STAR] == 1)
+													if (enemy_data[enemy_list[i0][2]][10] == 1)
 													{
 														if (enemy_list[i0][3] == 256 || (enemy_list[i0][12] & 1) != 0)
 														{
@@ -1482,11 +1482,11 @@ namespace Bionic
 														{
 															enemy_list[i0][ENEMY_LIST_LIFE] -= 3;
 														}
-														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 														enemy_list[i0][3] = 256;
 														spr[enemy_list[i0][4]][15] = -400;
 														spr[enemy_list[i0][4]][14] = 300 * (player_dir * 2 - 1);
-														enemy_list[i0][KEY_STAR] = 1 - player_dir;
+														enemy_list[i0][10] = 1 - player_dir;
 														moveSpriteXY(enemy_list[i0][4]);
 														goto Continue;
 													}
@@ -1501,7 +1501,7 @@ namespace Bionic
 													}
 
 													// 鞭の焼いてくる炎
-													if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 0 && (enemy_list[i0][9] - KEY_STAR) < player_y && enemy_list[i0][3] != 4 && enemy_list[i0][3] != 1024)
+													if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 0 && (enemy_list[i0][9] - 10) < player_y && enemy_list[i0][3] != 4 && enemy_list[i0][3] != 1024)
 													{
 														wireCut();
 														if (pow_use == 0)
@@ -1513,7 +1513,7 @@ namespace Bionic
 														}
 														if (player_hp >= 0)
 														{
-															player_inv = KEY_STAR;
+															player_inv = 10;
 															player_dir = 0;
 															player_cnt = 1;
 
@@ -1525,7 +1525,7 @@ namespace Bionic
 															{
 																spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 2;
 															}
-															spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - KEY_SOFT1;
+															spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - 21;
 														}
 													}
 
@@ -1580,7 +1580,7 @@ namespace Bionic
 													{
 														if (enemy_list[i0][2] == 36)
 														{
-															player_inv = KEY_FIRE;
+															player_inv = 20;
 															player_cnt = 5;
 															player_dir = 0;
 															spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
@@ -1600,19 +1600,19 @@ namespace Bionic
 													// 鞭攻撃
 													if (player_stat == 8 || (player_wire == 1 << 16 && wire_stat == 4))
 													{
-														if (item_list[ITEM_LIST_TYPE_VOLATILE][3] != 0 && enemy_data[enemy_list[i0][2]][KEY_STAR] == 0)
+														if (item_list[ITEM_LIST_TYPE_VOLATILE][3] != 0 && enemy_data[enemy_list[i0][2]][10] == 0)
 														{
 															if (enemy_list[i0][3] != 256 && (enemy_list[i0][12] & 1) == 0)
 															{
 																enemy_list[i0][ENEMY_LIST_LIFE] -= 3;
-																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 																enemy_list[i0][3] = 256;
 
 																if (enemy_list[i0][2] == 3 || enemy_list[i0][2] == 14)
 																{
 																	spr[enemy_list[i0][4]][15] = -400;
 																	spr[enemy_list[i0][4]][14] = 300 * (player_dir * 2 - 1);
-																	enemy_list[i0][KEY_STAR] = 1 - player_dir;
+																	enemy_list[i0][10] = 1 - player_dir;
 																	moveSpriteXY(enemy_list[i0][4]);
 																}
 															}
@@ -1639,7 +1639,7 @@ namespace Bionic
 																player_stat = PL_ST_PARAFALL;
 																spr[enemy_list[i0][4]][14] = 0;
 																spr[enemy_list[i0][4]][15] = 0;
-																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 																enemy_list[i0][3] = 256;
 																spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 																spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (player_dir * 2 - 1);
@@ -1667,16 +1667,16 @@ namespace Bionic
 													{
 														if (player_stat == 8)
 														{
-															if (enemy_data[enemy_list[i0][2]][KEY_STAR] == 2)
+															if (enemy_data[enemy_list[i0][2]][10] == 2)
 															{
 																player_hp--;
-																player_inv = KEY_FIRE;
+																player_inv = 20;
 															}
 														}
 														else
 														{
 															player_hp--;
-															player_inv = KEY_FIRE;
+															player_inv = 20;
 														}
 													}
 													wireCut();
@@ -1771,7 +1771,7 @@ namespace Bionic
 														}
 
 														gameState = 4;
-														gameSubState = KEY_STAR;
+														gameSubState = 10;
 														offSprite();
 														return;
 													}
@@ -2012,7 +2012,7 @@ namespace Bionic
 										player_hp = -1;
 										player_cnt = 5;
 										vibrate(100);
-										player_inv = KEY_FIRE;
+										player_inv = 20;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (enemy_wp[i0][6] * 2 - 1);
 										player_dir = 1 - enemy_wp[i0][6];
@@ -2046,7 +2046,7 @@ namespace Bionic
 										player_hp--;
 										player_cnt = 5;
 										vibrate(100);
-										player_inv = KEY_FIRE;
+										player_inv = 20;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (enemy_wp[i0][6] * 2 - 1);
 										player_dir = 1 - enemy_wp[i0][6];
@@ -2202,7 +2202,7 @@ namespace Bionic
 							wireCut();
 							spr[SPR_IDX_PLAYER][SPR_IDX_VISIBLE] = 2;
 							player_stat = PL_ST_DIE_1;
-							player_cnt = KEY_STAR;
+							player_cnt = 10;
 							player_fall_dead = 1;
 						}
 
@@ -2232,7 +2232,7 @@ namespace Bionic
 					{
 						if ((player_wire != (1 << 16)) || (wire_stat != 4))
 						{
-							spr[SPR_IDX_PLAYER][2] = KEY_STAR;
+							spr[SPR_IDX_PLAYER][2] = 10;
 
 							spr[SPR_IDX_PLAYER][7] = image_data[spr[SPR_IDX_PLAYER][4]].Width / SPR_HALF_ZOOM;
 							i0 = image_data[spr[SPR_IDX_PLAYER][4]].Height / SPR_HALF_ZOOM - (spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 630);
@@ -2319,7 +2319,7 @@ namespace Bionic
 								player_cnt = 0;
 								spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 0;
 								spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = 0;
-								spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += KEY_STAR;
+								spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += 10;
 							}
 						}
 
@@ -2351,7 +2351,7 @@ namespace Bionic
 						{
 							wireCut();
 							player_stat = PL_ST_DIE_1;
-							player_cnt = KEY_STAR;
+							player_cnt = 10;
 						}
 						else
 						{
@@ -2367,7 +2367,7 @@ namespace Bionic
 							}
 							player_cnt = 5;
 							vibrate(100);
-							player_inv = KEY_FIRE;
+							player_inv = 20;
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (1 - player_dir * 2);
 							moveSpriteXY(SPR_IDX_PLAYER);
@@ -2416,7 +2416,7 @@ namespace Bionic
 									{
 										wireCut();
 										player_stat = PL_ST_DIE_1;
-										player_cnt = KEY_STAR;
+										player_cnt = 10;
 									}
 									else if ((player_stat & (PL_ST_STAND | PL_ST_ATTACK | PL_ST_JUMP | PL_ST_DAMAGE | PL_ST_PARAFALL)) != 0)
 									{
@@ -2497,7 +2497,7 @@ namespace Bionic
 
 						event_no = 46;
 						gameState = 4;
-						gameSubState = KEY_STAR;
+						gameSubState = 10;
 						prevGameState = 9;
 						prevGameSubState = 0;
 						stopAllSound();
@@ -2735,16 +2735,16 @@ namespace Bionic
 												if (player_wire == 1 << 14)
 												{
 													// An extending wire stuns enemies that have column
-													// KEY_POUND set and are not already flagged dead. It
+													// 11 set and are not already flagged dead. It
 													// always retracts on contact.
-													if ((enemy_list[i0][12] & 1) == 0 && enemy_data[enemy_list[i0][2]][KEY_POUND] != 0)
+													if ((enemy_list[i0][12] & 1) == 0 && enemy_data[enemy_list[i0][2]][11] != 0)
 													{
-														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 														enemy_list[i0][3] = 256;
 														spr[enemy_list[i0][4]][15] = -400;
 														spr[enemy_list[i0][4]][12] -= 4;
 														spr[enemy_list[i0][4]][14] = 300 * (q * 2 - 1);
-														enemy_list[i0][KEY_STAR] = 1 - q;
+														enemy_list[i0][10] = 1 - q;
 														moveSpriteXY(enemy_list[i0][4]);
 													}
 
@@ -2826,7 +2826,7 @@ namespace Bionic
 									{
 										if (spr[i3][14] == 0)
 										{
-											v = enemy_list[i0][KEY_STAR];
+											v = enemy_list[i0][10];
 										}
 										else if (spr[i3][14] < 0)
 										{
@@ -2888,7 +2888,7 @@ namespace Bionic
 								{
 									// 2840 is bits 3, 4, 8, 9 and 11. In those states enemies fall
 									// with +200 per frame up to 800, and horizontal speed decays
-									// by KEY_STAR toward ±10.
+									// by 10 toward ±10.
 									if ((enemy_list[i0][3] & 2840) != 0)
 									{
 										spr[i3][15] += 200;
@@ -2900,7 +2900,7 @@ namespace Bionic
 										{
 											if (spr[i3][14] < 0)
 											{
-												spr[i3][14] += KEY_STAR;
+												spr[i3][14] += 10;
 												if (spr[i3][14] > -10)
 												{
 													spr[i3][14] = -10;
@@ -2908,10 +2908,10 @@ namespace Bionic
 											}
 											else
 											{
-												spr[i3][14] -= KEY_STAR;
-												if (spr[i3][14] < KEY_STAR)
+												spr[i3][14] -= 10;
+												if (spr[i3][14] < 10)
 												{
-													spr[i3][14] = KEY_STAR;
+													spr[i3][14] = 10;
 												}
 											}
 										}
@@ -2919,11 +2919,11 @@ namespace Bionic
 									else
 									{
 										// Other enemies over air enter state 128 (falling) and
-										// drop KEY_STAR px.
+										// drop 10 px.
 										enemy_list[i0][3] = 128;
 										spr[i3][14] = 0;
 										spr[i3][15] = 0;
-										spr[i3][12] += KEY_STAR;
+										spr[i3][12] += 10;
 									}
 
 									x1 = (spr[i3][SPR_IDX_PLUS_X] - enemy_data[enemy_list[i0][2]][3]) / TW;
@@ -2947,7 +2947,7 @@ namespace Bionic
 
 									if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 1)
 									{
-										spr[SPR_IDX_PLAYER][12] = spr[i3][12] - KEY_SOFT1;
+										spr[SPR_IDX_PLAYER][12] = spr[i3][12] - 21;
 									}
 								}
 
@@ -2971,12 +2971,12 @@ namespace Bionic
 
 										if (enemy_list[i0][3] == 256)
 										{
-											if (enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] != KEY_STAR)
+											if (enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] != 10)
 											{
 												if (enemy_list[i0][ENEMY_LIST_LIFE] <= 0)
 												{
 													enemy_list[i0][3] = 512;
-													enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+													enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 												}
 												else
 												{
@@ -3010,7 +3010,7 @@ namespace Bionic
 
 										if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 1)
 										{
-											spr[SPR_IDX_PLAYER][12] = spr[i3][12] - KEY_SOFT1;
+											spr[SPR_IDX_PLAYER][12] = spr[i3][12] - 21;
 										}
 									}
 
@@ -3045,12 +3045,12 @@ namespace Bionic
 						// ノーマル
 						case 1:
 							// Horizontal dead zone is 107 to 133 px on screen, and the vertical
-							// target is 150 px. Each frame scrolls at most KEY_STAR px.
+							// target is 150 px. Each frame scrolls at most 10 px.
 							if (x1 > 133)
 							{
-								if (x1 - 133 > KEY_STAR)
+								if (x1 - 133 > 10)
 								{
-									map_x += KEY_STAR;
+									map_x += 10;
 								}
 								else
 								{
@@ -3061,7 +3061,7 @@ namespace Bionic
 							{
 								if (x1 - 107 < -10)
 								{
-									map_x -= KEY_STAR;
+									map_x -= 10;
 								}
 								else
 								{
@@ -3070,9 +3070,9 @@ namespace Bionic
 							}
 							if (y1 > 150)
 							{
-								if (y1 - 150 > KEY_STAR)
+								if (y1 - 150 > 10)
 								{
-									map_y += KEY_STAR;
+									map_y += 10;
 								}
 								else
 								{
@@ -3083,7 +3083,7 @@ namespace Bionic
 							{
 								if (y1 - 150 < -10)
 								{
-									map_y -= KEY_STAR;
+									map_y -= 10;
 								}
 								else
 								{
@@ -3097,9 +3097,9 @@ namespace Bionic
 							// 125 px zone.
 							if (x2 > 125)
 							{
-								if (x2 - 125 > KEY_STAR)
+								if (x2 - 125 > 10)
 								{
-									map_x += KEY_STAR;
+									map_x += 10;
 								}
 								else
 								{
@@ -3108,9 +3108,9 @@ namespace Bionic
 							}
 							if (x2 < 115)
 							{
-								if (115 - x2 > KEY_STAR)
+								if (115 - x2 > 10)
 								{
-									map_x -= KEY_STAR;
+									map_x -= 10;
 								}
 								else
 								{
@@ -3212,7 +3212,7 @@ namespace Bionic
 
 							if (i1 != 0)
 							{
-								enemy_list[i0][KEY_SOFT1] = spr[i1][SPR_IDX_PLUS_X];
+								enemy_list[i0][21] = spr[i1][SPR_IDX_PLUS_X];
 								enemy_list[i0][22] = spr[i1][SPR_IDX_PLUS_Y];
 							}
 						}
@@ -3259,7 +3259,7 @@ namespace Bionic
 
 							if (i1 != 0)
 							{
-								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][KEY_SOFT1] - map_x;
+								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][21] - map_x;
 								spr[i1][SPR_IDX_PLUS_Y] = enemy_list[i0][22] - map_y;
 							}
 						}
@@ -3321,7 +3321,7 @@ namespace Bionic
 									{
 										wireCut();
 										player_stat = PL_ST_DIE_1;
-										player_cnt = KEY_STAR;
+										player_cnt = 10;
 										player_fall_dead = 1;
 									}
 									limit_time = 60;
