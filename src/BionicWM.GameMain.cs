@@ -970,7 +970,7 @@ namespace Bionic
 						case 1 << 15:
 							// Stat 8 is PL_ST_SWING: while swinging, the anchored wire ignores
 							// input here.
-							if (player_stat != 8)
+							if (player_stat != PL_ST_SWING)
 							{
 								if (wire_stat == 2)
 								{
@@ -1055,7 +1055,7 @@ namespace Bionic
 							break;
 						// 鞭地面固定解除アニメーション
 						case 1 << 16:
-							if (player_stat != 8)
+							if (player_stat != PL_ST_SWING)
 							{
 								switch (wire_stat)
 								{
@@ -1065,12 +1065,12 @@ namespace Bionic
 
 										if ((hit & (1 << 1)) != 0)
 										{
-											player_stat = 32;
+											player_stat = PL_ST_CLIMB;
 											player_wire = 1 << 15;
 										}
 										else if (spr[91][8] < 20)
 										{
-											player_stat = 32;
+											player_stat = PL_ST_CLIMB;
 											player_wire = 1 << 15;
 										}
 										else
@@ -1082,12 +1082,12 @@ namespace Bionic
 											spr[91][8] -= 8;
 											if (spr[91][8] < 20)
 											{
-												if (player_stat == 32)
+												if (player_stat == PL_ST_CLIMB)
 												{
 													spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += 20 - spr[91][8];
 													spr[91][8] += 20 - spr[91][8];
 												}
-												player_stat = 32;
+												player_stat = PL_ST_CLIMB;
 												player_wire = 1 << 15;
 											}
 										}
@@ -1454,7 +1454,7 @@ namespace Bionic
 
 									// The player hit box is 14 px wide and 28 px tall, or 13 px
 									// tall when crouching (stat 4).
-									if (player_stat == 4)
+									if (player_stat == PL_ST_CROUCH)
 									{
 										i2 = 13;
 									}
@@ -1543,7 +1543,7 @@ namespace Bionic
 															moveSpriteXY(SPR_IDX_PLAYER);
 														}
 
-														if (player_stat != 4)
+														if (player_stat != PL_ST_CROUCH)
 														{
 															player_stat = PL_ST_STAND;
 														}
@@ -1598,7 +1598,7 @@ namespace Bionic
 													i1 = 0; // ゲートを開けれないように
 
 													// 鞭攻撃
-													if (player_stat == 8 || (player_wire == 1 << 16 && wire_stat == 4))
+													if (player_stat == PL_ST_SWING || (player_wire == 1 << 16 && wire_stat == 4))
 													{
 														if (item_list[ITEM_LIST_TYPE_VOLATILE][3] != 0 && enemy_data[enemy_list[i0][2]][10] == 0)
 														{
@@ -1665,7 +1665,7 @@ namespace Bionic
 													// 敵ダメージ処理
 													if (enemy_data[enemy_list[i0][2]][12] == 1)
 													{
-														if (player_stat == 8)
+														if (player_stat == PL_ST_SWING)
 														{
 															if (enemy_data[enemy_list[i0][2]][10] == 2)
 															{
@@ -1713,7 +1713,7 @@ namespace Bionic
 											case 2:
 												// Doors react only while standing (stat 1) and on a
 												// fresh up press.
-												if (player_stat != 1 || !isTrgPressed(key_up))
+												if (player_stat != PL_ST_STAND || !isTrgPressed(key_up))
 												{
 													goto Continue;
 												}
@@ -1908,7 +1908,7 @@ namespace Bionic
 						bool bAccessHintShown = false;
 						int eventWhipHint;
 
-						if (player_wire != 0 && player_wire != 1 << 14 && player_stat != 4)
+						if (player_wire != 0 && player_wire != 1 << 14 && player_stat != PL_ST_CROUCH)
 						{
 							bWhipHintShown = true;
 						}
@@ -1918,7 +1918,7 @@ namespace Bionic
 						// alive until the whip is used.
 						if (map_x > 850 && player_dir == 1 && enemy_list[2][ENEMY_LIST_LIFE] > 0)
 						{
-							if (player_stat == 4)
+							if (player_stat == PL_ST_CROUCH)
 							{
 								if (enemy_list[2][ENEMY_LIST_LIFE] > 2)
 								{
@@ -1992,7 +1992,7 @@ namespace Bionic
 							if (enemy_wp[i0][1] != 0)
 							{
 								i2 = 30;
-								if (player_stat == 4)
+								if (player_stat == PL_ST_CROUCH)
 								{
 									i2 = 15;
 								}
@@ -2143,7 +2143,7 @@ namespace Bionic
 
 					// During a swing a wall hit (bit 1) in the two tiles ahead cuts the wire and
 					// throws the player back.
-					if (player_stat == 8 || (player_wire == 1 << 16 && wire_stat == 4))
+					if (player_stat == PL_ST_SWING || (player_wire == 1 << 16 && wire_stat == 4))
 					{
 						if ((hit & (1 << 1)) != 0)
 						{
@@ -2161,7 +2161,7 @@ namespace Bionic
 					{
 						hit |= collisionMap(x1, y1 + TH);
 
-						if ((hit & (1 << 1)) != 0 && player_stat != 32)
+						if ((hit & (1 << 1)) != 0 && player_stat != PL_ST_CLIMB)
 						{
 							// Against a bit 1 wall the player is pushed out. If the tile behind is
 							// air and the current one is type 2, the player is pushed one tile
@@ -2228,7 +2228,7 @@ namespace Bionic
 					}
 
 					// 梯子を上から確認・鞭に掛かっている場合は除く
-					if (((hit & (1 << 7)) != 0) && ((player_stat & (1 << 3)) == 0))
+					if (((hit & (1 << 7)) != 0) && ((player_stat & PL_ST_SWING) == 0))
 					{
 						if ((player_wire != (1 << 16)) || (wire_stat != 4))
 						{
@@ -2251,7 +2251,7 @@ namespace Bionic
 							}
 							else
 							{
-								if (player_stat == 2)
+								if (player_stat == PL_ST_WALK)
 								{
 									spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 300 * (player_dir * 2 - 1);
 								}
@@ -3026,7 +3026,7 @@ namespace Bionic
 						}
 					}
 
-					if (wire_roll_end != 0 && player_stat != 8)
+					if (wire_roll_end != 0 && player_stat != PL_ST_SWING)
 					{
 						player_wire = 0;
 						spr[SPR_IDX_WIRE][0] = 0;
@@ -3335,7 +3335,7 @@ namespace Bionic
 					{
 						// Pause only opens from the running game state and not while the player is
 						// dying (512).
-						if (gameState == 2 && gameSubState == 3 && player_stat != 512)
+						if (gameState == GAME_STATE_GAME && gameSubState == 3 && player_stat != PL_ST_DIE_1)
 						{
 							prevGameState = gameState;
 							prevGameSubState = gameSubState;
