@@ -729,7 +729,7 @@ namespace Bionic
 
 							if (pl_swing[wire_cnt][0] < 39)
 							{
-								spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[91][7] + 3;
+								spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[SPR_IDX_WIRE][7] + 3;
 							}
 							else
 							{
@@ -785,7 +785,7 @@ namespace Bionic
 						case PL_ST_CLIMB: 	// 攻撃（鞭にぶら下がり静止時）
 							if (isPadPressed(key_up))
 							{
-								if (collisionMap(hook_x, hook_y - 15 - 30) == 1 && spr[91][8] <= 20 && player_wire == (1 << 15))
+								if (collisionMap(hook_x, hook_y - 15 - 30) == 1 && spr[SPR_IDX_WIRE][8] <= 20 && player_wire == (1 << 15))
 								{
 									player_stat = PL_ST_FALL;
 									player_wire = 0;
@@ -1043,7 +1043,7 @@ namespace Bionic
 										swing_frm = 1;
 										// The swing length is a percentage of the diagonal sprite
 										// height: 39 px of height maps to 57%.
-										wire_len = spr[91][8] * 57 / 39;
+										wire_len = spr[SPR_IDX_WIRE][8] * 57 / 39;
 									}
 									else if (isTrgPressed(key_wire | key_up))
 									{
@@ -1068,7 +1068,7 @@ namespace Bionic
 											player_stat = PL_ST_CLIMB;
 											player_wire = 1 << 15;
 										}
-										else if (spr[91][8] < 20)
+										else if (spr[SPR_IDX_WIRE][8] < 20)
 										{
 											player_stat = PL_ST_CLIMB;
 											player_wire = 1 << 15;
@@ -1079,13 +1079,13 @@ namespace Bionic
 											// length drops under 20 px, the player and wire are
 											// pushed back so the wire is exactly 20 px.
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] -= 8;
-											spr[91][8] -= 8;
-											if (spr[91][8] < 20)
+											spr[SPR_IDX_WIRE][8] -= 8;
+											if (spr[SPR_IDX_WIRE][8] < 20)
 											{
 												if (player_stat == PL_ST_CLIMB)
 												{
-													spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += 20 - spr[91][8];
-													spr[91][8] += 20 - spr[91][8];
+													spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += 20 - spr[SPR_IDX_WIRE][8];
+													spr[SPR_IDX_WIRE][8] += 20 - spr[SPR_IDX_WIRE][8];
 												}
 												player_stat = PL_ST_CLIMB;
 												player_wire = 1 << 15;
@@ -1100,37 +1100,37 @@ namespace Bionic
 											// width and stops at 15 px. Facing right also shifts
 											// the hook side (columns 9 and 5) to keep the far end
 											// fixed.
-											if (spr[91][7] < 15)
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
 												wire_roll_end = 1;
 												break;
 											}
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 8;
-											spr[91][7] -= 8;
-											if (spr[91][7] < 15)
+											spr[SPR_IDX_WIRE][7] -= 8;
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
-												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 15 - spr[91][7];
-												spr[91][7] += 15 - spr[91][7];
+												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][7] += 15 - spr[SPR_IDX_WIRE][7];
 												wire_roll_end = 1;
 											}
 										}
 										else
 										{
-											if (spr[91][7] < 15)
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
 												wire_roll_end = 1;
 												break;
 											}
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 8;
-											spr[91][9] += 8;
-											spr[91][5] += 8;
-											spr[91][7] -= 8;
-											if (spr[91][7] < 15)
+											spr[SPR_IDX_WIRE][9] += 8;
+											spr[SPR_IDX_WIRE][5] += 8;
+											spr[SPR_IDX_WIRE][7] -= 8;
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
-												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 15 - spr[91][7];
-												spr[91][9] -= 15 - spr[91][7];
-												spr[91][5] -= 15 - spr[91][7];
-												spr[91][7] += 15 - spr[91][7];
+												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][9] -= 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][5] -= 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][7] += 15 - spr[SPR_IDX_WIRE][7];
 												wire_roll_end = 1;
 											}
 										}
@@ -1158,7 +1158,7 @@ namespace Bionic
 										spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_Y] = 0;
 										if (pl_roll[wire_cnt][0] < 39)
 										{
-											spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[91][7] + 3;
+											spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[SPR_IDX_WIRE][7] + 3;
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] = hook_x + pl_roll[wire_cnt][2] * wire_len / 100;
 										}
 										else
