@@ -256,7 +256,7 @@ namespace Bionic
 						for (i1 = 0; i1 < enemy_data[i2][1]; i1++)
 						{
 							enemy_list[i0][2 + 2 + i1] = i3;
-							spr[i3][4] = enemy_data[i2][2];
+							spr[i3][SPR_IDX_GIF_TYPE] = enemy_data[i2][2];
 							i3++;
 						}
 					}
@@ -401,7 +401,7 @@ namespace Bionic
 
 						if (weapon_stat[i0][1] != 0)
 						{
-							spr[i1][0] = 1;
+							spr[i1][SPR_IDX_VISIBLE] = 1;
 						}
 
 						// A lifetime of -1 means the shot never expires on its own; any other
@@ -413,10 +413,10 @@ namespace Bionic
 							if (weapon_stat[i0][7] <= 0)
 							{
 								weapon_stat[i0][1] = 0;
-								spr[i1][0] = 0;
+								spr[i1][SPR_IDX_VISIBLE] = 0;
 							}
 						}
-						spr[i1][4] = player_weapon[i2][1 + weapon_stat[i0][6]];
+						spr[i1][SPR_IDX_GIF_TYPE] = player_weapon[i2][1 + weapon_stat[i0][6]];
 						spr[i1][SPR_IDX_GIF_OFFSET_X] = player_weapon[i2][3];
 						spr[i1][SPR_IDX_GIF_OFFSET_Y] = player_weapon[i2][4];
 
@@ -590,7 +590,7 @@ namespace Bionic
 								weapon_stat[i0][2] = player_x + 20 * i2;
 								weapon_stat[i0][4] = player_x + 18 * i2;
 
-								spr[SPR_IDX_WP_START + i0][0] = 1;
+								spr[SPR_IDX_WP_START + i0][SPR_IDX_VISIBLE] = 1;
 
 								if (weapon_id == 4)
 								{
@@ -1122,13 +1122,13 @@ namespace Bionic
 												break;
 											}
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 8;
-											spr[SPR_IDX_WIRE][9] += 8;
+											spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] += 8;
 											spr[SPR_IDX_WIRE][5] += 8;
 											spr[SPR_IDX_WIRE][7] -= 8;
 											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
 												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 15 - spr[SPR_IDX_WIRE][7];
-												spr[SPR_IDX_WIRE][9] -= 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] -= 15 - spr[SPR_IDX_WIRE][7];
 												spr[SPR_IDX_WIRE][5] -= 15 - spr[SPR_IDX_WIRE][7];
 												spr[SPR_IDX_WIRE][7] += 15 - spr[SPR_IDX_WIRE][7];
 												wire_roll_end = 1;
@@ -1322,14 +1322,14 @@ namespace Bionic
 										if (area_no == 15 && weapon_stat[i1][0] == 2 && enemy_list[i0][2] == 34)
 										{
 											enemy_list[i0][0] = 0;
-											spr[enemy_list[i0][4]][0] = 0;
+											spr[enemy_list[i0][4]][SPR_IDX_VISIBLE] = 0;
 											stage_flg[stage_no] |= 0x0004;
 										}
 
 										if (area_no == 18 && weapon_stat[i1][0] == 3 && enemy_list[i0][2] == 34)
 										{
 											enemy_list[i0][0] = 0;
-											spr[enemy_list[i0][4]][0] = 0;
+											spr[enemy_list[i0][4]][SPR_IDX_VISIBLE] = 0;
 											stage_flg[stage_no] |= 0x0004;
 										}
 
@@ -1368,7 +1368,7 @@ namespace Bionic
 												if (player_weapon[weapon_stat[i1][0]][5] == 0 || enemy_list[i0][2] == 42)
 												{
 													weapon_stat[i1][1] = 0;
-													spr[SPR_IDX_WP_START + i1][0] = 0;
+													spr[SPR_IDX_WP_START + i1][SPR_IDX_VISIBLE] = 0;
 												}
 												enemy_list[i0][ENEMY_LIST_LIFE] -= player_weapon[weapon_stat[i1][0]][0];
 												enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
@@ -1388,8 +1388,8 @@ namespace Bionic
 														enemy_list[i0][12] = 1;
 														if (enemy_list[i0][14] == 0)
 														{
-															spr[enemy_list[i0][4]][15] = -400;
-															spr[enemy_list[i0][4]][14] = 300 * (q * 2 - 1);
+															spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+															spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (q * 2 - 1);
 															enemy_list[i0][10] = 1 - q;
 															moveSpriteXY(enemy_list[i0][4]);
 														}
@@ -1484,8 +1484,8 @@ namespace Bionic
 														}
 														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 														enemy_list[i0][3] = 256;
-														spr[enemy_list[i0][4]][15] = -400;
-														spr[enemy_list[i0][4]][14] = 300 * (player_dir * 2 - 1);
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (player_dir * 2 - 1);
 														enemy_list[i0][10] = 1 - player_dir;
 														moveSpriteXY(enemy_list[i0][4]);
 														goto Continue;
@@ -1610,8 +1610,8 @@ namespace Bionic
 
 																if (enemy_list[i0][2] == 3 || enemy_list[i0][2] == 14)
 																{
-																	spr[enemy_list[i0][4]][15] = -400;
-																	spr[enemy_list[i0][4]][14] = 300 * (player_dir * 2 - 1);
+																	spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+																	spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (player_dir * 2 - 1);
 																	enemy_list[i0][10] = 1 - player_dir;
 																	moveSpriteXY(enemy_list[i0][4]);
 																}
@@ -1637,8 +1637,8 @@ namespace Bionic
 															else if ((enemy_list[i0][12] & 1) == 0)
 															{
 																player_stat = PL_ST_PARAFALL;
-																spr[enemy_list[i0][4]][14] = 0;
-																spr[enemy_list[i0][4]][15] = 0;
+																spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 0;
+																spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = 0;
 																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 																enemy_list[i0][3] = 256;
 																spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
@@ -2039,7 +2039,7 @@ namespace Bionic
 										}
 
 										enemy_wp[i0][1] = 0;
-										spr[SPR_IDX_EWS + i0][0] = 0;
+										spr[SPR_IDX_EWS + i0][SPR_IDX_VISIBLE] = 0;
 
 										wireCut();
 										player_stat = PL_ST_DAMAGE;
@@ -2075,7 +2075,7 @@ namespace Bionic
 							if (hit_t[0] != 1)
 							{
 								weapon_stat[i0][1] = 0;
-								spr[SPR_IDX_WP_START + i0][0] = 0;
+								spr[SPR_IDX_WP_START + i0][SPR_IDX_VISIBLE] = 0;
 							}
 						}
 					}
@@ -2095,7 +2095,7 @@ namespace Bionic
 								if (hit_t[0] != 1)
 								{
 									enemy_wp[i0][1] = 0;
-									spr[SPR_IDX_EWS + i0][0] = 0;
+									spr[SPR_IDX_EWS + i0][SPR_IDX_VISIBLE] = 0;
 								}
 							}
 						}
@@ -2234,8 +2234,8 @@ namespace Bionic
 						{
 							spr[SPR_IDX_PLAYER][2] = 10;
 
-							spr[SPR_IDX_PLAYER][7] = image_data[spr[SPR_IDX_PLAYER][4]].Width / SPR_HALF_ZOOM;
-							i0 = image_data[spr[SPR_IDX_PLAYER][4]].Height / SPR_HALF_ZOOM - (spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 630);
+							spr[SPR_IDX_PLAYER][7] = image_data[spr[SPR_IDX_PLAYER][SPR_IDX_GIF_TYPE]].Width / SPR_HALF_ZOOM;
+							i0 = image_data[spr[SPR_IDX_PLAYER][SPR_IDX_GIF_TYPE]].Height / SPR_HALF_ZOOM - (spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 630);
 
 							if (i0 < 0)
 							{
@@ -2575,8 +2575,8 @@ namespace Bionic
 									}
 
 									i2 = wire_img_offset_idx[wire_no][0] + 40;
-									spr[SPR_IDX_WIRE][12] = wire_img_offset[i2 + 1] * wire_len / 100;
-									spr[SPR_IDX_WIRE][SPR_IDX_PLUS_X] = spr[SPR_IDX_WIRE][12] * (player_dir * -2 + 1) + (player_dir * 2 - 1) * 13;
+									spr[SPR_IDX_WIRE][SPR_IDX_PLUS_Y] = wire_img_offset[i2 + 1] * wire_len / 100;
+									spr[SPR_IDX_WIRE][SPR_IDX_PLUS_X] = spr[SPR_IDX_WIRE][SPR_IDX_PLUS_Y] * (player_dir * -2 + 1) + (player_dir * 2 - 1) * 13;
 									spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = wire_img_offset[i2 + 2] * wire_len / 100;
 									spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_Y] = wire_img_offset[i2 + 3] * wire_len / 100;
 
@@ -2662,7 +2662,7 @@ namespace Bionic
 							player_wire = 0;
 							wire_stat = 0;
 							wire_wait = 1;
-							spr[SPR_IDX_WIRE][0] = 0;
+							spr[SPR_IDX_WIRE][SPR_IDX_VISIBLE] = 0;
 						}
 					}
 
@@ -2741,9 +2741,9 @@ namespace Bionic
 													{
 														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 														enemy_list[i0][3] = 256;
-														spr[enemy_list[i0][4]][15] = -400;
-														spr[enemy_list[i0][4]][12] -= 4;
-														spr[enemy_list[i0][4]][14] = 300 * (q * 2 - 1);
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+														spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] -= 4;
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (q * 2 - 1);
 														enemy_list[i0][10] = 1 - q;
 														moveSpriteXY(enemy_list[i0][4]);
 													}
@@ -2824,11 +2824,11 @@ namespace Bionic
 								{
 									if ((enemy_data[enemy_list[i0][2]][8] & 1) != 0)
 									{
-										if (spr[i3][14] == 0)
+										if (spr[i3][SPR_IDX_VELOCITY_X] == 0)
 										{
 											v = enemy_list[i0][10];
 										}
-										else if (spr[i3][14] < 0)
+										else if (spr[i3][SPR_IDX_VELOCITY_X] < 0)
 										{
 											v = 0;
 										}
@@ -2839,7 +2839,7 @@ namespace Bionic
 										v = v * 2 - 1;
 
 										x1 = spr[i3][SPR_IDX_PLUS_X] + enemy_data[enemy_list[i0][2]][3] * v;
-										y1 = spr[i3][12] - TH;
+										y1 = spr[i3][SPR_IDX_PLUS_Y] - TH;
 
 										hit = collisionMap(x1, y1);
 										if (hit != 1)
@@ -2853,7 +2853,7 @@ namespace Bionic
 
 								x1 = (spr[i3][SPR_IDX_PLUS_X] - enemy_data[enemy_list[i0][2]][3]) / TW;
 								x2 = (spr[i3][SPR_IDX_PLUS_X] + enemy_data[enemy_list[i0][2]][3]) / TW;
-								y1 = spr[i3][12] / TH;
+								y1 = spr[i3][SPR_IDX_PLUS_Y] / TH;
 								hit = 0;
 								i2 = x2 - x1 + 1;
 
@@ -2891,27 +2891,27 @@ namespace Bionic
 									// by 10 toward ±10.
 									if ((enemy_list[i0][3] & 2840) != 0)
 									{
-										spr[i3][15] += 200;
-										if (spr[i3][15] > 800)
+										spr[i3][SPR_IDX_VELOCITY_Y] += 200;
+										if (spr[i3][SPR_IDX_VELOCITY_Y] > 800)
 										{
-											spr[i3][15] = 800;
+											spr[i3][SPR_IDX_VELOCITY_Y] = 800;
 										}
-										if (spr[i3][14] != 0)
+										if (spr[i3][SPR_IDX_VELOCITY_X] != 0)
 										{
-											if (spr[i3][14] < 0)
+											if (spr[i3][SPR_IDX_VELOCITY_X] < 0)
 											{
-												spr[i3][14] += 10;
-												if (spr[i3][14] > -10)
+												spr[i3][SPR_IDX_VELOCITY_X] += 10;
+												if (spr[i3][SPR_IDX_VELOCITY_X] > -10)
 												{
-													spr[i3][14] = -10;
+													spr[i3][SPR_IDX_VELOCITY_X] = -10;
 												}
 											}
 											else
 											{
-												spr[i3][14] -= 10;
-												if (spr[i3][14] < 10)
+												spr[i3][SPR_IDX_VELOCITY_X] -= 10;
+												if (spr[i3][SPR_IDX_VELOCITY_X] < 10)
 												{
-													spr[i3][14] = 10;
+													spr[i3][SPR_IDX_VELOCITY_X] = 10;
 												}
 											}
 										}
@@ -2921,14 +2921,14 @@ namespace Bionic
 										// Other enemies over air enter state 128 (falling) and
 										// drop 10 px.
 										enemy_list[i0][3] = 128;
-										spr[i3][14] = 0;
-										spr[i3][15] = 0;
-										spr[i3][12] += 10;
+										spr[i3][SPR_IDX_VELOCITY_X] = 0;
+										spr[i3][SPR_IDX_VELOCITY_Y] = 0;
+										spr[i3][SPR_IDX_PLUS_Y] += 10;
 									}
 
 									x1 = (spr[i3][SPR_IDX_PLUS_X] - enemy_data[enemy_list[i0][2]][3]) / TW;
 									x2 = (spr[i3][SPR_IDX_PLUS_X] + enemy_data[enemy_list[i0][2]][3]) / TW;
-									y1 = spr[i3][12] / TH;
+									y1 = spr[i3][SPR_IDX_PLUS_Y] / TH;
 
 									i2 = x2 - x1 + 1;
 									hit = 0;
@@ -2947,7 +2947,7 @@ namespace Bionic
 
 									if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 1)
 									{
-										spr[SPR_IDX_PLAYER][12] = spr[i3][12] - 21;
+										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[i3][SPR_IDX_PLUS_Y] - 21;
 									}
 								}
 
@@ -2958,10 +2958,10 @@ namespace Bionic
 								{
 									if ((enemy_data[enemy_list[i0][2]][8] & (1 << 1)) != 0 && hit != 1)
 									{
-										i1 = spr[i3][12] % 15;
+										i1 = spr[i3][SPR_IDX_PLUS_Y] % 15;
 										if (i1 != 0)
 										{
-											spr[i3][12] -= i1;
+											spr[i3][SPR_IDX_PLUS_Y] -= i1;
 										}
 
 										if (enemy_list[i0][3] == 128 || enemy_list[i0][3] == 8)
@@ -2980,13 +2980,13 @@ namespace Bionic
 												}
 												else
 												{
-													if (spr[i3][14] != 0)
+													if (spr[i3][SPR_IDX_VELOCITY_X] != 0)
 													{
 														if (enemy_list[i0][2] == 0 || enemy_list[i0][2] == 1)
 														{
 															enemy_list[i0][3] = 1;
-															spr[i3][14] = 0;
-															spr[i3][15] = 0;
+															spr[i3][SPR_IDX_VELOCITY_X] = 0;
+															spr[i3][SPR_IDX_VELOCITY_Y] = 0;
 														}
 													}
 													else
@@ -2994,23 +2994,23 @@ namespace Bionic
 														if (enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] <= 0)
 														{
 															enemy_list[i0][3] = 1;
-															spr[i3][14] = 0;
-															spr[i3][15] = 0;
+															spr[i3][SPR_IDX_VELOCITY_X] = 0;
+															spr[i3][SPR_IDX_VELOCITY_Y] = 0;
 														}
 													}
 												}
 											}
 										}
 
-										hit = collisionMap(spr[i3][SPR_IDX_PLUS_X], spr[i3][12] - 1);
+										hit = collisionMap(spr[i3][SPR_IDX_PLUS_X], spr[i3][SPR_IDX_PLUS_Y] - 1);
 										if (hit != 1 && hit != 2)
 										{
-											spr[i3][12] -= TH;
+											spr[i3][SPR_IDX_PLUS_Y] -= TH;
 										}
 
 										if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 1)
 										{
-											spr[SPR_IDX_PLAYER][12] = spr[i3][12] - 21;
+											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[i3][SPR_IDX_PLUS_Y] - 21;
 										}
 									}
 
@@ -3019,7 +3019,7 @@ namespace Bionic
 									{
 										// The wire carried by a fire enemy rises with the player
 										// by the same distance.
-										spr[SPR_IDX_WIRE][12] += spr[SPR_IDX_PLAYER][12] - player_y;
+										spr[SPR_IDX_WIRE][SPR_IDX_PLUS_Y] += spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - player_y;
 									}
 								}
 							}
@@ -3029,7 +3029,7 @@ namespace Bionic
 					if (wire_roll_end != 0 && player_stat != PL_ST_SWING)
 					{
 						player_wire = 0;
-						spr[SPR_IDX_WIRE][0] = 0;
+						spr[SPR_IDX_WIRE][SPR_IDX_VISIBLE] = 0;
 					}
 
 					// マップチップのスクロール処理
@@ -3240,7 +3240,7 @@ namespace Bionic
 						if (spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_X] < 0 || spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_X] > 240 || spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_Y] < 0 || spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_Y] > 240)
 						{
 							weapon_stat[i0][1] = 0;
-							spr[SPR_IDX_WP_START + i0][0] = 0;
+							spr[SPR_IDX_WP_START + i0][SPR_IDX_VISIBLE] = 0;
 						}
 					}
 
@@ -3274,7 +3274,7 @@ namespace Bionic
 						if (spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_X] < 0 || spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_X] > 240 || spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_Y] < 0 || spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_Y] > 240)
 						{
 							enemy_wp[i0][1] = 0;
-							spr[SPR_IDX_EWS + i0][0] = 0;
+							spr[SPR_IDX_EWS + i0][SPR_IDX_VISIBLE] = 0;
 						}
 					}
 
