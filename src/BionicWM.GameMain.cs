@@ -2558,8 +2558,8 @@ namespace Bionic
 
 							// i0 and i1 are the x and y distances from the throw start to the hit
 							// tile centre (tile origin + 7).
-							i0 = System.Math.Abs(wire_img_offset[i2] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] - (hit_t[1] + 7));
-							i1 = System.Math.Abs(wire_img_offset[i2 + 1] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 30 - (hit_t[2] + 7));
+							i0 = Math.Abs(wire_img_offset[i2] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] - (hit_t[1] + 7));
+							i1 = Math.Abs(wire_img_offset[i2 + 1] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 30 - (hit_t[2] + 7));
 
 							switch (wire_no)
 							{
