@@ -3297,9 +3297,7 @@ namespace Bionic
 						// limit_time counts down one unit every 15 calls. At 0 the explosion
 						// starts, and after runCounter passes 45 the player dies and the timer
 						// resets to 60.
-						sbyte cj = limit_cnt;
-						limit_cnt = (sbyte)(cj + 1);
-						if (cj % 15 == 0)
+						if (limit_cnt++ % 15 == 0)
 						{
 							if (limit_time > 0)
 							{
