@@ -372,13 +372,13 @@ namespace Bionic
 					{
 						if (enemy_list[i0][1] != 0)
 						{
-							i1 = enemy_list[i0][4];
+							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_LEFT];
 							if (i1 != 0)
 							{
 								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][ENEMY_LIST_PRE_X];
 								spr[i1][SPR_IDX_PLUS_Y] = enemy_list[i0][ENEMY_LIST_PRE_Y];
 							}
-							i1 = enemy_list[i0][5];
+							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_RIGHT];
 							if (i1 != 0)
 							{
 								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][21];
@@ -1501,7 +1501,7 @@ namespace Bionic
 													}
 
 													// 鞭の焼いてくる炎
-													if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 0 && (enemy_list[i0][9] - 10) < player_y && enemy_list[i0][3] != 4 && enemy_list[i0][3] != 1024)
+													if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 0 && (enemy_list[i0][ENEMY_LIST_PRE_Y] - 10) < player_y && enemy_list[i0][3] != 4 && enemy_list[i0][3] != 1024)
 													{
 														wireCut();
 														if (pow_use == 0)
@@ -1517,7 +1517,7 @@ namespace Bionic
 															player_dir = 0;
 															player_cnt = 1;
 
-															if (enemy_list[i0][8] < player_x)
+															if (enemy_list[i0][ENEMY_LIST_PRE_X] < player_x)
 															{
 																spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 2;
 															}
@@ -1553,7 +1553,7 @@ namespace Bionic
 														{
 															if (enemy_list[i0][FIRE_STAT] == 0)
 															{
-																if (enemy_list[i0][8] < player_x)
+																if (enemy_list[i0][ENEMY_LIST_PRE_X] < player_x)
 																{
 																	spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 2;
 																}
@@ -3204,8 +3204,8 @@ namespace Bionic
 							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_LEFT];
 							if (i1 != 0)
 							{
-								enemy_list[i0][8] = spr[i1][SPR_IDX_PLUS_X];
-								enemy_list[i0][9] = spr[i1][SPR_IDX_PLUS_Y];
+								enemy_list[i0][ENEMY_LIST_PRE_X] = spr[i1][SPR_IDX_PLUS_X];
+								enemy_list[i0][ENEMY_LIST_PRE_Y] = spr[i1][SPR_IDX_PLUS_Y];
 							}
 
 							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_RIGHT];
