@@ -1478,7 +1478,7 @@ namespace Bionic
 														{
 															goto Continue;
 														}
-														if (item_list[3][3] != 0)
+														if (item_list[ITEM_LIST_TYPE_VOLATILE][3] != 0)
 														{
 															enemy_list[i0][ENEMY_LIST_LIFE] -= 3;
 														}
@@ -3354,12 +3354,12 @@ namespace Bionic
 						// else [1][1] gives 3, overriding the base count.
 						player_hp = player_next_exp + 2;
 						protect_cnt = item_list[ITEM_LIST_TYPE_PEACE][0];
-						if (item_list[1][1] != 0)
+						if (item_list[ITEM_LIST_TYPE_PEACE][1] != 0)
 						{
 							protect_cnt = 3;
 						}
 
-						if (item_list[1][2] != 0)
+						if (item_list[ITEM_LIST_TYPE_PEACE][2] != 0)
 						{
 							protect_cnt = 5;
 						}
