@@ -256,7 +256,7 @@ namespace Bionic
 						for (i1 = 0; i1 < enemy_data[i2][1]; i1++)
 						{
 							enemy_list[i0][2 + 2 + i1] = i3;
-							spr[i3][4] = enemy_data[i2][2];
+							spr[i3][SPR_IDX_GIF_TYPE] = enemy_data[i2][2];
 							i3++;
 						}
 					}
@@ -372,16 +372,16 @@ namespace Bionic
 					{
 						if (enemy_list[i0][1] != 0)
 						{
-							i1 = enemy_list[i0][4];
+							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_LEFT];
 							if (i1 != 0)
 							{
 								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][ENEMY_LIST_PRE_X];
 								spr[i1][SPR_IDX_PLUS_Y] = enemy_list[i0][ENEMY_LIST_PRE_Y];
 							}
-							i1 = enemy_list[i0][5];
+							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_RIGHT];
 							if (i1 != 0)
 							{
-								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][KEY_SOFT1];
+								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][21];
 								spr[i1][SPR_IDX_PLUS_Y] = enemy_list[i0][22];
 							}
 						}
@@ -401,7 +401,7 @@ namespace Bionic
 
 						if (weapon_stat[i0][1] != 0)
 						{
-							spr[i1][0] = 1;
+							spr[i1][SPR_IDX_VISIBLE] = 1;
 						}
 
 						// A lifetime of -1 means the shot never expires on its own; any other
@@ -413,10 +413,10 @@ namespace Bionic
 							if (weapon_stat[i0][7] <= 0)
 							{
 								weapon_stat[i0][1] = 0;
-								spr[i1][0] = 0;
+								spr[i1][SPR_IDX_VISIBLE] = 0;
 							}
 						}
-						spr[i1][4] = player_weapon[i2][1 + weapon_stat[i0][6]];
+						spr[i1][SPR_IDX_GIF_TYPE] = player_weapon[i2][1 + weapon_stat[i0][6]];
 						spr[i1][SPR_IDX_GIF_OFFSET_X] = player_weapon[i2][3];
 						spr[i1][SPR_IDX_GIF_OFFSET_Y] = player_weapon[i2][4];
 
@@ -587,10 +587,10 @@ namespace Bionic
 								}
 
 								weapon_stat[i0][6] = player_dir;
-								weapon_stat[i0][2] = player_x + KEY_FIRE * i2;
-								weapon_stat[i0][4] = player_x + KEY_RIGHT * i2;
+								weapon_stat[i0][2] = player_x + 20 * i2;
+								weapon_stat[i0][4] = player_x + 18 * i2;
 
-								spr[SPR_IDX_WP_START + i0][0] = 1;
+								spr[SPR_IDX_WP_START + i0][SPR_IDX_VISIBLE] = 1;
 
 								if (weapon_id == 4)
 								{
@@ -613,7 +613,7 @@ namespace Bionic
 								}
 								else
 								{
-									weapon_stat[i0][3] = player_y - KEY_SOFT1;
+									weapon_stat[i0][3] = player_y - 21;
 								}
 								weapon_stat[i0][5] = weapon_stat[i0][3];
 								weapon_stat[i0][7] = player_weapon[weapon_id][8];
@@ -729,7 +729,7 @@ namespace Bionic
 
 							if (pl_swing[wire_cnt][0] < 39)
 							{
-								spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[91][7] + 3;
+								spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[SPR_IDX_WIRE][7] + 3;
 							}
 							else
 							{
@@ -785,7 +785,7 @@ namespace Bionic
 						case PL_ST_CLIMB: 	// 攻撃（鞭にぶら下がり静止時）
 							if (isPadPressed(key_up))
 							{
-								if (collisionMap(hook_x, hook_y - 15 - 30) == 1 && spr[91][8] <= KEY_FIRE && player_wire == (1 << 15))
+								if (collisionMap(hook_x, hook_y - 15 - 30) == 1 && spr[SPR_IDX_WIRE][8] <= 20 && player_wire == (1 << 15))
 								{
 									player_stat = PL_ST_FALL;
 									player_wire = 0;
@@ -840,7 +840,7 @@ namespace Bionic
 						case PL_ST_DIE_1:
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 0;
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = 0;
-							if (player_cnt == KEY_STAR)
+							if (player_cnt == 10)
 							{
 								stopAllSound();
 								playSound(EasyPlayContext.SND_PLAYER_DEAD);
@@ -933,7 +933,7 @@ namespace Bionic
 										spr[SPR_IDX_WIRE][SPR_IDX_GIF_TYPE] = 35;
 									}
 									wire_no = 2 + player_dir;
-									player_img = KEY_POUND + player_dir;
+									player_img = 11 + player_dir;
 								}
 							}
 							if (wire_stat == 1)
@@ -970,7 +970,7 @@ namespace Bionic
 						case 1 << 15:
 							// Stat 8 is PL_ST_SWING: while swinging, the anchored wire ignores
 							// input here.
-							if (player_stat != 8)
+							if (player_stat != PL_ST_SWING)
 							{
 								if (wire_stat == 2)
 								{
@@ -1031,7 +1031,7 @@ namespace Bionic
 
 								if (wire_stat == 4)
 								{
-									player_img = KEY_UP + player_dir;
+									player_img = 17 + player_dir;
 									if (isTrgPressed(key_down))
 									{
 										player_wire = 0;
@@ -1043,7 +1043,7 @@ namespace Bionic
 										swing_frm = 1;
 										// The swing length is a percentage of the diagonal sprite
 										// height: 39 px of height maps to 57%.
-										wire_len = spr[91][8] * 57 / 39;
+										wire_len = spr[SPR_IDX_WIRE][8] * 57 / 39;
 									}
 									else if (isTrgPressed(key_wire | key_up))
 									{
@@ -1055,7 +1055,7 @@ namespace Bionic
 							break;
 						// 鞭地面固定解除アニメーション
 						case 1 << 16:
-							if (player_stat != 8)
+							if (player_stat != PL_ST_SWING)
 							{
 								switch (wire_stat)
 								{
@@ -1065,29 +1065,29 @@ namespace Bionic
 
 										if ((hit & (1 << 1)) != 0)
 										{
-											player_stat = 32;
+											player_stat = PL_ST_CLIMB;
 											player_wire = 1 << 15;
 										}
-										else if (spr[91][8] < KEY_FIRE)
+										else if (spr[SPR_IDX_WIRE][8] < 20)
 										{
-											player_stat = 32;
+											player_stat = PL_ST_CLIMB;
 											player_wire = 1 << 15;
 										}
 										else
 										{
 											// Climbing moves 8 px per frame. When the remaining
-											// length drops under KEY_FIRE, the player and wire are
-											// pushed back so the wire is exactly KEY_FIRE.
+											// length drops under 20 px, the player and wire are
+											// pushed back so the wire is exactly 20 px.
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] -= 8;
-											spr[91][8] -= 8;
-											if (spr[91][8] < KEY_FIRE)
+											spr[SPR_IDX_WIRE][8] -= 8;
+											if (spr[SPR_IDX_WIRE][8] < 20)
 											{
-												if (player_stat == 32)
+												if (player_stat == PL_ST_CLIMB)
 												{
-													spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += KEY_FIRE - spr[91][8];
-													spr[91][8] += KEY_FIRE - spr[91][8];
+													spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += 20 - spr[SPR_IDX_WIRE][8];
+													spr[SPR_IDX_WIRE][8] += 20 - spr[SPR_IDX_WIRE][8];
 												}
-												player_stat = 32;
+												player_stat = PL_ST_CLIMB;
 												player_wire = 1 << 15;
 											}
 										}
@@ -1100,37 +1100,37 @@ namespace Bionic
 											// width and stops at 15 px. Facing right also shifts
 											// the hook side (columns 9 and 5) to keep the far end
 											// fixed.
-											if (spr[91][7] < 15)
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
 												wire_roll_end = 1;
 												break;
 											}
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 8;
-											spr[91][7] -= 8;
-											if (spr[91][7] < 15)
+											spr[SPR_IDX_WIRE][7] -= 8;
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
-												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 15 - spr[91][7];
-												spr[91][7] += 15 - spr[91][7];
+												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][7] += 15 - spr[SPR_IDX_WIRE][7];
 												wire_roll_end = 1;
 											}
 										}
 										else
 										{
-											if (spr[91][7] < 15)
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
 												wire_roll_end = 1;
 												break;
 											}
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 8;
-											spr[91][9] += 8;
-											spr[91][5] += 8;
-											spr[91][7] -= 8;
-											if (spr[91][7] < 15)
+											spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] += 8;
+											spr[SPR_IDX_WIRE][5] += 8;
+											spr[SPR_IDX_WIRE][7] -= 8;
+											if (spr[SPR_IDX_WIRE][7] < 15)
 											{
-												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 15 - spr[91][7];
-												spr[91][9] -= 15 - spr[91][7];
-												spr[91][5] -= 15 - spr[91][7];
-												spr[91][7] += 15 - spr[91][7];
+												spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] -= 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][5] -= 15 - spr[SPR_IDX_WIRE][7];
+												spr[SPR_IDX_WIRE][7] += 15 - spr[SPR_IDX_WIRE][7];
 												wire_roll_end = 1;
 											}
 										}
@@ -1158,7 +1158,7 @@ namespace Bionic
 										spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_Y] = 0;
 										if (pl_roll[wire_cnt][0] < 39)
 										{
-											spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[91][7] + 3;
+											spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = -spr[SPR_IDX_WIRE][7] + 3;
 											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] = hook_x + pl_roll[wire_cnt][2] * wire_len / 100;
 										}
 										else
@@ -1170,9 +1170,9 @@ namespace Bionic
 										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = hook_y + pl_roll[wire_cnt][3] * wire_len / 100 + pl_roll[wire_cnt][5];
 
 										// 巻き付き
-										if (wire_len <= KEY_FIRE)
+										if (wire_len <= 20)
 										{
-											if (wire_cnt == 3 || wire_cnt == KEY_STAR)
+											if (wire_cnt == 3 || wire_cnt == 10)
 											{
 												player_stat = PL_ST_CLIMB;
 												player_wire = 1 << 15;
@@ -1317,19 +1317,19 @@ namespace Bionic
 									if (x0 <= x3 && x1 >= x2 && y0 <= y3 && y1 >= y2)
 									{
 										// These specific hits (weapon 2 in area 15, weapon 3 in
-										// area KEY_RIGHT on type 34) remove the target and set
+										// area 18 on type 34) remove the target and set
 										// stage flag bit 2.
 										if (area_no == 15 && weapon_stat[i1][0] == 2 && enemy_list[i0][2] == 34)
 										{
 											enemy_list[i0][0] = 0;
-											spr[enemy_list[i0][4]][0] = 0;
+											spr[enemy_list[i0][4]][SPR_IDX_VISIBLE] = 0;
 											stage_flg[stage_no] |= 0x0004;
 										}
 
-										if (area_no == KEY_RIGHT && weapon_stat[i1][0] == 3 && enemy_list[i0][2] == 34)
+										if (area_no == 18 && weapon_stat[i1][0] == 3 && enemy_list[i0][2] == 34)
 										{
 											enemy_list[i0][0] = 0;
-											spr[enemy_list[i0][4]][0] = 0;
+											spr[enemy_list[i0][4]][SPR_IDX_VISIBLE] = 0;
 											stage_flg[stage_no] |= 0x0004;
 										}
 
@@ -1368,10 +1368,10 @@ namespace Bionic
 												if (player_weapon[weapon_stat[i1][0]][5] == 0 || enemy_list[i0][2] == 42)
 												{
 													weapon_stat[i1][1] = 0;
-													spr[SPR_IDX_WP_START + i1][0] = 0;
+													spr[SPR_IDX_WP_START + i1][SPR_IDX_VISIBLE] = 0;
 												}
 												enemy_list[i0][ENEMY_LIST_LIFE] -= player_weapon[weapon_stat[i1][0]][0];
-												enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+												enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 												enemy_list[i0][3] = 256;
 
 												if (enemy_list[i0][ENEMY_LIST_LIFE] <= 0)
@@ -1381,16 +1381,16 @@ namespace Bionic
 													// knock-back arc away from the shot.
 													if (enemy_list[i0][2] == 22)
 													{
-														enemy_list[i0][KEY_STAR] = q;
+														enemy_list[i0][10] = q;
 													}
 													else
 													{
 														enemy_list[i0][12] = 1;
 														if (enemy_list[i0][14] == 0)
 														{
-															spr[enemy_list[i0][4]][15] = -400;
-															spr[enemy_list[i0][4]][14] = 300 * (q * 2 - 1);
-															enemy_list[i0][KEY_STAR] = 1 - q;
+															spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+															spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (q * 2 - 1);
+															enemy_list[i0][10] = 1 - q;
 															moveSpriteXY(enemy_list[i0][4]);
 														}
 													}
@@ -1420,13 +1420,13 @@ namespace Bionic
 								if (enemy_list[i0][2] == 36)
 								{
 									// Type 36 with FIRE_STAT set acts as a platform: the player is
-									// placed KEY_SOFT1 above it.
+									// placed 21 px above it.
 									if (player_hp >= 0 && enemy_list[i0][FIRE_STAT] != 0)
 									{
 										player_fall = 1;
 										if (player_stat != PL_ST_CROUCH)
 											player_stat = PL_ST_STAND;
-										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - KEY_SOFT1;
+										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - 21;
 										player_y = spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y];
 									}
 								}
@@ -1454,7 +1454,7 @@ namespace Bionic
 
 									// The player hit box is 14 px wide and 28 px tall, or 13 px
 									// tall when crouching (stat 4).
-									if (player_stat == 4)
+									if (player_stat == PL_ST_CROUCH)
 									{
 										i2 = 13;
 									}
@@ -1472,21 +1472,21 @@ namespace Bionic
 												// 薙刀
 												if (player_stat == PL_ST_SWING || (player_wire == 1 << 16 && wire_stat == 4))
 												{
-													if (enemy_data[enemy_list[i0][2]][KEY_STAR] == 1)
+													if (enemy_data[enemy_list[i0][2]][10] == 1)
 													{
 														if (enemy_list[i0][3] == 256 || (enemy_list[i0][12] & 1) != 0)
 														{
 															goto Continue;
 														}
-														if (item_list[3][3] != 0)
+														if (item_list[ITEM_LIST_TYPE_VOLATILE][3] != 0)
 														{
 															enemy_list[i0][ENEMY_LIST_LIFE] -= 3;
 														}
-														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 														enemy_list[i0][3] = 256;
-														spr[enemy_list[i0][4]][15] = -400;
-														spr[enemy_list[i0][4]][14] = 300 * (player_dir * 2 - 1);
-														enemy_list[i0][KEY_STAR] = 1 - player_dir;
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (player_dir * 2 - 1);
+														enemy_list[i0][10] = 1 - player_dir;
 														moveSpriteXY(enemy_list[i0][4]);
 														goto Continue;
 													}
@@ -1501,7 +1501,7 @@ namespace Bionic
 													}
 
 													// 鞭の焼いてくる炎
-													if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 0 && (enemy_list[i0][9] - KEY_STAR) < player_y && enemy_list[i0][3] != 4 && enemy_list[i0][3] != 1024)
+													if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 0 && (enemy_list[i0][ENEMY_LIST_PRE_Y] - 10) < player_y && enemy_list[i0][3] != 4 && enemy_list[i0][3] != 1024)
 													{
 														wireCut();
 														if (pow_use == 0)
@@ -1513,11 +1513,11 @@ namespace Bionic
 														}
 														if (player_hp >= 0)
 														{
-															player_inv = KEY_STAR;
+															player_inv = 10;
 															player_dir = 0;
 															player_cnt = 1;
 
-															if (enemy_list[i0][8] < player_x)
+															if (enemy_list[i0][ENEMY_LIST_PRE_X] < player_x)
 															{
 																spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 2;
 															}
@@ -1525,7 +1525,7 @@ namespace Bionic
 															{
 																spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] += 2;
 															}
-															spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - KEY_SOFT1;
+															spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] - 21;
 														}
 													}
 
@@ -1543,7 +1543,7 @@ namespace Bionic
 															moveSpriteXY(SPR_IDX_PLAYER);
 														}
 
-														if (player_stat != 4)
+														if (player_stat != PL_ST_CROUCH)
 														{
 															player_stat = PL_ST_STAND;
 														}
@@ -1553,7 +1553,7 @@ namespace Bionic
 														{
 															if (enemy_list[i0][FIRE_STAT] == 0)
 															{
-																if (enemy_list[i0][8] < player_x)
+																if (enemy_list[i0][ENEMY_LIST_PRE_X] < player_x)
 																{
 																	spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] -= 2;
 																}
@@ -1580,7 +1580,7 @@ namespace Bionic
 													{
 														if (enemy_list[i0][2] == 36)
 														{
-															player_inv = KEY_FIRE;
+															player_inv = 20;
 															player_cnt = 5;
 															player_dir = 0;
 															spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
@@ -1598,21 +1598,21 @@ namespace Bionic
 													i1 = 0; // ゲートを開けれないように
 
 													// 鞭攻撃
-													if (player_stat == 8 || (player_wire == 1 << 16 && wire_stat == 4))
+													if (player_stat == PL_ST_SWING || (player_wire == 1 << 16 && wire_stat == 4))
 													{
-														if (item_list[ITEM_LIST_TYPE_VOLATILE][3] != 0 && enemy_data[enemy_list[i0][2]][KEY_STAR] == 0)
+														if (item_list[ITEM_LIST_TYPE_VOLATILE][3] != 0 && enemy_data[enemy_list[i0][2]][10] == 0)
 														{
 															if (enemy_list[i0][3] != 256 && (enemy_list[i0][12] & 1) == 0)
 															{
 																enemy_list[i0][ENEMY_LIST_LIFE] -= 3;
-																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 																enemy_list[i0][3] = 256;
 
 																if (enemy_list[i0][2] == 3 || enemy_list[i0][2] == 14)
 																{
-																	spr[enemy_list[i0][4]][15] = -400;
-																	spr[enemy_list[i0][4]][14] = 300 * (player_dir * 2 - 1);
-																	enemy_list[i0][KEY_STAR] = 1 - player_dir;
+																	spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+																	spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (player_dir * 2 - 1);
+																	enemy_list[i0][10] = 1 - player_dir;
 																	moveSpriteXY(enemy_list[i0][4]);
 																}
 															}
@@ -1637,9 +1637,9 @@ namespace Bionic
 															else if ((enemy_list[i0][12] & 1) == 0)
 															{
 																player_stat = PL_ST_PARAFALL;
-																spr[enemy_list[i0][4]][14] = 0;
-																spr[enemy_list[i0][4]][15] = 0;
-																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+																spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 0;
+																spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = 0;
+																enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 																enemy_list[i0][3] = 256;
 																spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 																spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (player_dir * 2 - 1);
@@ -1665,18 +1665,18 @@ namespace Bionic
 													// 敵ダメージ処理
 													if (enemy_data[enemy_list[i0][2]][12] == 1)
 													{
-														if (player_stat == 8)
+														if (player_stat == PL_ST_SWING)
 														{
-															if (enemy_data[enemy_list[i0][2]][KEY_STAR] == 2)
+															if (enemy_data[enemy_list[i0][2]][10] == 2)
 															{
 																player_hp--;
-																player_inv = KEY_FIRE;
+																player_inv = 20;
 															}
 														}
 														else
 														{
 															player_hp--;
-															player_inv = KEY_FIRE;
+															player_inv = 20;
 														}
 													}
 													wireCut();
@@ -1713,7 +1713,7 @@ namespace Bionic
 											case 2:
 												// Doors react only while standing (stat 1) and on a
 												// fresh up press.
-												if (player_stat != 1 || !isTrgPressed(key_up))
+												if (player_stat != PL_ST_STAND || !isTrgPressed(key_up))
 												{
 													goto Continue;
 												}
@@ -1771,7 +1771,7 @@ namespace Bionic
 														}
 
 														gameState = 4;
-														gameSubState = KEY_STAR;
+														gameSubState = 10;
 														offSprite();
 														return;
 													}
@@ -1908,7 +1908,7 @@ namespace Bionic
 						bool bAccessHintShown = false;
 						int eventWhipHint;
 
-						if (player_wire != 0 && player_wire != 1 << 14 && player_stat != 4)
+						if (player_wire != 0 && player_wire != 1 << 14 && player_stat != PL_ST_CROUCH)
 						{
 							bWhipHintShown = true;
 						}
@@ -1918,7 +1918,7 @@ namespace Bionic
 						// alive until the whip is used.
 						if (map_x > 850 && player_dir == 1 && enemy_list[2][ENEMY_LIST_LIFE] > 0)
 						{
-							if (player_stat == 4)
+							if (player_stat == PL_ST_CROUCH)
 							{
 								if (enemy_list[2][ENEMY_LIST_LIFE] > 2)
 								{
@@ -1992,7 +1992,7 @@ namespace Bionic
 							if (enemy_wp[i0][1] != 0)
 							{
 								i2 = 30;
-								if (player_stat == 4)
+								if (player_stat == PL_ST_CROUCH)
 								{
 									i2 = 15;
 								}
@@ -2012,7 +2012,7 @@ namespace Bionic
 										player_hp = -1;
 										player_cnt = 5;
 										vibrate(100);
-										player_inv = KEY_FIRE;
+										player_inv = 20;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (enemy_wp[i0][6] * 2 - 1);
 										player_dir = 1 - enemy_wp[i0][6];
@@ -2039,14 +2039,14 @@ namespace Bionic
 										}
 
 										enemy_wp[i0][1] = 0;
-										spr[SPR_IDX_EWS + i0][0] = 0;
+										spr[SPR_IDX_EWS + i0][SPR_IDX_VISIBLE] = 0;
 
 										wireCut();
 										player_stat = PL_ST_DAMAGE;
 										player_hp--;
 										player_cnt = 5;
 										vibrate(100);
-										player_inv = KEY_FIRE;
+										player_inv = 20;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 										spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (enemy_wp[i0][6] * 2 - 1);
 										player_dir = 1 - enemy_wp[i0][6];
@@ -2075,7 +2075,7 @@ namespace Bionic
 							if (hit_t[0] != 1)
 							{
 								weapon_stat[i0][1] = 0;
-								spr[SPR_IDX_WP_START + i0][0] = 0;
+								spr[SPR_IDX_WP_START + i0][SPR_IDX_VISIBLE] = 0;
 							}
 						}
 					}
@@ -2095,7 +2095,7 @@ namespace Bionic
 								if (hit_t[0] != 1)
 								{
 									enemy_wp[i0][1] = 0;
-									spr[SPR_IDX_EWS + i0][0] = 0;
+									spr[SPR_IDX_EWS + i0][SPR_IDX_VISIBLE] = 0;
 								}
 							}
 						}
@@ -2143,7 +2143,7 @@ namespace Bionic
 
 					// During a swing a wall hit (bit 1) in the two tiles ahead cuts the wire and
 					// throws the player back.
-					if (player_stat == 8 || (player_wire == 1 << 16 && wire_stat == 4))
+					if (player_stat == PL_ST_SWING || (player_wire == 1 << 16 && wire_stat == 4))
 					{
 						if ((hit & (1 << 1)) != 0)
 						{
@@ -2161,7 +2161,7 @@ namespace Bionic
 					{
 						hit |= collisionMap(x1, y1 + TH);
 
-						if ((hit & (1 << 1)) != 0 && player_stat != 32)
+						if ((hit & (1 << 1)) != 0 && player_stat != PL_ST_CLIMB)
 						{
 							// Against a bit 1 wall the player is pushed out. If the tile behind is
 							// air and the current one is type 2, the player is pushed one tile
@@ -2202,7 +2202,7 @@ namespace Bionic
 							wireCut();
 							spr[SPR_IDX_PLAYER][SPR_IDX_VISIBLE] = 2;
 							player_stat = PL_ST_DIE_1;
-							player_cnt = KEY_STAR;
+							player_cnt = 10;
 							player_fall_dead = 1;
 						}
 
@@ -2228,14 +2228,14 @@ namespace Bionic
 					}
 
 					// 梯子を上から確認・鞭に掛かっている場合は除く
-					if (((hit & (1 << 7)) != 0) && ((player_stat & (1 << 3)) == 0))
+					if (((hit & (1 << 7)) != 0) && ((player_stat & PL_ST_SWING) == 0))
 					{
 						if ((player_wire != (1 << 16)) || (wire_stat != 4))
 						{
-							spr[SPR_IDX_PLAYER][2] = KEY_STAR;
+							spr[SPR_IDX_PLAYER][2] = 10;
 
-							spr[SPR_IDX_PLAYER][7] = image_data[spr[SPR_IDX_PLAYER][4]].Width / SPR_HALF_ZOOM;
-							i0 = image_data[spr[SPR_IDX_PLAYER][4]].Height / SPR_HALF_ZOOM - (spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 630);
+							spr[SPR_IDX_PLAYER][7] = image_data[spr[SPR_IDX_PLAYER][SPR_IDX_GIF_TYPE]].Width / SPR_HALF_ZOOM;
+							i0 = image_data[spr[SPR_IDX_PLAYER][SPR_IDX_GIF_TYPE]].Height / SPR_HALF_ZOOM - (spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 630);
 
 							if (i0 < 0)
 							{
@@ -2251,7 +2251,7 @@ namespace Bionic
 							}
 							else
 							{
-								if (player_stat == 2)
+								if (player_stat == PL_ST_WALK)
 								{
 									spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 300 * (player_dir * 2 - 1);
 								}
@@ -2319,7 +2319,7 @@ namespace Bionic
 								player_cnt = 0;
 								spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 0;
 								spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = 0;
-								spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += KEY_STAR;
+								spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] += 10;
 							}
 						}
 
@@ -2351,7 +2351,7 @@ namespace Bionic
 						{
 							wireCut();
 							player_stat = PL_ST_DIE_1;
-							player_cnt = KEY_STAR;
+							player_cnt = 10;
 						}
 						else
 						{
@@ -2367,7 +2367,7 @@ namespace Bionic
 							}
 							player_cnt = 5;
 							vibrate(100);
-							player_inv = KEY_FIRE;
+							player_inv = 20;
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_Y] = -800;
 							spr[SPR_IDX_PLAYER][SPR_IDX_VELOCITY_X] = 500 * (1 - player_dir * 2);
 							moveSpriteXY(SPR_IDX_PLAYER);
@@ -2416,7 +2416,7 @@ namespace Bionic
 									{
 										wireCut();
 										player_stat = PL_ST_DIE_1;
-										player_cnt = KEY_STAR;
+										player_cnt = 10;
 									}
 									else if ((player_stat & (PL_ST_STAND | PL_ST_ATTACK | PL_ST_JUMP | PL_ST_DAMAGE | PL_ST_PARAFALL)) != 0)
 									{
@@ -2497,7 +2497,7 @@ namespace Bionic
 
 						event_no = 46;
 						gameState = 4;
-						gameSubState = KEY_STAR;
+						gameSubState = 10;
 						prevGameState = 9;
 						prevGameSubState = 0;
 						stopAllSound();
@@ -2558,8 +2558,8 @@ namespace Bionic
 
 							// i0 and i1 are the x and y distances from the throw start to the hit
 							// tile centre (tile origin + 7).
-							i0 = System.Math.Abs(wire_img_offset[i2] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] - (hit_t[1] + 7));
-							i1 = System.Math.Abs(wire_img_offset[i2 + 1] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 30 - (hit_t[2] + 7));
+							i0 = Math.Abs(wire_img_offset[i2] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_X] - (hit_t[1] + 7));
+							i1 = Math.Abs(wire_img_offset[i2 + 1] + spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - 30 - (hit_t[2] + 7));
 
 							switch (wire_no)
 							{
@@ -2575,8 +2575,8 @@ namespace Bionic
 									}
 
 									i2 = wire_img_offset_idx[wire_no][0] + 40;
-									spr[SPR_IDX_WIRE][12] = wire_img_offset[i2 + 1] * wire_len / 100;
-									spr[SPR_IDX_WIRE][SPR_IDX_PLUS_X] = spr[SPR_IDX_WIRE][12] * (player_dir * -2 + 1) + (player_dir * 2 - 1) * 13;
+									spr[SPR_IDX_WIRE][SPR_IDX_PLUS_Y] = wire_img_offset[i2 + 1] * wire_len / 100;
+									spr[SPR_IDX_WIRE][SPR_IDX_PLUS_X] = spr[SPR_IDX_WIRE][SPR_IDX_PLUS_Y] * (player_dir * -2 + 1) + (player_dir * 2 - 1) * 13;
 									spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_X] = wire_img_offset[i2 + 2] * wire_len / 100;
 									spr[SPR_IDX_WIRE][SPR_IDX_GIF_OFFSET_Y] = wire_img_offset[i2 + 3] * wire_len / 100;
 
@@ -2662,7 +2662,7 @@ namespace Bionic
 							player_wire = 0;
 							wire_stat = 0;
 							wire_wait = 1;
-							spr[SPR_IDX_WIRE][0] = 0;
+							spr[SPR_IDX_WIRE][SPR_IDX_VISIBLE] = 0;
 						}
 					}
 
@@ -2735,16 +2735,16 @@ namespace Bionic
 												if (player_wire == 1 << 14)
 												{
 													// An extending wire stuns enemies that have column
-													// KEY_POUND set and are not already flagged dead. It
+													// 11 set and are not already flagged dead. It
 													// always retracts on contact.
-													if ((enemy_list[i0][12] & 1) == 0 && enemy_data[enemy_list[i0][2]][KEY_POUND] != 0)
+													if ((enemy_list[i0][12] & 1) == 0 && enemy_data[enemy_list[i0][2]][11] != 0)
 													{
-														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+														enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 														enemy_list[i0][3] = 256;
-														spr[enemy_list[i0][4]][15] = -400;
-														spr[enemy_list[i0][4]][12] -= 4;
-														spr[enemy_list[i0][4]][14] = 300 * (q * 2 - 1);
-														enemy_list[i0][KEY_STAR] = 1 - q;
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_Y] = -400;
+														spr[enemy_list[i0][4]][SPR_IDX_PLUS_Y] -= 4;
+														spr[enemy_list[i0][4]][SPR_IDX_VELOCITY_X] = 300 * (q * 2 - 1);
+														enemy_list[i0][10] = 1 - q;
 														moveSpriteXY(enemy_list[i0][4]);
 													}
 
@@ -2824,11 +2824,11 @@ namespace Bionic
 								{
 									if ((enemy_data[enemy_list[i0][2]][8] & 1) != 0)
 									{
-										if (spr[i3][14] == 0)
+										if (spr[i3][SPR_IDX_VELOCITY_X] == 0)
 										{
-											v = enemy_list[i0][KEY_STAR];
+											v = enemy_list[i0][10];
 										}
-										else if (spr[i3][14] < 0)
+										else if (spr[i3][SPR_IDX_VELOCITY_X] < 0)
 										{
 											v = 0;
 										}
@@ -2839,7 +2839,7 @@ namespace Bionic
 										v = v * 2 - 1;
 
 										x1 = spr[i3][SPR_IDX_PLUS_X] + enemy_data[enemy_list[i0][2]][3] * v;
-										y1 = spr[i3][12] - TH;
+										y1 = spr[i3][SPR_IDX_PLUS_Y] - TH;
 
 										hit = collisionMap(x1, y1);
 										if (hit != 1)
@@ -2853,7 +2853,7 @@ namespace Bionic
 
 								x1 = (spr[i3][SPR_IDX_PLUS_X] - enemy_data[enemy_list[i0][2]][3]) / TW;
 								x2 = (spr[i3][SPR_IDX_PLUS_X] + enemy_data[enemy_list[i0][2]][3]) / TW;
-								y1 = spr[i3][12] / TH;
+								y1 = spr[i3][SPR_IDX_PLUS_Y] / TH;
 								hit = 0;
 								i2 = x2 - x1 + 1;
 
@@ -2888,30 +2888,30 @@ namespace Bionic
 								{
 									// 2840 is bits 3, 4, 8, 9 and 11. In those states enemies fall
 									// with +200 per frame up to 800, and horizontal speed decays
-									// by KEY_STAR toward ±10.
+									// by 10 toward ±10.
 									if ((enemy_list[i0][3] & 2840) != 0)
 									{
-										spr[i3][15] += 200;
-										if (spr[i3][15] > 800)
+										spr[i3][SPR_IDX_VELOCITY_Y] += 200;
+										if (spr[i3][SPR_IDX_VELOCITY_Y] > 800)
 										{
-											spr[i3][15] = 800;
+											spr[i3][SPR_IDX_VELOCITY_Y] = 800;
 										}
-										if (spr[i3][14] != 0)
+										if (spr[i3][SPR_IDX_VELOCITY_X] != 0)
 										{
-											if (spr[i3][14] < 0)
+											if (spr[i3][SPR_IDX_VELOCITY_X] < 0)
 											{
-												spr[i3][14] += KEY_STAR;
-												if (spr[i3][14] > -10)
+												spr[i3][SPR_IDX_VELOCITY_X] += 10;
+												if (spr[i3][SPR_IDX_VELOCITY_X] > -10)
 												{
-													spr[i3][14] = -10;
+													spr[i3][SPR_IDX_VELOCITY_X] = -10;
 												}
 											}
 											else
 											{
-												spr[i3][14] -= KEY_STAR;
-												if (spr[i3][14] < KEY_STAR)
+												spr[i3][SPR_IDX_VELOCITY_X] -= 10;
+												if (spr[i3][SPR_IDX_VELOCITY_X] < 10)
 												{
-													spr[i3][14] = KEY_STAR;
+													spr[i3][SPR_IDX_VELOCITY_X] = 10;
 												}
 											}
 										}
@@ -2919,16 +2919,16 @@ namespace Bionic
 									else
 									{
 										// Other enemies over air enter state 128 (falling) and
-										// drop KEY_STAR px.
+										// drop 10 px.
 										enemy_list[i0][3] = 128;
-										spr[i3][14] = 0;
-										spr[i3][15] = 0;
-										spr[i3][12] += KEY_STAR;
+										spr[i3][SPR_IDX_VELOCITY_X] = 0;
+										spr[i3][SPR_IDX_VELOCITY_Y] = 0;
+										spr[i3][SPR_IDX_PLUS_Y] += 10;
 									}
 
 									x1 = (spr[i3][SPR_IDX_PLUS_X] - enemy_data[enemy_list[i0][2]][3]) / TW;
 									x2 = (spr[i3][SPR_IDX_PLUS_X] + enemy_data[enemy_list[i0][2]][3]) / TW;
-									y1 = spr[i3][12] / TH;
+									y1 = spr[i3][SPR_IDX_PLUS_Y] / TH;
 
 									i2 = x2 - x1 + 1;
 									hit = 0;
@@ -2947,7 +2947,7 @@ namespace Bionic
 
 									if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 1)
 									{
-										spr[SPR_IDX_PLAYER][12] = spr[i3][12] - KEY_SOFT1;
+										spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[i3][SPR_IDX_PLUS_Y] - 21;
 									}
 								}
 
@@ -2958,10 +2958,10 @@ namespace Bionic
 								{
 									if ((enemy_data[enemy_list[i0][2]][8] & (1 << 1)) != 0 && hit != 1)
 									{
-										i1 = spr[i3][12] % 15;
+										i1 = spr[i3][SPR_IDX_PLUS_Y] % 15;
 										if (i1 != 0)
 										{
-											spr[i3][12] -= i1;
+											spr[i3][SPR_IDX_PLUS_Y] -= i1;
 										}
 
 										if (enemy_list[i0][3] == 128 || enemy_list[i0][3] == 8)
@@ -2971,22 +2971,22 @@ namespace Bionic
 
 										if (enemy_list[i0][3] == 256)
 										{
-											if (enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] != KEY_STAR)
+											if (enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] != 10)
 											{
 												if (enemy_list[i0][ENEMY_LIST_LIFE] <= 0)
 												{
 													enemy_list[i0][3] = 512;
-													enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = KEY_STAR;
+													enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] = 10;
 												}
 												else
 												{
-													if (spr[i3][14] != 0)
+													if (spr[i3][SPR_IDX_VELOCITY_X] != 0)
 													{
 														if (enemy_list[i0][2] == 0 || enemy_list[i0][2] == 1)
 														{
 															enemy_list[i0][3] = 1;
-															spr[i3][14] = 0;
-															spr[i3][15] = 0;
+															spr[i3][SPR_IDX_VELOCITY_X] = 0;
+															spr[i3][SPR_IDX_VELOCITY_Y] = 0;
 														}
 													}
 													else
@@ -2994,23 +2994,23 @@ namespace Bionic
 														if (enemy_list[i0][ENEMY_LIST_DAMAGE_COUNT] <= 0)
 														{
 															enemy_list[i0][3] = 1;
-															spr[i3][14] = 0;
-															spr[i3][15] = 0;
+															spr[i3][SPR_IDX_VELOCITY_X] = 0;
+															spr[i3][SPR_IDX_VELOCITY_Y] = 0;
 														}
 													}
 												}
 											}
 										}
 
-										hit = collisionMap(spr[i3][SPR_IDX_PLUS_X], spr[i3][12] - 1);
+										hit = collisionMap(spr[i3][SPR_IDX_PLUS_X], spr[i3][SPR_IDX_PLUS_Y] - 1);
 										if (hit != 1 && hit != 2)
 										{
-											spr[i3][12] -= TH;
+											spr[i3][SPR_IDX_PLUS_Y] -= TH;
 										}
 
 										if (enemy_list[i0][2] == 36 && enemy_list[i0][FIRE_STAT] == 1)
 										{
-											spr[SPR_IDX_PLAYER][12] = spr[i3][12] - KEY_SOFT1;
+											spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] = spr[i3][SPR_IDX_PLUS_Y] - 21;
 										}
 									}
 
@@ -3019,17 +3019,17 @@ namespace Bionic
 									{
 										// The wire carried by a fire enemy rises with the player
 										// by the same distance.
-										spr[SPR_IDX_WIRE][12] += spr[SPR_IDX_PLAYER][12] - player_y;
+										spr[SPR_IDX_WIRE][SPR_IDX_PLUS_Y] += spr[SPR_IDX_PLAYER][SPR_IDX_PLUS_Y] - player_y;
 									}
 								}
 							}
 						}
 					}
 
-					if (wire_roll_end != 0 && player_stat != 8)
+					if (wire_roll_end != 0 && player_stat != PL_ST_SWING)
 					{
 						player_wire = 0;
-						spr[SPR_IDX_WIRE][0] = 0;
+						spr[SPR_IDX_WIRE][SPR_IDX_VISIBLE] = 0;
 					}
 
 					// マップチップのスクロール処理
@@ -3045,12 +3045,12 @@ namespace Bionic
 						// ノーマル
 						case 1:
 							// Horizontal dead zone is 107 to 133 px on screen, and the vertical
-							// target is 150 px. Each frame scrolls at most KEY_STAR px.
+							// target is 150 px. Each frame scrolls at most 10 px.
 							if (x1 > 133)
 							{
-								if (x1 - 133 > KEY_STAR)
+								if (x1 - 133 > 10)
 								{
-									map_x += KEY_STAR;
+									map_x += 10;
 								}
 								else
 								{
@@ -3061,7 +3061,7 @@ namespace Bionic
 							{
 								if (x1 - 107 < -10)
 								{
-									map_x -= KEY_STAR;
+									map_x -= 10;
 								}
 								else
 								{
@@ -3070,9 +3070,9 @@ namespace Bionic
 							}
 							if (y1 > 150)
 							{
-								if (y1 - 150 > KEY_STAR)
+								if (y1 - 150 > 10)
 								{
-									map_y += KEY_STAR;
+									map_y += 10;
 								}
 								else
 								{
@@ -3083,7 +3083,7 @@ namespace Bionic
 							{
 								if (y1 - 150 < -10)
 								{
-									map_y -= KEY_STAR;
+									map_y -= 10;
 								}
 								else
 								{
@@ -3097,9 +3097,9 @@ namespace Bionic
 							// 125 px zone.
 							if (x2 > 125)
 							{
-								if (x2 - 125 > KEY_STAR)
+								if (x2 - 125 > 10)
 								{
-									map_x += KEY_STAR;
+									map_x += 10;
 								}
 								else
 								{
@@ -3108,9 +3108,9 @@ namespace Bionic
 							}
 							if (x2 < 115)
 							{
-								if (115 - x2 > KEY_STAR)
+								if (115 - x2 > 10)
 								{
-									map_x -= KEY_STAR;
+									map_x -= 10;
 								}
 								else
 								{
@@ -3204,15 +3204,15 @@ namespace Bionic
 							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_LEFT];
 							if (i1 != 0)
 							{
-								enemy_list[i0][8] = spr[i1][SPR_IDX_PLUS_X];
-								enemy_list[i0][9] = spr[i1][SPR_IDX_PLUS_Y];
+								enemy_list[i0][ENEMY_LIST_PRE_X] = spr[i1][SPR_IDX_PLUS_X];
+								enemy_list[i0][ENEMY_LIST_PRE_Y] = spr[i1][SPR_IDX_PLUS_Y];
 							}
 
 							i1 = enemy_list[i0][ENEMY_LIST_SPRITEID_RIGHT];
 
 							if (i1 != 0)
 							{
-								enemy_list[i0][KEY_SOFT1] = spr[i1][SPR_IDX_PLUS_X];
+								enemy_list[i0][21] = spr[i1][SPR_IDX_PLUS_X];
 								enemy_list[i0][22] = spr[i1][SPR_IDX_PLUS_Y];
 							}
 						}
@@ -3240,7 +3240,7 @@ namespace Bionic
 						if (spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_X] < 0 || spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_X] > 240 || spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_Y] < 0 || spr[SPR_IDX_WP_START + i0][SPR_IDX_PLUS_Y] > 240)
 						{
 							weapon_stat[i0][1] = 0;
-							spr[SPR_IDX_WP_START + i0][0] = 0;
+							spr[SPR_IDX_WP_START + i0][SPR_IDX_VISIBLE] = 0;
 						}
 					}
 
@@ -3259,7 +3259,7 @@ namespace Bionic
 
 							if (i1 != 0)
 							{
-								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][KEY_SOFT1] - map_x;
+								spr[i1][SPR_IDX_PLUS_X] = enemy_list[i0][21] - map_x;
 								spr[i1][SPR_IDX_PLUS_Y] = enemy_list[i0][22] - map_y;
 							}
 						}
@@ -3274,7 +3274,7 @@ namespace Bionic
 						if (spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_X] < 0 || spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_X] > 240 || spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_Y] < 0 || spr[SPR_IDX_EWS + i0][SPR_IDX_PLUS_Y] > 240)
 						{
 							enemy_wp[i0][1] = 0;
-							spr[SPR_IDX_EWS + i0][0] = 0;
+							spr[SPR_IDX_EWS + i0][SPR_IDX_VISIBLE] = 0;
 						}
 					}
 
@@ -3297,9 +3297,7 @@ namespace Bionic
 						// limit_time counts down one unit every 15 calls. At 0 the explosion
 						// starts, and after runCounter passes 45 the player dies and the timer
 						// resets to 60.
-						sbyte cj = limit_cnt;
-						limit_cnt = (sbyte)(cj + 1);
-						if (cj % 15 == 0)
+						if (limit_cnt++ % 15 == 0)
 						{
 							if (limit_time > 0)
 							{
@@ -3321,7 +3319,7 @@ namespace Bionic
 									{
 										wireCut();
 										player_stat = PL_ST_DIE_1;
-										player_cnt = KEY_STAR;
+										player_cnt = 10;
 										player_fall_dead = 1;
 									}
 									limit_time = 60;
@@ -3335,7 +3333,7 @@ namespace Bionic
 					{
 						// Pause only opens from the running game state and not while the player is
 						// dying (512).
-						if (gameState == 2 && gameSubState == 3 && player_stat != 512)
+						if (gameState == GAME_STATE_GAME && gameSubState == 3 && player_stat != PL_ST_DIE_1)
 						{
 							prevGameState = gameState;
 							prevGameSubState = gameSubState;
@@ -3356,12 +3354,12 @@ namespace Bionic
 						// else [1][1] gives 3, overriding the base count.
 						player_hp = player_next_exp + 2;
 						protect_cnt = item_list[ITEM_LIST_TYPE_PEACE][0];
-						if (item_list[1][1] != 0)
+						if (item_list[ITEM_LIST_TYPE_PEACE][1] != 0)
 						{
 							protect_cnt = 3;
 						}
 
-						if (item_list[1][2] != 0)
+						if (item_list[ITEM_LIST_TYPE_PEACE][2] != 0)
 						{
 							protect_cnt = 5;
 						}
