@@ -18,11 +18,11 @@ namespace Bionic
 			// the player keeps drifting slightly in the same direction.
 			if (spr[92][14] != 0) {
 				if (spr[92][14] < 0) {
-					spr[92][14] += KEY_STAR;
+					spr[92][14] += 10;
 					if (spr[92][14] > -10) spr[92][14] = -10;
 				} else {
-					spr[92][14] -= KEY_STAR;
-					if (spr[92][14] < KEY_STAR) spr[92][14] = KEY_STAR;
+					spr[92][14] -= 10;
+					if (spr[92][14] < 10) spr[92][14] = 10;
 				}
 			}
 		}
@@ -62,7 +62,7 @@ namespace Bionic
 			}
 			// Setting the state to 512 marks the picked item as taken.
 			enemy_list[id][3] = 512;
-			playSound(KEY_POUND);
+			playSound(11);
 		}
 
 		private void wireCut()
@@ -89,8 +89,8 @@ namespace Bionic
 				// lets them show this frame even if off screen.
 				if (enemy_list[i][16] == 2) {
 					i0 = enemy_set[i][6];
-					if (spr[92][KEY_POUND] >= gene_area[i0][0] &&
-						spr[92][KEY_POUND] <= gene_area[i0][2] &&
+					if (spr[92][SPR_IDX_PLUS_X] >= gene_area[i0][0] &&
+						spr[92][SPR_IDX_PLUS_X] <= gene_area[i0][2] &&
 						spr[92][12] >= gene_area[i0][1] &&
 						spr[92][12] <= gene_area[i0][3] && 
 						enemy_list[i][0] == 0){
@@ -106,11 +106,11 @@ namespace Bionic
 					if ((enemy_list[i][8] >= (x - 50) && 
 						enemy_list[i][8] <= (x + 0xf0 + 50) && 
 						enemy_list[i][9] >= y && enemy_list[i][9] <= (y + 210 + 50)) || 
-						(enemy_data[enemy_list[i][2]][KEY_UP] != 0) || 
+						(enemy_data[enemy_list[i][2]][17] != 0) || 
 						(i1 != 0)){
 						if (enemy_list[i][2] == 33){
-							if ((enemy_list[i][8] < x - KEY_FIRE || 
-								enemy_list[i][8] > (x + 240 + KEY_FIRE)) || 
+							if ((enemy_list[i][8] < x - 20 || 
+								enemy_list[i][8] > (x + 240 + 20)) || 
 								enemy_list[i][9] < y || enemy_list[i][9] > (y + 210 + 30)){
 								enemy_work[i][3] = 99;
 							}
@@ -141,10 +141,10 @@ namespace Bionic
 						}
 						// Enemies in states 256 or 512 whose value has run out are removed once
 						// they leave the screen.
-						if ((enemy_list[i][3] & 768) != 0 && enemy_list[i][KEY_POUND] <= 0){
+						if ((enemy_list[i][3] & 768) != 0 && enemy_list[i][ENEMY_LIST_LIFE] <= 0){
 							enemy_list[i][0] = 0;
 						}
-						if (enemy_data[enemy_list[i][2]][KEY_UP] == 0 && enemy_list[i][1] != 0){
+						if (enemy_data[enemy_list[i][2]][17] == 0 && enemy_list[i][1] != 0){
 							enemy_list[i][1] = 0;
 							for (int j = 0; j < set; j++){
 								i2 = enemy_list[i][4 + j];
@@ -185,11 +185,11 @@ namespace Bionic
 			}
 			enemy_list[id][8] = enemy_set[id][2];
 			enemy_list[id][9] = enemy_set[id][3];
-			enemy_list[id][KEY_STAR] = enemy_set[id][4];
-			enemy_list[id][KEY_POUND] = enemy_data[no][7];
+			enemy_list[id][10] = enemy_set[id][4];
+			enemy_list[id][ENEMY_LIST_LIFE] = enemy_data[no][7];
 			enemy_list[id][14] = enemy_data[no][14];
 			enemy_list[id][16] = enemy_set[id][5];
-			enemy_list[id][KEY_UP] = enemy_set[id][8];
+			enemy_list[id][17] = enemy_set[id][8];
 			if (no == 58 && (stage_flg[stage_no] & 2) != 0) {
 				enemy_list[id][0] = 0;
 			}
@@ -205,7 +205,7 @@ namespace Bionic
 				}
 			}
 			//撃破済みボスは出ない
-			if (area_no == 15 || area_no == KEY_RIGHT) {
+			if (area_no == 15 || area_no == 18) {
 				if ((stage_flg[stage_no] & 4) != 0 && enemy_list[id][2] == 34) 
 					enemy_list[id][0] = 0;
 			}
@@ -227,7 +227,7 @@ namespace Bionic
 		}
 		private int  playerDist(int id)
 		{
-			return System.Math.Abs(spr[92][KEY_POUND] - enemy_list[id][8]) + System.Math.Abs(spr[92][12] - enemy_list[id][9]);
+			return System.Math.Abs(spr[92][SPR_IDX_PLUS_X] - enemy_list[id][8]) + System.Math.Abs(spr[92][12] - enemy_list[id][9]);
 		}
 
 		private void statusDisp()
@@ -239,10 +239,10 @@ namespace Bionic
 
 			spr[5][4] = (51 + player_rest);
 			spr[6][4] = (51 + player_exp / 100);
-			spr[7][4] = (51 + (player_exp - player_exp/100*100) / KEY_STAR);
+			spr[7][4] = (51 + (player_exp - player_exp/100*100) / 10);
 			// Units digit of the experience counter; 51 is added as the sprite image base so digit
 			// d shows image 51+d, e.g. 247 gives 2, 4, 7 from the three lines above.
-			spr[8][4] = (51 + player_exp - player_exp/KEY_STAR*KEY_STAR);
+			spr[8][4] = (51 + player_exp - player_exp/10*10);
 
 			// Raises the level while experience has reached the next threshold; the cap check
 			// stops the loop at the last table entry only when experience is exactly 300, so
@@ -262,8 +262,8 @@ namespace Bionic
 
 			i0 = exp_tbl[player_next_exp];
 			spr[9][4] = (51 + i0/100);
-			spr[KEY_STAR][4] = (51 + (i0 - i0/100*100)/KEY_STAR);
-			spr[KEY_POUND][4] = (51 + i0 - i0/KEY_STAR*KEY_STAR);
+			spr[10][4] = (51 + (i0 - i0/100*100)/10);
+			spr[11][4] = (51 + i0 - i0/10*10);
 
 			for (i0 = 12; i0 < 22; i0++) {
 				// Health sprites start at 12, so health 3 lights sprites 12, 13 and 14; at most
@@ -285,13 +285,13 @@ namespace Bionic
 					}
 				}
 			}
-			spr[38][KEY_POUND] = weapon_id * KEY_FIRE + 5;
+			spr[38][SPR_IDX_PLUS_X] = weapon_id * 20 + 5;
 		}
 
 		private int moveLR(int cnt)
 		{
 			int r = 0;
-			enemy_list[cnt][KEY_DOWN]--;
+			enemy_list[cnt][19]--;
 
 			int ty;
 			if (spr[enemy_list[cnt][4]][14] < 0){							//left
@@ -315,7 +315,7 @@ namespace Bionic
 			}
 
 			// Time out overrides the wall result and returns 1.
-			if (enemy_list[cnt][KEY_DOWN] <= 0){
+			if (enemy_list[cnt][19] <= 0){
 				spr[enemy_list[cnt][4]][14] = 0;
 				spr[enemy_list[cnt][4]][15] = 0;
 				r = 1;														// time over
@@ -326,19 +326,19 @@ namespace Bionic
 
 		private void setLR(int i0, int spd, int fr)
 		{
-			enemy_list[i0][KEY_DOWN] = fr;
+			enemy_list[i0][19] = fr;
 			spr[enemy_list[i0][4]][14] = spd;
 		}
 		private int  moveDown(int cnt)
 		{
-			spr[enemy_list[cnt][4]][4] = enemy_data[i3][2] + 8 + enemy_list[cnt][KEY_STAR];
-			enemy_list[cnt][KEY_DOWN]--;
-			if (enemy_list[cnt][KEY_DOWN] <= 0){
+			spr[enemy_list[cnt][4]][4] = enemy_data[i3][2] + 8 + enemy_list[cnt][10];
+			enemy_list[cnt][19]--;
+			if (enemy_list[cnt][19] <= 0){
 				enemy_list[cnt][12] = 0;
 
 				if (collisionMap(enemy_list[cnt][8], enemy_list[cnt][9] + 1) != 1 && enemy_work[cnt][2] + 5 < spr[enemy_list[cnt][4]][12]){
-					enemy_list[cnt][KEY_RIGHT] = 3;
-					enemy_list[cnt][KEY_DOWN] = 3;
+					enemy_list[cnt][18] = 3;
+					enemy_list[cnt][19] = 3;
 					enemy_list[cnt][3] = 1;
 					enemy_list[cnt][12] = 0;
 					return 1;
@@ -349,20 +349,20 @@ namespace Bionic
 
 		private int setDown(int cnt)
 		{
-			if (System.Math.Abs(spr[enemy_list[cnt][4]][KEY_POUND] - spr[92][KEY_POUND]) < 90 && spr[enemy_list[cnt][4]][12] < spr[92][12]
-					&& collisionMap(spr[enemy_list[cnt][4]][KEY_POUND], (spr[enemy_list[cnt][4]][12] + 16)) == 1
+			if (System.Math.Abs(spr[enemy_list[cnt][4]][SPR_IDX_PLUS_X] - spr[92][SPR_IDX_PLUS_X]) < 90 && spr[enemy_list[cnt][4]][12] < spr[92][12]
+					&& collisionMap(spr[enemy_list[cnt][4]][SPR_IDX_PLUS_X], (spr[enemy_list[cnt][4]][12] + 16)) == 1
 				){
 				// The counter is tested before it is decremented, so the jump fires one frame
 				// after it reaches zero.
-				if (enemy_list[cnt][KEY_DOWN]-- <= 0)		
+				if (enemy_list[cnt][19]-- <= 0)		
 				{
 					enemy_list[cnt][3] = 8;
 					enemy_list[cnt][12] = 2;
-					enemy_list[cnt][KEY_RIGHT] = 15;
+					enemy_list[cnt][18] = 15;
 					spr[enemy_list[cnt][4]][14] = 0;
 					// Starts the jump with an upward speed of 800.
 					spr[enemy_list[cnt][4]][15] = -800;
-					enemy_list[cnt][KEY_DOWN] = 15;
+					enemy_list[cnt][19] = 15;
 
 					return 1;
 				}
@@ -382,13 +382,13 @@ namespace Bionic
 		{
 			// Alternates visibility mode 2 and 1 on even and odd damage frames to make the enemy
 			// blink.
-			if (enemy_list[cnt][KEY_RIGHT] % 2 == 0) spr[enemy_list[cnt][4]][0] = 2;
+			if (enemy_list[cnt][ENEMY_LIST_DAMAGE_COUNT] % 2 == 0) spr[enemy_list[cnt][4]][0] = 2;
 			else spr[enemy_list[cnt][4]][0] = 1;
 		}
 
 		private void setUDLR(int cnt, int spdx, int spdy, int fr)
 		{
-			enemy_list[cnt][KEY_DOWN] = fr;
+			enemy_list[cnt][19] = fr;
 			spr[enemy_list[cnt][4]][14] = spdx;
 			spr[enemy_list[cnt][4]][15] = spdy;
 		}
@@ -396,8 +396,8 @@ namespace Bionic
 		private int moveUDLR(int cnt)
 		{
 			int r = 0;
-			enemy_list[cnt][KEY_DOWN]--;
-			if (enemy_list[cnt][KEY_DOWN] <= 0) {
+			enemy_list[cnt][19]--;
+			if (enemy_list[cnt][19] <= 0) {
 				spr[enemy_list[cnt][4]][14] = 0;
 				spr[enemy_list[cnt][4]][15] = 0;
 				r = 1;
@@ -433,7 +433,7 @@ namespace Bionic
 					enemy_wp[i][0] = img; enemy_wp[i][6] = dir;
 					enemy_wp[i][2] = enemy_wp[i][4] = x;
 					enemy_wp[i][3] = enemy_wp[i][5] = y;
-					spr[80+i][KEY_POUND] = x; spr[80+i][12] = y;
+					spr[80+i][SPR_IDX_PLUS_X] = x; spr[80+i][12] = y;
 					spr[80+i][14] = xs; spr[80+i][15] = ys;
 					spr[80+i][0] = 1;
 					return 1;
