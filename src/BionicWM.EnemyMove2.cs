@@ -32,24 +32,24 @@ namespace Bionic
 						{
 							ei[12] = 1;
 							esi[4] = enemy_data[i3][2];
-							if( System.Math.Abs(ei[8] - player_x) < KEY_DOWN && System.Math.Abs(ei[9] - player_y) < 15 )
+							if( System.Math.Abs(ei[8] - player_x) < 19 && System.Math.Abs(ei[9] - player_y) < 15 )
 							{
-								spr[92][KEY_POUND] -= 6;
+								spr[92][SPR_IDX_PLUS_X] -= 6;
 							}
 						}
 						x3 = em_img_offset_idx[(ei[2])][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
-					// Type 43 is a boss: when its value at KEY_POUND drops to 0 it kills its two
+					// Type 43 is a boss: when its life drops to 0 it kills its two
 					// parts, flags the next five slots with 512, gives the player 51 frames of
 					// invulnerability, then after a 30 frame countdown moves play to area 48.
 					if( i3 == 43 )
 					{
 						esi[4] = enemy_data[i3][2];
 						esi[9] = -225;
-						esi[KEY_STAR] = -30;
-						if( ei[KEY_POUND] <= 0 )
+						esi[SPR_IDX_GIF_OFFSET_Y] = -30;
+						if( ei[ENEMY_LIST_LIFE] <= 0 )
 						{
 							spr[93][0] = 0;
 							if( ewi[3] == 0 )
@@ -87,14 +87,14 @@ namespace Bionic
 						else if( ei[3] == 256 )
 						{
 							spr[93][0] = 0;
-							// While KEY_RIGHT is above 8 the projectile sprite 93 is relaunched on
-							// even counts only, so it fires every other frame.
-							if( ei[KEY_RIGHT] > 8 && ei[KEY_RIGHT] % 2 == 0 )
+							// While the damage count is above 8 the hit effect in sprite 93 shows on
+							// even counts only, so it blinks.
+							if( ei[ENEMY_LIST_DAMAGE_COUNT] > 8 && ei[ENEMY_LIST_DAMAGE_COUNT] % 2 == 0 )
 							{
 								spr[93][0] = 1;
 								spr[93][1] = 2;
 								spr[93][5] = 7;
-								spr[93][KEY_POUND] = 0;
+								spr[93][SPR_IDX_PLUS_X] = 0;
 								spr[93][12] = 30;
 								spr[93][7] = 240;
 								spr[93][8] = 210;
@@ -104,12 +104,12 @@ namespace Bionic
 					}
 					if( ei[2] == 22 )
 					{
-						// Script enemies share one register file: ei goes in from KEY_STAR for 27
+						// Script enemies share one register file: ei goes in from 10 for 27
 						// values, its sprite row at 40, its work row at 80, and each block copies
 						// the same ranges back after Execute, so a changed offset or length here
 						// must be changed on the way back too.
-						Array.Copy( (System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy( (System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -120,20 +120,20 @@ namespace Bionic
 						// The copy back must come after Execute and before the image offset
 						// lookup, because the script may change esi[4] and the offset is read from
 						// the new value.
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						// The offset table holds x,y pairs per frame, so the index is the type's
 						// base plus twice the frame's distance from its first frame; for example a
 						// base of 40 and a frame two past the first reads entries 44 and 45.
 						x3 = em_img_offset_idx[(ei[2])][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( i3 == 23 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -151,8 +151,8 @@ namespace Bionic
 						m_iReg[254] = player_fall_dead;
 						m_iReg[255] = spr[92][0];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						ewi[3] = m_iReg[9];
 
@@ -163,27 +163,27 @@ namespace Bionic
 						spr[92][0] = m_iReg[255];
 						x3 = em_img_offset_idx[i3][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 27 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						// This type also exposes the next two slots' rows to the script, so it
 						// relies on the two slots after it holding its linked parts.
-						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,KEY_SOFT1);
-						Array.Copy((System.Array)enemy_list[i0+2],0,(System.Array)m_iReg,163,KEY_SOFT1);
+						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,21);
+						Array.Copy((System.Array)enemy_list[i0+2],0,(System.Array)m_iReg,163,21);
 						m_iReg[39] = enemy_data[i3][2];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
-						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,KEY_SOFT1);
-						Array.Copy((System.Array)m_iReg,163,(System.Array)enemy_list[i0+2],0,KEY_SOFT1);
+						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,21);
+						Array.Copy((System.Array)m_iReg,163,(System.Array)enemy_list[i0+2],0,21);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 28 )
 					{
@@ -193,11 +193,11 @@ namespace Bionic
 							esi[4] = enemy_data[i3][2];
 							ei[12] = 3;
 							ei[3] = 2;
-							// ei[KEY_UP] is a relative slot offset to the owner enemy, and the
+							// ei[17] is a relative slot offset to the owner enemy, and the
 							// part starts at that enemy's position.
-							esi[KEY_POUND] = enemy_list[i0+ei[KEY_UP]][8];
-							esi[12] = enemy_list[i0+ei[KEY_UP]][9];
-							if( ei[KEY_STAR] == 0 )
+							esi[SPR_IDX_PLUS_X] = enemy_list[i0+ei[17]][8];
+							esi[12] = enemy_list[i0+ei[17]][9];
+							if( ei[10] == 0 )
 							{
 								setLR(i0,-700,10000);
 							}
@@ -216,14 +216,14 @@ namespace Bionic
 						}
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 29 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,KEY_SOFT1);
+						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,21);
 						// The linked slot's sprite row is reached through that slot's ei[4], so
 						// its sprite index must be valid before this runs.
 						Array.Copy((System.Array)spr[enemy_list[i0+1][4]],0,(System.Array)m_iReg,147,16);
@@ -232,29 +232,29 @@ namespace Bionic
 						m_iReg[85] = map_y;
 						m_iReg[251] = ewi[3];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
-						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,KEY_SOFT1);
+						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,21);
 						Array.Copy((System.Array)m_iReg,147,(System.Array)spr[enemy_list[i0+1][4]],0,16);
 						ewi[3] = m_iReg[251];
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 30 )
 					{
 						if( ei[3] == 1024 )
 						{
 							esi[0] = 1;
-							esi[4] = enemy_data[i3][2] + ei[KEY_STAR];
+							esi[4] = enemy_data[i3][2] + ei[10];
 							ei[12] = 2;
 							// This type reads the previous slot, so it must never sit in slot 0;
-							// its left or right variant in ei[KEY_STAR] shifts the start by 15 and
+							// its left or right variant in ei[10] shifts the start by 15 and
 							// picks the frame.
 							esi[12] = enemy_list[i0-1][9] + 5;
-							esi[KEY_POUND] = enemy_list[i0-1][8] - 8 + ( 15 * ei[KEY_STAR] );
-							if( ei[KEY_STAR] == 0 )
+							esi[SPR_IDX_PLUS_X] = enemy_list[i0-1][8] - 8 + ( 15 * ei[10] );
+							if( ei[10] == 0 )
 							{
 								setUDLR(i0,-700,700,10000);
 							}
@@ -266,24 +266,24 @@ namespace Bionic
 						}
 						if( ei[3] == 2 )
 						{
-							esi[4] = enemy_data[i3][2] + ei[KEY_STAR];
+							esi[4] = enemy_data[i3][2] + ei[10];
 						}
 						if( ei[3] == 1 )
 						{
 							ei[0] = 0;
 							esi[0] = 2;
-							esi[4] = enemy_data[i3][2] + ei[KEY_STAR];
+							esi[4] = enemy_data[i3][2] + ei[10];
 						}
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 33 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						m_iReg[37] = spr[92][KEY_POUND];
+						m_iReg[37] = spr[92][SPR_IDX_PLUS_X];
 						m_iReg[38] = spr[92][12];
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
@@ -293,20 +293,20 @@ namespace Bionic
 						m_iReg[250] = enemy_set[i0][3];
 						m_iReg[251] = player_capture2;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
-						spr[92][KEY_POUND] = m_iReg[37];
+						spr[92][SPR_IDX_PLUS_X] = m_iReg[37];
 						spr[92][12] = m_iReg[38];
 						player_capture2 = m_iReg[251];
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 37 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -317,19 +317,19 @@ namespace Bionic
 						m_iReg[249] = enemy_set[i0][2];
 						m_iReg[250] = enemy_set[i0][3];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 38 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						m_iReg[37] = spr[92][KEY_POUND];
+						m_iReg[37] = spr[92][SPR_IDX_PLUS_X];
 						m_iReg[38] = spr[92][12];
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
@@ -339,26 +339,26 @@ namespace Bionic
 						m_iReg[249] = enemy_set[i0][2];
 						m_iReg[250] = enemy_set[i0][3];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						player_stat = m_iReg[238];
-						spr[92][KEY_POUND] = m_iReg[37];
+						spr[92][SPR_IDX_PLUS_X] = m_iReg[37];
 						spr[92][12] = m_iReg[38];
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 41 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						
 						// ei[5] is this enemy's second sprite; after the copy back it is moved by
 						// -28 and +14, which the script sees only as the values before that shift.
-						Array.Copy((System.Array)spr[ei[5]],0,(System.Array)m_iReg,60,KEY_FIRE);
-						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,KEY_SOFT1);
+						Array.Copy((System.Array)spr[ei[5]],0,(System.Array)m_iReg,60,20);
+						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -366,13 +366,13 @@ namespace Bionic
 						m_iReg[85] = map_y;
 						m_iReg[86] = timc;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						
-						Array.Copy((System.Array)m_iReg,60,(System.Array)spr[ei[5]],0,KEY_FIRE);
-						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,KEY_SOFT1);
-						spr[ei[5]][KEY_POUND] -= 28;
+						Array.Copy((System.Array)m_iReg,60,(System.Array)spr[ei[5]],0,20);
+						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,21);
+						spr[ei[5]][SPR_IDX_PLUS_X] -= 28;
 						spr[ei[5]][12] += 14;
 						// Frame 109 blinks by showing on even frames of runCounter only.
 						if( spr[ei[5]][4] == 109 )
@@ -389,27 +389,27 @@ namespace Bionic
 					}
 					if( ei[2] == 78 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						Array.Copy((System.Array)enemy_list[i0+ei[KEY_UP]],0,(System.Array)m_iReg,89,KEY_SOFT1);
+						Array.Copy((System.Array)enemy_list[i0+ei[17]],0,(System.Array)m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 44 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -417,8 +417,8 @@ namespace Bionic
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						// Type 44 gets no image offset update here, so its sprite offsets stay as
 						// the script left them.
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
@@ -430,22 +430,22 @@ namespace Bionic
 							ei[12] = 1;
 							if( ei[8] < player_x )
 							{
-								ei[KEY_STAR] = 1;
+								ei[10] = 1;
 							}
 							else
 							{
-								ei[KEY_STAR] = 0;
+								ei[10] = 0;
 							}
-							esi[4] = enemy_data[i3][2] + ei[KEY_STAR];
+							esi[4] = enemy_data[i3][2] + ei[10];
 						}
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					if( ei[2] == 51 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -453,12 +453,12 @@ namespace Bionic
 						m_iReg[86] = timc;
 						m_iReg[88] = event_list[36][6];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 						// Frame 110 alternates with 111, showing 110 on one frame in three.
 						if( esi[4] == 110 )
 						{
@@ -474,8 +474,8 @@ namespace Bionic
 					}
 					if( ei[2] == 52 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -484,12 +484,12 @@ namespace Bionic
 						m_iReg[87] = event_list[26][6];
 						m_iReg[88] = event_list[36][6];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 						// Frame 113 alternates with 114 in the same one in three pattern.
 						if( esi[4] == 113 )
 						{
@@ -519,7 +519,7 @@ namespace Bionic
 						{
 							setSprStand(i0,4,enemy_data[i3][2],1);
 							esi[9] = -9;
-							esi[KEY_STAR] = 14;
+							esi[SPR_IDX_GIF_OFFSET_Y] = 14;
 						}
 						else if( ei[3] == 512 )
 						{
@@ -529,15 +529,15 @@ namespace Bionic
 					}
 					if( ei[2] == 57 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 					}
 					// Type 77 is always drawn with esi[0] = 2.
@@ -559,19 +559,19 @@ namespace Bionic
 							{
 								if( ewi[2] == 0 )
 								{
-									setWeapon(3,0,ei[8] + KEY_STAR,ei[9]+60,-1440,264);
+									setWeapon(3,0,ei[8] + 10,ei[9]+60,-1440,264);
 								}
 								else if( ewi[2] == 1 )
 								{
-									setWeapon(3,0,ei[8] + KEY_STAR,ei[9]+60,-1420,600);
+									setWeapon(3,0,ei[8] + 10,ei[9]+60,-1420,600);
 								}
 								else if( ewi[2] == 2 )
 								{
-									setWeapon(3,0,ei[8] + KEY_STAR,ei[9]+60,-1050,1050);
+									setWeapon(3,0,ei[8] + 10,ei[9]+60,-1050,1050);
 								}
 								else
 								{
-									setWeapon(3,0,ei[8] + KEY_STAR,ei[9]+60,-630,1350);
+									setWeapon(3,0,ei[8] + 10,ei[9]+60,-630,1350);
 								}
 								ewi[2]++;
 								if( ewi[2] >= 4 )
@@ -630,51 +630,51 @@ namespace Bionic
 					}
 					if( ei[2] == 79 )
 					{
-						Array.Copy( (System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy( (System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						
-						Array.Copy((System.Array)spr[ei[5]],0,(System.Array)m_iReg,60,KEY_FIRE);
-						Array.Copy((System.Array)enemy_list[i0+ei[KEY_UP]],0,(System.Array)m_iReg,89,KEY_SOFT1);
+						Array.Copy((System.Array)spr[ei[5]],0,(System.Array)m_iReg,60,20);
+						Array.Copy((System.Array)enemy_list[i0+ei[17]],0,(System.Array)m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						
-						Array.Copy((System.Array)m_iReg,60,(System.Array)spr[ei[5]],0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,60,(System.Array)spr[ei[5]],0,20);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					
 						// The second sprite's frame is also measured from this type's first frame,
 						// so both sprites must use the same image offset block.
 						x3 = em_img_offset_idx[ei[2]][0] + (spr[ei[5]][4] - enemy_data[i3][2]) * 2;
 						spr[ei[5]][9] = em_img_offset[x3];
-						spr[ei[5]][KEY_STAR] = em_img_offset[x3 + 1];					
+						spr[ei[5]][SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];					
 					}
 					if( ei[2] == 80 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,KEY_STAR,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,KEY_FIRE);
+						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
+						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						Array.Copy((System.Array)enemy_list[i0+ei[KEY_UP]],0,(System.Array)m_iReg,89,KEY_SOFT1);
+						Array.Copy((System.Array)enemy_list[i0+ei[17]],0,(System.Array)m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,KEY_STAR,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,KEY_FIRE);
+						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
+						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
-						esi[KEY_STAR] = em_img_offset[x3 + 1];
+						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
 					}
 					// enemy_data[i3][1] is the count of sprites owned by the enemy, taken from
 					// consecutive ei entries starting at ei[4].
@@ -682,11 +682,11 @@ namespace Bionic
 					{
 						moveSpriteXY(ei[4+i1]);
 					}
-					// KEY_RIGHT counts down to 0 and stops there, and the type 43 firing rule
+					// The damage count ticks down to 0 and stops there; the type 43 hit effect
 					// reads it.
-					if( ei[KEY_RIGHT] != 0 )
+					if( ei[ENEMY_LIST_DAMAGE_COUNT] != 0 )
 					{
-						ei[KEY_RIGHT]--;
+						ei[ENEMY_LIST_DAMAGE_COUNT]--;
 					}
 				}
 			}
@@ -699,7 +699,7 @@ namespace Bionic
 				i2 = enemy_wp[i0][0];
 				spr[i1][4] = enemy_weapon[i2][1 + enemy_wp[i0][6]];
 				spr[i1][9] = enemy_weapon[i2][3];
-				spr[i1][KEY_STAR] = enemy_weapon[i2][4];
+				spr[i1][SPR_IDX_GIF_OFFSET_Y] = enemy_weapon[i2][4];
 				moveSpriteXY(i1);	
 			}
 		}
