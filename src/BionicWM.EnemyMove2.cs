@@ -108,8 +108,8 @@ namespace Bionic
 						// values, its sprite row at 40, its work row at 80, and each block copies
 						// the same ranges back after Execute, so a changed offset or length here
 						// must be changed on the way back too.
-						Array.Copy( (System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -120,8 +120,8 @@ namespace Bionic
 						// The copy back must come after Execute and before the image offset
 						// lookup, because the script may change esi[4] and the offset is read from
 						// the new value.
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						// The offset table holds x,y pairs per frame, so the index is the type's
 						// base plus twice the frame's distance from its first frame; for example a
@@ -132,8 +132,8 @@ namespace Bionic
 					}
 					if( i3 == 23 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -151,8 +151,8 @@ namespace Bionic
 						m_iReg[254] = player_fall_dead;
 						m_iReg[255] = spr[92][0];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						ewi[3] = m_iReg[9];
 
@@ -167,20 +167,20 @@ namespace Bionic
 					}
 					if( ei[2] == 27 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						// This type also exposes the next two slots' rows to the script, so it
 						// relies on the two slots after it holding its linked parts.
-						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,21);
-						Array.Copy((System.Array)enemy_list[i0+2],0,(System.Array)m_iReg,163,21);
+						Array.Copy(enemy_list[i0+1],0,m_iReg,126,21);
+						Array.Copy(enemy_list[i0+2],0,m_iReg,163,21);
 						m_iReg[39] = enemy_data[i3][2];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
-						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,21);
-						Array.Copy((System.Array)m_iReg,163,(System.Array)enemy_list[i0+2],0,21);
+						Array.Copy(m_iReg,126,enemy_list[i0+1],0,21);
+						Array.Copy(m_iReg,163,enemy_list[i0+2],0,21);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
 						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
@@ -220,10 +220,10 @@ namespace Bionic
 					}
 					if( ei[2] == 29 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,21);
+						Array.Copy(enemy_list[i0+1],0,m_iReg,126,21);
 						// The linked slot's sprite row is reached through that slot's ei[4], so
 						// its sprite index must be valid before this runs.
 						Array.Copy((System.Array)spr[enemy_list[i0+1][4]],0,(System.Array)m_iReg,147,16);
@@ -232,10 +232,10 @@ namespace Bionic
 						m_iReg[85] = map_y;
 						m_iReg[251] = ewi[3];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
-						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,21);
+						Array.Copy(m_iReg,126,enemy_list[i0+1],0,21);
 						Array.Copy((System.Array)m_iReg,147,(System.Array)spr[enemy_list[i0+1][4]],0,16);
 						ewi[3] = m_iReg[251];
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
@@ -280,8 +280,8 @@ namespace Bionic
 					}
 					if( ei[2] == 33 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = spr[92][SPR_IDX_PLUS_X];
 						m_iReg[38] = spr[92][12];
@@ -293,8 +293,8 @@ namespace Bionic
 						m_iReg[250] = enemy_set[i0][3];
 						m_iReg[251] = player_capture2;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						spr[92][SPR_IDX_PLUS_X] = m_iReg[37];
 						spr[92][12] = m_iReg[38];
@@ -305,8 +305,8 @@ namespace Bionic
 					}
 					if( ei[2] == 37 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -317,8 +317,8 @@ namespace Bionic
 						m_iReg[249] = enemy_set[i0][2];
 						m_iReg[250] = enemy_set[i0][3];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
@@ -326,8 +326,8 @@ namespace Bionic
 					}
 					if( ei[2] == 38 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = spr[92][SPR_IDX_PLUS_X];
 						m_iReg[38] = spr[92][12];
@@ -339,8 +339,8 @@ namespace Bionic
 						m_iReg[249] = enemy_set[i0][2];
 						m_iReg[250] = enemy_set[i0][3];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						player_stat = m_iReg[238];
 						spr[92][SPR_IDX_PLUS_X] = m_iReg[37];
@@ -351,14 +351,14 @@ namespace Bionic
 					}
 					if( ei[2] == 41 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						
 						// ei[5] is this enemy's second sprite; after the copy back it is moved by
 						// -28 and +14, which the script sees only as the values before that shift.
-						Array.Copy((System.Array)spr[ei[5]],0,(System.Array)m_iReg,60,20);
-						Array.Copy((System.Array)enemy_list[i0+1],0,(System.Array)m_iReg,126,21);
+						Array.Copy(spr[ei[5]],0,m_iReg,60,20);
+						Array.Copy(enemy_list[i0+1],0,m_iReg,126,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -366,12 +366,12 @@ namespace Bionic
 						m_iReg[85] = map_y;
 						m_iReg[86] = timc;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						
-						Array.Copy((System.Array)m_iReg,60,(System.Array)spr[ei[5]],0,20);
-						Array.Copy((System.Array)m_iReg,126,(System.Array)enemy_list[i0+1],0,21);
+						Array.Copy(m_iReg,60,spr[ei[5]],0,20);
+						Array.Copy(m_iReg,126,enemy_list[i0+1],0,21);
 						spr[ei[5]][SPR_IDX_PLUS_X] -= 28;
 						spr[ei[5]][12] += 14;
 						// Frame 109 blinks by showing on even frames of runCounter only.
@@ -389,18 +389,18 @@ namespace Bionic
 					}
 					if( ei[2] == 78 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						Array.Copy((System.Array)enemy_list[i0+ei[17]],0,(System.Array)m_iReg,89,21);
+						Array.Copy(enemy_list[i0+ei[17]],0,m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
@@ -408,8 +408,8 @@ namespace Bionic
 					}
 					if( ei[2] == 44 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -417,8 +417,8 @@ namespace Bionic
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						// Type 44 gets no image offset update here, so its sprite offsets stay as
 						// the script left them.
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
@@ -444,8 +444,8 @@ namespace Bionic
 					}
 					if( ei[2] == 51 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -453,8 +453,8 @@ namespace Bionic
 						m_iReg[86] = timc;
 						m_iReg[88] = event_list[36][6];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
@@ -474,8 +474,8 @@ namespace Bionic
 					}
 					if( ei[2] == 52 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -484,8 +484,8 @@ namespace Bionic
 						m_iReg[87] = event_list[26][6];
 						m_iReg[88] = event_list[36][6];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
@@ -529,15 +529,15 @@ namespace Bionic
 					}
 					if( ei[2] == 57 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 					}
 					// Type 77 is always drawn with esi[0] = 2.
@@ -630,23 +630,23 @@ namespace Bionic
 					}
 					if( ei[2] == 79 )
 					{
-						Array.Copy( (System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
 						
-						Array.Copy((System.Array)spr[ei[5]],0,(System.Array)m_iReg,60,20);
-						Array.Copy((System.Array)enemy_list[i0+ei[17]],0,(System.Array)m_iReg,89,21);
+						Array.Copy(spr[ei[5]],0,m_iReg,60,20);
+						Array.Copy(enemy_list[i0+ei[17]],0,m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						
-						Array.Copy((System.Array)m_iReg,60,(System.Array)spr[ei[5]],0,20);
+						Array.Copy(m_iReg,60,spr[ei[5]],0,20);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
 						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
@@ -659,18 +659,18 @@ namespace Bionic
 					}
 					if( ei[2] == 80 )
 					{
-						Array.Copy((System.Array)ei,0,(System.Array)m_iReg,10,27);
-						Array.Copy((System.Array)esi,0,(System.Array)m_iReg,40,20);
+						Array.Copy(ei,0,m_iReg,10,27);
+						Array.Copy(esi,0,m_iReg,40,20);
 						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
-						Array.Copy((System.Array)enemy_list[i0+ei[17]],0,(System.Array)m_iReg,89,21);
+						Array.Copy(enemy_list[i0+ei[17]],0,m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
 						Execute(enemy_script[ei[2]]);
-						Array.Copy((System.Array)m_iReg,10,(System.Array)ei,0,27);
-						Array.Copy((System.Array)m_iReg,40,(System.Array)esi,0,20);
+						Array.Copy(m_iReg,10,ei,0,27);
+						Array.Copy(m_iReg,40,esi,0,20);
 						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
