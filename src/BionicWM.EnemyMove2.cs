@@ -32,7 +32,7 @@ namespace Bionic
 						{
 							ei[12] = 1;
 							esi[4] = enemy_data[i3][2];
-							if( System.Math.Abs(ei[8] - player_x) < 19 && System.Math.Abs(ei[9] - player_y) < 15 )
+							if( Math.Abs(ei[8] - player_x) < 19 && Math.Abs(ei[9] - player_y) < 15 )
 							{
 								spr[92][SPR_IDX_PLUS_X] -= 6;
 							}

@@ -227,7 +227,7 @@ namespace Bionic
 		}
 		private int  playerDist(int id)
 		{
-			return System.Math.Abs(spr[92][SPR_IDX_PLUS_X] - enemy_list[id][8]) + System.Math.Abs(spr[92][12] - enemy_list[id][9]);
+			return Math.Abs(spr[92][SPR_IDX_PLUS_X] - enemy_list[id][8]) + Math.Abs(spr[92][12] - enemy_list[id][9]);
 		}
 
 		private void statusDisp()
@@ -349,7 +349,7 @@ namespace Bionic
 
 		private int setDown(int cnt)
 		{
-			if (System.Math.Abs(spr[enemy_list[cnt][4]][SPR_IDX_PLUS_X] - spr[92][SPR_IDX_PLUS_X]) < 90 && spr[enemy_list[cnt][4]][12] < spr[92][12]
+			if (Math.Abs(spr[enemy_list[cnt][4]][SPR_IDX_PLUS_X] - spr[92][SPR_IDX_PLUS_X]) < 90 && spr[enemy_list[cnt][4]][12] < spr[92][12]
 					&& collisionMap(spr[enemy_list[cnt][4]][SPR_IDX_PLUS_X], (spr[enemy_list[cnt][4]][12] + 16)) == 1
 				){
 				// The counter is tested before it is decremented, so the jump fires one frame
