@@ -293,19 +293,19 @@ namespace Bionic
 			int r = 0;
 			enemy_list[cnt][19]--;
 
-			int ty;
+			int tx;
 			if (spr[enemy_list[cnt][4]][14] < 0){							//left
-				ty = enemy_list[cnt][8] - 15;
+				tx = enemy_list[cnt][8] - 15;
 			}else{															//right
-				ty = enemy_list[cnt][8] + 15;
+				tx = enemy_list[cnt][8] + 15;
 			}
 
 			// Checks one step ahead. collisionMap gives 1 for air, and the feet are in the floor
 			// row, so air there (a ledge) returns 2 and a solid tile a row up (a wall) returns 3;
 			// either stops the enemy.
-			if (collisionMap(ty, enemy_list[cnt][9]) == 1){					//no floor ahead?
+			if (collisionMap(tx, enemy_list[cnt][9]) == 1){					//no floor ahead?
 				r = 2;
-			}else if(collisionMap(ty, enemy_list[cnt][9] - 15) != 1){		//wall ahead?
+			}else if(collisionMap(tx, enemy_list[cnt][9] - 15) != 1){		//wall ahead?
 				r = 3;
 			}
 
