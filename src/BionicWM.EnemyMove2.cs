@@ -110,7 +110,7 @@ namespace Bionic
 						// must be changed on the way back too.
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -122,7 +122,7 @@ namespace Bionic
 						// the new value.
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						// The offset table holds x,y pairs per frame, so the index is the type's
 						// base plus twice the frame's distance from its first frame; for example a
 						// base of 40 and a frame two past the first reads entries 44 and 45.
@@ -134,7 +134,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -153,7 +153,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						ewi[3] = m_iReg[9];
 
 						player_hp = m_iReg[251];
@@ -169,7 +169,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						// This type also exposes the next two slots' rows to the script, so it
 						// relies on the two slots after it holding its linked parts.
 						Array.Copy(enemy_list[i0+1],0,m_iReg,126,21);
@@ -178,7 +178,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						Array.Copy(m_iReg,126,enemy_list[i0+1],0,21);
 						Array.Copy(m_iReg,163,enemy_list[i0+2],0,21);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
@@ -222,11 +222,11 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						Array.Copy(enemy_list[i0+1],0,m_iReg,126,21);
 						// The linked slot's sprite row is reached through that slot's ei[4], so
 						// its sprite index must be valid before this runs.
-						Array.Copy((System.Array)spr[enemy_list[i0+1][4]],0,(System.Array)m_iReg,147,16);
+						Array.Copy(spr[enemy_list[i0+1][4]],0,m_iReg,147,16);
 						m_iReg[39] = enemy_data[i3][2];
 						m_iReg[84] = map_x;
 						m_iReg[85] = map_y;
@@ -234,9 +234,9 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						Array.Copy(m_iReg,126,enemy_list[i0+1],0,21);
-						Array.Copy((System.Array)m_iReg,147,(System.Array)spr[enemy_list[i0+1][4]],0,16);
+						Array.Copy(m_iReg,147,spr[enemy_list[i0+1][4]],0,16);
 						ewi[3] = m_iReg[251];
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
@@ -282,7 +282,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = spr[92][SPR_IDX_PLUS_X];
 						m_iReg[38] = spr[92][12];
 						m_iReg[39] = enemy_data[i3][2];
@@ -295,7 +295,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						spr[92][SPR_IDX_PLUS_X] = m_iReg[37];
 						spr[92][12] = m_iReg[38];
 						player_capture2 = m_iReg[251];
@@ -307,7 +307,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -319,7 +319,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
 						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
@@ -328,7 +328,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = spr[92][SPR_IDX_PLUS_X];
 						m_iReg[38] = spr[92][12];
 						m_iReg[39] = enemy_data[i3][2];
@@ -341,7 +341,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						player_stat = m_iReg[238];
 						spr[92][SPR_IDX_PLUS_X] = m_iReg[37];
 						spr[92][12] = m_iReg[38];
@@ -353,7 +353,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						
 						// ei[5] is this enemy's second sprite; after the copy back it is moved by
 						// -28 and +14, which the script sees only as the values before that shift.
@@ -368,7 +368,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						
 						Array.Copy(m_iReg,60,spr[ei[5]],0,20);
 						Array.Copy(m_iReg,126,enemy_list[i0+1],0,21);
@@ -391,7 +391,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						Array.Copy(enemy_list[i0+ei[17]],0,m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -401,7 +401,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
 						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
@@ -410,7 +410,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -421,7 +421,7 @@ namespace Bionic
 						Array.Copy(m_iReg,40,esi,0,20);
 						// Type 44 gets no image offset update here, so its sprite offsets stay as
 						// the script left them.
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 					}
 					if( ei[2] == 48 )
 					{
@@ -446,7 +446,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -455,7 +455,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
 						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
@@ -476,7 +476,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
@@ -486,7 +486,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
 						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
@@ -531,14 +531,14 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
 						m_iReg[39] = enemy_data[i3][2];
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 					}
 					// Type 77 is always drawn with esi[0] = 2.
 					if( ei[2] == 77 )
@@ -632,7 +632,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						
 						Array.Copy(spr[ei[5]],0,m_iReg,60,20);
 						Array.Copy(enemy_list[i0+ei[17]],0,m_iReg,89,21);
@@ -644,7 +644,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						
 						Array.Copy(m_iReg,60,spr[ei[5]],0,20);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
@@ -661,7 +661,7 @@ namespace Bionic
 					{
 						Array.Copy(ei,0,m_iReg,10,27);
 						Array.Copy(esi,0,m_iReg,40,20);
-						Array.Copy((System.Array)ewi,0,(System.Array)m_iReg,80,4);
+						Array.Copy(ewi,0,m_iReg,80,4);
 						Array.Copy(enemy_list[i0+ei[17]],0,m_iReg,89,21);
 						m_iReg[37] = player_x;
 						m_iReg[38] = player_y;
@@ -671,7 +671,7 @@ namespace Bionic
 						Execute(enemy_script[ei[2]]);
 						Array.Copy(m_iReg,10,ei,0,27);
 						Array.Copy(m_iReg,40,esi,0,20);
-						Array.Copy((System.Array)m_iReg,80,(System.Array)ewi,0,4);
+						Array.Copy(m_iReg,80,ewi,0,4);
 						x3 = em_img_offset_idx[ei[2]][0] + (esi[4] - enemy_data[i3][2]) * 2;
 						esi[9] = em_img_offset[x3];
 						esi[SPR_IDX_GIF_OFFSET_Y] = em_img_offset[x3 + 1];
