@@ -151,9 +151,9 @@ namespace Bionic
         private void createSpriteData(sbyte[] spr_para)
         {
             int spr_no;
-            // Each record is KEY_SOFT1 (21) shorts, which is 42 bytes: a sprite number followed by
+            // Each record is 21 shorts, which is 42 bytes: a sprite number followed by
             // 20 field values. Any trailing partial record is ignored.
-            int data_cnt = spr_para.Length / KEY_SOFT1 / 2;
+            int data_cnt = spr_para.Length / 21 / 2;
             int buff_point = 0;
 
             // Create sprite data
@@ -163,7 +163,7 @@ namespace Bionic
                 buff_point += 2;
 
                 // Set sprite data to system data array
-                for (int j = 1; j < KEY_SOFT1; j++)
+                for (int j = 1; j < 21; j++)
                 {
                     // Fields go into spr[spr_no][0..19], so spr_no from the data must lie inside
                     // the spr table (0..135).
@@ -209,17 +209,17 @@ namespace Bionic
         }
 
         /// <summary>
-        /// Each slot is overwritten with KEY_FIRE (20) zeros, which is the full field count per
+        /// Each slot is overwritten with 20 zeros, which is the full field count per
         /// sprite. This also resets the static i0.
         /// </summary>
         private void initSprite()
         {
-            int[] spr_reset = new int[KEY_FIRE];
+            int[] spr_reset = new int[20];
 
             // Clear all sprite data, result = no sprites displayed
             for (i0 = 0; i0 < 136; i0++)
             {
-                Array.Copy(spr_reset, 0, spr[i0], 0, KEY_FIRE);
+                Array.Copy(spr_reset, 0, spr[i0], 0, 20);
             }//- /*for*/
         }
 
@@ -248,16 +248,16 @@ namespace Bionic
                     // Whole pixels carry into the position, and the remainder keeps its sign
                     // because C# % truncates. For example, a fraction of 250 adds 2 to x and
                     // leaves 50, while -250 subtracts 2 and leaves -50.
-                    spr[spr_no][KEY_POUND] += spr[spr_no][16] / 100;
+                    spr[spr_no][SPR_IDX_PLUS_X] += spr[spr_no][16] / 100;
                     spr[spr_no][16] %= 100;
 
                     // A positive step counter limits how many whole-pixel moves happen. When it
                     // reaches 0, the velocity is cleared so the sprite stops. A counter of 0 means
                     // the sprite moves without limit.
-                    if (spr[spr_no][KEY_RIGHT] > 0)
+                    if (spr[spr_no][18] > 0)
                     {
-                        spr[spr_no][KEY_RIGHT]--;
-                        if (spr[spr_no][KEY_RIGHT] == 0)
+                        spr[spr_no][18]--;
+                        if (spr[spr_no][18] == 0)
                         {
                             ret |= 128;
                             spr[spr_no][14] = 0;
@@ -269,18 +269,18 @@ namespace Bionic
             if (spr[spr_no][15] != 0)
             {
                 ret |= 1;
-                spr[spr_no][KEY_UP] += spr[spr_no][15];
+                spr[spr_no][17] += spr[spr_no][15];
 
-                if (Math.Abs(spr[spr_no][KEY_UP]) >= 100)
+                if (Math.Abs(spr[spr_no][17]) >= 100)
                 {
                     ret |= 2;
-                    spr[spr_no][12] += spr[spr_no][KEY_UP] / 100;
-                    spr[spr_no][KEY_UP] %= 100;
+                    spr[spr_no][SPR_IDX_PLUS_Y] += spr[spr_no][17] / 100;
+                    spr[spr_no][17] %= 100;
 
-                    if (spr[spr_no][KEY_DOWN] > 0)
+                    if (spr[spr_no][19] > 0)
                     {
-                        spr[spr_no][KEY_DOWN]--;
-                        if ((spr[spr_no][KEY_DOWN]) == 0)
+                        spr[spr_no][19]--;
+                        if ((spr[spr_no][19]) == 0)
                         {
                             ret |= 64;
                             spr[spr_no][15] = 0;
@@ -397,8 +397,8 @@ namespace Bionic
                                 if ((spr[l][2] & 8) != 0)
                                 {
                                     MKdrawImage(g, image_data[spr[l][4]],
-                                       spr[l][KEY_POUND] + spr[l][9],
-                                       spr[l][12] + spr[l][KEY_STAR],
+                                       spr[l][SPR_IDX_PLUS_X] + spr[l][SPR_IDX_GIF_OFFSET_X],
+                                       spr[l][SPR_IDX_PLUS_Y] + spr[l][SPR_IDX_GIF_OFFSET_Y],
                                        spr[l][5],
                                        spr[l][6],
                                        spr[l][7],//- /*width */
@@ -407,8 +407,8 @@ namespace Bionic
                                 else
                                 {
                                     g.drawImage(image_data[spr[l][4]],
-                                       ((spr[l][KEY_POUND] + spr[l][9]) / 1),
-                                       ((spr[l][12] + spr[l][KEY_STAR]) / 1),
+                                       ((spr[l][SPR_IDX_PLUS_X] + spr[l][SPR_IDX_GIF_OFFSET_X]) / 1),
+                                       ((spr[l][SPR_IDX_PLUS_Y] + spr[l][SPR_IDX_GIF_OFFSET_Y]) / 1),
                                        144);
                                 }//- /*else*/
                                 break;
@@ -425,8 +425,8 @@ namespace Bionic
                         case 2:
                             {
                                 MKsetColor(spr[l][5]);
-                                g.fillRect((spr[l][KEY_POUND] + spr[l][9]),
-                                            spr[l][12] + spr[l][KEY_STAR],
+                                g.fillRect((spr[l][SPR_IDX_PLUS_X] + spr[l][SPR_IDX_GIF_OFFSET_X]),
+                                            spr[l][SPR_IDX_PLUS_Y] + spr[l][SPR_IDX_GIF_OFFSET_Y],
                                             spr[l][7],//- /*w*/
                                             spr[l][8]);//- /*h*/
 
@@ -440,8 +440,8 @@ namespace Bionic
                                 {
 
                                     MKdrawImage(g, offscr_img,
-                                        spr[l][KEY_POUND] + spr[l][9],
-                                        spr[l][12] + spr[l][KEY_STAR],
+                                        spr[l][SPR_IDX_PLUS_X] + spr[l][SPR_IDX_GIF_OFFSET_X],
+                                        spr[l][SPR_IDX_PLUS_Y] + spr[l][SPR_IDX_GIF_OFFSET_Y],
                                         spr[l][5],
                                         spr[l][6],
                                         spr[l][7],//- /*w*/
@@ -450,8 +450,8 @@ namespace Bionic
                                 else
                                 {
                                     g.drawImage(offscr_img,
-                                        ((spr[l][KEY_POUND] + spr[l][9]) / 1),
-                                        ((spr[l][12] + spr[l][KEY_STAR]) / 1),
+                                        ((spr[l][SPR_IDX_PLUS_X] + spr[l][SPR_IDX_GIF_OFFSET_X]) / 1),
+                                        ((spr[l][SPR_IDX_PLUS_Y] + spr[l][SPR_IDX_GIF_OFFSET_Y]) / 1),
                                         144);
                                 }
                                 break;
@@ -461,7 +461,7 @@ namespace Bionic
                         case 4:
                             {
                                 MKsetColor(spr[l][5]);
-                                g.drawRect(spr[l][KEY_POUND] / 1, spr[l][12] / 1, spr[l][7] / 1, spr[l][8] / 1);
+                                g.drawRect(spr[l][SPR_IDX_PLUS_X] / 1, spr[l][SPR_IDX_PLUS_Y] / 1, spr[l][7] / 1, spr[l][8] / 1);
                                 break;
                             }//- /*DRAW_REGION*/
                     }//- /*switch*/
@@ -509,8 +509,8 @@ namespace Bionic
             {
                 if (item_list[0][i2] != 0)
                 {
-                    this.touchBoxLocX[4 + i2] = XO + spr[26 + i2][KEY_POUND] + spr[26 + i2][9];
-                    this.touchBoxLocY[4 + i2] = (!bLandscapeMode ? trans : 0) + spr[26 + i2][12] + spr[26 + i2][KEY_STAR];
+                    this.touchBoxLocX[4 + i2] = XO + spr[26 + i2][SPR_IDX_PLUS_X] + spr[26 + i2][SPR_IDX_GIF_OFFSET_X];
+                    this.touchBoxLocY[4 + i2] = (!bLandscapeMode ? trans : 0) + spr[26 + i2][SPR_IDX_PLUS_Y] + spr[26 + i2][SPR_IDX_GIF_OFFSET_Y];
                     this.touchBoxSizeX[4 + i2] = 16;
                     this.touchBoxSizeY[4 + i2] = 16;
                 }
@@ -522,8 +522,8 @@ namespace Bionic
                     this.touchBoxSizeY[4 + i2] = 0;
                 }
             }
-            // KEY_STAR (10) is used here as the number of touch boxes in use.
-            this.touchBoxNum = KEY_STAR;
+            // Ten touch boxes are in use.
+            this.touchBoxNum = 10;
 
             //Must draw touch input overlay items AFTER all the sprites are drawn to screen                       
             //In-game monitor
