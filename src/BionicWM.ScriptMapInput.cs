@@ -1075,8 +1075,8 @@ namespace Bionic
                 }
                 // Both the pressed and released key are reset to a value no key uses, so each
                 // press and release is handled once.
-                this.lastPressedKey = -11223;
-                lastReleasedKey = -11223;
+                this.lastPressedKey = Canvas.KEY_NONE;
+                lastReleasedKey = Canvas.KEY_NONE;
             }
 
 		    /// <summary>
