@@ -41,13 +41,13 @@ namespace Bionic
 
             for (iPC = 0; iPC >= 0; )
             {
-                int opcode = (int)pCode[iPC];
+                int opcode = pCode[iPC];
 
                 // Default next address; jump and call opcodes overwrite iEnd, never iPC, so the
                 // step at the bottom of the loop applies either way.
                 iEnd = iPC + 1 + codesize[opcode];
 
-                switch ((int)pCode[iPC])
+                switch (pCode[iPC])
                 {
 
                     case 0:
@@ -57,8 +57,8 @@ namespace Bionic
                     // Compare: register minus immediate, kept only as flags. For register 7 and 5,
                     // 5 gives EQ, 3 gives LT, 9 gives neither.
                     case 2:
-                        tDat = m_iReg[(int)pCode[iPC + 1]];
-                        tDat -= (int)pCode[iPC + 2];
+                        tDat = m_iReg[pCode[iPC + 1]];
+                        tDat -= pCode[iPC + 2];
                         bEQ = tDat == 0;
 
                         bLT = (tDat < 0);
@@ -69,14 +69,14 @@ namespace Bionic
                         // int index; a target of 40 goes to pCode[10].
                         if (!bEQ)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
                     case 4:
                         if (bEQ)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
@@ -86,7 +86,7 @@ namespace Bionic
                         {
                             if (bLT)
                             {
-                                iEnd = (int)pCode[iPC + 1] / 4;
+                                iEnd = pCode[iPC + 1] / 4;
                             }
                         }
                         break;
@@ -95,7 +95,7 @@ namespace Bionic
                     case 6:
                         if (bEQ || bLT)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
@@ -103,7 +103,7 @@ namespace Bionic
                     case 7:
                         if (!bEQ && !bLT)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
@@ -111,18 +111,18 @@ namespace Bionic
                     case 8:
                         if (bEQ || (!bLT))
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
                     // Jump that also empties the call stack, dropping all pending returns.
                     case 9:
-                        iEnd = (int)pCode[iPC + 1] / 4;
+                        iEnd = pCode[iPC + 1] / 4;
                         iSubSp = 0;
                         break;
 
                     case 16:
-                        iEnd = (int)pCode[iPC + 1] / 4;
+                        iEnd = pCode[iPC + 1] / 4;
                         break;
 
                     // Call: the order of pushes must mirror opcode 18's pops, return address
@@ -130,7 +130,7 @@ namespace Bionic
                     case 17:
                         m_sAdr[iSubSp++] = iEnd;
                         m_sAdr[iSubSp++] = iMethodAdr;
-                        iEnd = (int)pCode[iPC + 1] / 4;
+                        iEnd = pCode[iPC + 1] / 4;
                         break;
 
                     // Return: pops iMethodAdr then the return address, the reverse of opcode 17.
@@ -140,22 +140,22 @@ namespace Bionic
                         break;
 
                     case 19:
-                        m_iReg[(int)pCode[iPC + 1]] = m_sDat[--iDatSp];
+                        m_iReg[pCode[iPC + 1]] = m_sDat[--iDatSp];
                         break;
 
                     // Binary ops pop the right operand first, so y is the value pushed earlier;
                     // pushing 10 then 3 leaves 13 here, 7 for opcode 21.
                     case 20:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y + x;
                         break;
 
                     // Only subtract among the stack ops also sets the flags, so it can feed a
                     // branch.
                     case 21:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         z = y - x;
                         m_sDat[iDatSp++] = z;
                         bEQ = (z == 0);
@@ -163,19 +163,19 @@ namespace Bionic
                         break;
 
                     case 22:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y * x;
                         break;
 
                     // Division by zero pushes 0 instead of throwing; C# integer division truncates
                     // toward zero, so -7 / 2 gives -3.
                     case 23:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         if (x != 0)
                         {
-                            m_sDat[iDatSp++] = (int)(y / x);
+                            m_sDat[iDatSp++] = y / x;
                         }
                         else
                         {
@@ -184,37 +184,37 @@ namespace Bionic
                         break;
 
                     case 33:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y & x;
                         break;
 
                     case 34:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y | x;
                         break;
 
                     case 35:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y ^ x;
                         break;
 
                     // Unlike opcode 23 there is no zero check, so a zero divisor throws
                     // DivideByZeroException; the sign follows the dividend.
                     case 36:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y % x;
                         break;
 
                     case 24:
-                        m_sDat[iDatSp++] = ((int)pCode[iPC + 1]);
+                        m_sDat[iDatSp++] = pCode[iPC + 1];
                         break;
 
                     case 25:
-                        m_sDat[iDatSp++] = m_iReg[(int)pCode[iPC + 1]];
+                        m_sDat[iDatSp++] = m_iReg[pCode[iPC + 1]];
                         break;
 
                     // Calls copro. An operand of -1 for the number means it comes from the stack:
@@ -222,8 +222,8 @@ namespace Bionic
                     // twice, so number and parameter can both come from the stack.
                     case 32:
                         {
-                            int no = (int)pCode[iPC + 1];
-                            int prm = (int)pCode[iPC + 2];
+                            int no = pCode[iPC + 1];
+                            int prm = pCode[iPC + 2];
                             if (no == -1)
                             {
                                 no = prm;
@@ -273,13 +273,13 @@ namespace Bionic
 					    if (prm == 0)
 						    m_iReg[0] = rand.Next();
 					    else
-						    m_iReg[0] = System.Math.Abs(rand.Next(prm));
+						    m_iReg[0] = Math.Abs(rand.Next(prm));
 					    break;
 					
 					
 				    case 2: 
 					    // Math.Abs throws OverflowException for int.MinValue.
-					    m_iReg[0] = System.Math.Abs(m_iReg[0]);
+					    m_iReg[0] = Math.Abs(m_iReg[0]);
 					    break;
 					
 					
@@ -290,7 +290,7 @@ namespace Bionic
 					
 				    case 4: 
 					    // m_iReg[0] indexes the table unchecked; it must be in range.
-					    m_iReg[0] = (int) tbl_tm[m_iReg[0]];
+					    m_iReg[0] = tbl_tm[m_iReg[0]];
 					    break;
 					
 					
@@ -400,7 +400,7 @@ namespace Bionic
 					
 					
 				    case 16: 
-					    m_iReg[0] = (int) tbl_sin[m_iReg[0]];
+					    m_iReg[0] = tbl_sin[m_iReg[0]];
 					    break;
 					
 					
@@ -413,7 +413,7 @@ namespace Bionic
 					    enemyListInit(i0);
 					    // Copies enemy fields 0..26 into registers 10..36, so register n mirrors
 					    // field n - 10; enemy_list[i0] needs at least 27 entries.
-					    System.Array.Copy((System.Array) enemy_list[i0], 0, (System.Array) m_iReg, 10, 27);
+					    Array.Copy(enemy_list[i0], 0, m_iReg, 10, 27);
 					    break;
 					
 					
