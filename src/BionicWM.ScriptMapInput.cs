@@ -442,17 +442,17 @@ namespace Bionic
 
                 int bx;
                 int by;
-                int aj;
-                int ak;
+                int tile_x;
+                int tile_y;
 
                 // Scroll position in pixels turned into tile units; map_x 47 starts at column 3.
-                aj = map_x / 15;
-                ak = map_y / 15;
+                tile_x = map_x / 15;
+                tile_y = map_y / 15;
                 i3 = 0;
-                for (i1 = ak; i1 < ak + 15; i1++)
+                for (i1 = tile_y; i1 < tile_y + 15; i1++)
                 {
                     i2 = 0;
-                    for (i0 = aj; i0 < aj + 17; i0++)
+                    for (i0 = tile_x; i0 < tile_x + 17; i0++)
                     {
                         // Tiles past the map edge are skipped, leaving that buffer area as it was.
                         if ((i0 < map_x_num) && (i1 < map_y_num))
@@ -463,7 +463,7 @@ namespace Bionic
                             {
                                 bx = ((map_data[i0][i1] & (short)0xff) % 16) * 15;
                                 by = ((map_data[i0][i1] & (short)0xff) / 16) * 15;
-                                MKdrawImage(gt, rev_img, (i0 - aj) * 15, (i1 - ak) * 15, bx, by, 15, 15);
+                                MKdrawImage(gt, rev_img, (i0 - tile_x) * 15, (i1 - tile_y) * 15, bx, by, 15, 15);
                             }
                             else
                             {
@@ -472,7 +472,7 @@ namespace Bionic
                                 // 2, pixel 45,30.
                                 bx = ((int)map_data[i0][i1] & 0xff) % map_img_w[((int)map_data[i0][i1] & (short)0x300) >> 8] * 15;
                                 by = (map_data[i0][i1] & 0xff) / map_img_w[(((int)map_data[i0][i1] & (short)0x300) >> 8)] * 15;
-                                MKdrawImage(gt, image_data[map_img_bank[((int)map_data[i0][i1] & (short)0x300) >> 8]], (i0 - aj) * 15, (i1 - ak) * 15, bx, by, 15, 15);
+                                MKdrawImage(gt, image_data[map_img_bank[((int)map_data[i0][i1] & (short)0x300) >> 8]], (i0 - tile_x) * 15, (i1 - tile_y) * 15, bx, by, 15, 15);
                             }
                             i2 = i2 + 15;
                         }
@@ -526,11 +526,11 @@ namespace Bionic
                     map_pal_bank[3] = dus.readByte();
                     map_stage_flg = dus.readByte();
                     map_data = Utilities.create2DJaggedShortArray(map_x_num, map_y_num);
-                    for (int jk = 0; jk < map_x_num; jk++)
+                    for (int x = 0; x < map_x_num; x++)
                     {
-                        for (int ij = 0; ij < map_y_num; ij++)
+                        for (int y = 0; y < map_y_num; y++)
                         {
-                            map_data[jk][ij] = dus.readShort();
+                            map_data[x][y] = dus.readShort();
                         }
                     }
                 }
@@ -660,10 +660,10 @@ namespace Bionic
             }
 
             /// <summary>
-            /// Draws tile num's source into rev_img at slot num, 16 per row, flipped by its flag
+            /// Draws map_dat's source tile into rev_img at slot, 16 per row, flipped by its flag
             /// bits; non-flipped values do nothing.
             /// </summary>
-            private void reverseMapChip(int map_dat, int num)
+            private void reverseMapChip(int map_dat, int slot)
             {
                 int bx;
                 int by;
@@ -688,7 +688,7 @@ namespace Bionic
                     {
                         flipmode = 3;
                     }
-                    MKdrawRegion(gr, image_data[map_img_bank[((map_dat & (0xC000 >> 6)) >> 8)]], bx, by, ((num % 16) * 15), ((num / 16) * 15), 15, 15, flipmode);
+                    MKdrawRegion(gr, image_data[map_img_bank[((map_dat & (0xC000 >> 6)) >> 8)]], bx, by, ((slot % 16) * 15), ((slot / 16) * 15), 15, 15, flipmode);
                 }
             }
 
@@ -702,7 +702,7 @@ namespace Bionic
                 int by;
                 int x;
                 int y;
-                int flipmode;
+                int i_pre_x;
                 int i_pre_y;
                 bool hor_new;
                 bool ver_new;
@@ -731,15 +731,15 @@ namespace Bionic
                 // movement of the offscreen
                 if (offscr_stx > offscr_pre_x)
                 {
-                    flipmode = 1;
+                    i_pre_x = 1;
                 }
                 else if (offscr_stx < offscr_pre_x)
                 {
-                    flipmode = -1;
+                    i_pre_x = -1;
                 }
                 else
                 {
-                    flipmode = 0;
+                    i_pre_x = 0;
                 }
 
                 if (offscr_sty > offscr_pre_y)
@@ -861,7 +861,7 @@ namespace Bionic
                 if (scrnum_x != scrnum_pre_x)
                 {
                     i1 = scrnum_y;
-                    if (flipmode == 1)
+                    if (i_pre_x == 1)
                     {
                         // Scrolling right fills the buffer column just right of the view, wrapped
                         // over 17 columns; with scrnum_x 5 that is 21 - 17 = 4.
