@@ -81,7 +81,7 @@ namespace Bionic
                 // value clears right. If player_dir changes while the key is held, the other
                 // direction's bit can stay set.
                 case (int)Keys.Y:
-                    if (player_dir == 0)
+                    if (player_dir == PL_DIR_LEFT)
                         iKeyState &= ~Key_LEFT;
                     else
                         iKeyState &= ~Key_RIGHT;

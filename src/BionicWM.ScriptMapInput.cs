@@ -1156,7 +1156,7 @@ namespace Bionic
 					
 				    case (int) System.Windows.Forms.Keys.Y: 
 					    // Key Y uses the facing: 0 gives left, else right, plus POUND.
-					    if (player_dir == 0)
+					    if (player_dir == PL_DIR_LEFT)
 						    iKeyState |= Key_LEFT;
 					    else
 						    iKeyState |= Key_RIGHT;
@@ -1326,7 +1326,7 @@ namespace Bionic
                         }
                     case (int)System.Windows.Forms.Keys.Y:
                         {
-                            if (player_dir == 0)
+                            if (player_dir == PL_DIR_LEFT)
                                 iKeyState |= Key_LEFT;
                             else
                                 iKeyState |= Key_RIGHT;
