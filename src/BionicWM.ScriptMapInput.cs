@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace Bionic
 {
-	public partial class BionicWM : System.Windows.Forms.Form, PlayerListener
+	public partial class BionicWM : Form, PlayerListener
 	{
 		/// <summary>
 		/// Runs one bytecode program until opcode 0; operands follow their opcode, and
@@ -1096,65 +1096,65 @@ namespace Bionic
 			    {
 				
 				
-				    case (int) System.Windows.Forms.Keys.F8: 
+				    case (int) Keys.F8: 
 					    iKeyState |= Key_STAR;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Up: 
+				    case (int) Keys.Up: 
 					    iKeyState |= Key_UP;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.F9: 
+				    case (int) Keys.F9: 
 					    iKeyState |= Key_POUND;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Left: 
+				    case (int) Keys.Left: 
 					    iKeyState |= Key_LEFT;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Return: 
+				    case (int) Keys.Return: 
 					    iKeyState |= Key_SEL;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Right: 
+				    case (int) Keys.Right: 
 					    iKeyState |= Key_RIGHT;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Down: 
+				    case (int) Keys.Down: 
 					    iKeyState |= Key_DOWN;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.MButton: 
-				    case (int) System.Windows.Forms.Keys.F2: 
+				    case (int) Keys.MButton: 
+				    case (int) Keys.F2: 
 					    iKeyState |= Key_SOFT2;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.I: 
+				    case (int) Keys.I: 
 					    iKeyState |= Key_UP | Key_POUND;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.D0: 
+				    case (int) Keys.D0: 
 					    iKeyState |= Key_DOWN | Key_POUND;
 					    break;
 					
-				    case (int) System.Windows.Forms.Keys.F1: 
+				    case (int) Keys.F1: 
 					    iKeyState |= Key_SOFT1;
 					    break;
 					
-				    case (int) System.Windows.Forms.Keys.L: 
+				    case (int) Keys.L: 
 					    iKeyState |= Key_DOWN | Key_SEL;
 					    break;
 					
-				    case (int) System.Windows.Forms.Keys.Y: 
+				    case (int) Keys.Y: 
 					    // Key Y uses the facing: 0 gives left, else right, plus POUND.
 					    if (player_dir == PL_DIR_LEFT)
 						    iKeyState |= Key_LEFT;
@@ -1267,64 +1267,64 @@ namespace Bionic
                     return;
                 switch (key)
                 {
-                    case (int)System.Windows.Forms.Keys.F8:
+                    case (int)Keys.F8:
                         {
                             iKeyState |= Key_STAR;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Up:
+                    case (int)Keys.Up:
                         {
                             iKeyState |= Key_UP;
                         }
                         break;
-                    case (int)System.Windows.Forms.Keys.F9:
+                    case (int)Keys.F9:
                         {
                             iKeyState |= Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Left:
+                    case (int)Keys.Left:
                         {
                             iKeyState |= Key_LEFT;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Return:
+                    case (int)Keys.Return:
                         {
                             iKeyState |= Key_SEL;
 
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Right:
+                    case (int)Keys.Right:
                         {
                             iKeyState |= Key_RIGHT;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Down:
+                    case (int)Keys.Down:
                         {
                             iKeyState |= Key_DOWN;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.MButton:
-                    case (int)System.Windows.Forms.Keys.F2:
+                    case (int)Keys.MButton:
+                    case (int)Keys.F2:
                         {
                             iKeyState |= Key_SOFT2;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.I:
+                    case (int)Keys.I:
                         {
                             iKeyState |= Key_UP | Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.O:
+                    case (int)Keys.O:
                         {
                             iKeyState |= Key_DOWN | Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.L:
+                    case (int)Keys.L:
                         {
                             iKeyState |= Key_DOWN | Key_SEL;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Y:
+                    case (int)Keys.Y:
                         {
                             if (player_dir == PL_DIR_LEFT)
                                 iKeyState |= Key_LEFT;
@@ -1333,7 +1333,7 @@ namespace Bionic
                             iKeyState |= Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.F1:
+                    case (int)Keys.F1:
                         {
                             iKeyState |= Key_SOFT1;
                             break;
