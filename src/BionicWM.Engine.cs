@@ -366,7 +366,7 @@ namespace Bionic
 
             int textHeight;
 
-            string temp0;
+            string endingText;
 
             for (l = 0; l < 136; l++)
             {
@@ -543,21 +543,21 @@ namespace Bionic
                 // there and the method returns.
                 if (area_no == 49 && event_list[30][6] == 1 && !explode)
                 {
-                    temp0 = readTaggedString(text[100]);
-                    string[] strEndingText = gameFont.splitString(temp0, textboxWidth, FONT_MENU_FONT);
+                    endingText = readTaggedString(text[100]);
+                    string[] strEndingText = gameFont.splitString(endingText, textboxWidth, FONT_MENU_FONT);
 
                     int monitorHeight = (scr_height - monitorTop - (monTileTop.Height * 2));
 
-                    int item_no0;
+                    int line_no;
 
                     if ((monitorHeight) > (strEndingText.Length * (gameFont.getHeight(FONT_MENU_FONT) + 2)))
                     {
                         textHeight = monitorTop + monTileTop.Height;
 
-                        for (item_no0 = 0; item_no0 < strEndingText.Length; item_no0++)
+                        for (line_no = 0; line_no < strEndingText.Length; line_no++)
                         {
                             gameFont.drawString(
-                                        g, strEndingText[item_no0],
+                                        g, strEndingText[line_no],
                                         softKeyImages[4].Width,
                                         textHeight,
                                         textboxWidth,
