@@ -470,9 +470,9 @@ namespace Bionic
                                 // Bits 0x300 pick one of four banks and the low byte picks a tile
                                 // in that bank's sheet; with width 16, tile 35 is at column 3 row
                                 // 2, pixel 45,30.
-                                bx = ((int)map_data[i0][i1] & 0xff) % map_img_w[((int)map_data[i0][i1] & (short)0x300) >> 8] * 15;
-                                by = (map_data[i0][i1] & 0xff) / map_img_w[(((int)map_data[i0][i1] & (short)0x300) >> 8)] * 15;
-                                MKdrawImage(gt, image_data[map_img_bank[((int)map_data[i0][i1] & (short)0x300) >> 8]], (i0 - tile_x) * 15, (i1 - tile_y) * 15, bx, by, 15, 15);
+                                bx = (map_data[i0][i1] & 0xff) % map_img_w[(map_data[i0][i1] & (short)0x300) >> 8] * 15;
+                                by = (map_data[i0][i1] & 0xff) / map_img_w[((map_data[i0][i1] & (short)0x300) >> 8)] * 15;
+                                MKdrawImage(gt, image_data[map_img_bank[(map_data[i0][i1] & (short)0x300) >> 8]], (i0 - tile_x) * 15, (i1 - tile_y) * 15, bx, by, 15, 15);
                             }
                             i2 = i2 + 15;
                         }
@@ -899,9 +899,9 @@ namespace Bionic
                         }
                         else
                         {
-                            bx = ((int)map_data[x][y] & 0xff) % map_img_w[((int)map_data[x][y] & (short)0x300) >> 8] * 15;
-                            by = (((int)map_data[x][y] & 0xff) / map_img_w[((int)map_data[x][y] & (short)0x300) >> 8]) * 15;
-                            MKdrawImage(gt, image_data[map_img_bank[((int)map_data[x][y] & (short)0x300) >> 8]], (i2 * 15), (i1 * 15), bx, by, 15, 15);
+                            bx = (map_data[x][y] & 0xff) % map_img_w[(map_data[x][y] & (short)0x300) >> 8] * 15;
+                            by = ((map_data[x][y] & 0xff) / map_img_w[(map_data[x][y] & (short)0x300) >> 8]) * 15;
+                            MKdrawImage(gt, image_data[map_img_bank[(map_data[x][y] & (short)0x300) >> 8]], (i2 * 15), (i1 * 15), bx, by, 15, 15);
                         }
                         i1++;
                         // Buffer rows wrap at 15.
@@ -937,22 +937,22 @@ namespace Bionic
 
                     for (i0 = 0; i0 < 17; i0++)
                     {
-                        x = (int)(map_x / 15) + i0;
-                        if (x >= (int)map_x_num)
+                        x = (map_x / 15) + i0;
+                        if (x >= map_x_num)
                         {
-                            x = (int)map_x_num - 1;
+                            x = map_x_num - 1;
                         }
                         if (((map_data[x][y] & (short)0x0400) != 0) || ((map_data[x][y] & (short)0x0800) != 0))
                         {
-                            bx = (int)((map_data[x][y] & 0xff) % 16) * 15;
-                            by = (int)((map_data[x][y] & 0xff) / 16) * 15;
+                            bx = ((map_data[x][y] & 0xff) % 16) * 15;
+                            by = ((map_data[x][y] & 0xff) / 16) * 15;
                             MKdrawImage(gt, rev_img, i1 * 15, i2 * 15, bx, by, 15, 15);
                         }
                         else
                         {
-                            bx = (int)(((int)map_data[x][y] & 0xff) % map_img_w[((int)map_data[x][y] & (short)0x300) >> 8]) * 15;
-                            by = (int)(((int)map_data[x][y] & 0xff) / map_img_w[((int)map_data[x][y] & (short)0x300) >> 8]) * 15;
-                            MKdrawImage(gt, image_data[map_img_bank[((int)map_data[x][y] & (short)0x300) >> 8]], i1 * 15, i2 * 15, bx, by, 15, 15);
+                            bx = ((map_data[x][y] & 0xff) % map_img_w[(map_data[x][y] & (short)0x300) >> 8]) * 15;
+                            by = ((map_data[x][y] & 0xff) / map_img_w[(map_data[x][y] & (short)0x300) >> 8]) * 15;
+                            MKdrawImage(gt, image_data[map_img_bank[(map_data[x][y] & (short)0x300) >> 8]], i1 * 15, i2 * 15, bx, by, 15, 15);
                         }
                         i1++;
                         // Buffer columns wrap at 17.
