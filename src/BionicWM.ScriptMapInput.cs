@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace Bionic
 {
-	public partial class BionicWM : System.Windows.Forms.Form, PlayerListener
+	public partial class BionicWM : Form, PlayerListener
 	{
 		/// <summary>
 		/// Runs one bytecode program until opcode 0; operands follow their opcode, and
@@ -41,13 +41,13 @@ namespace Bionic
 
             for (iPC = 0; iPC >= 0; )
             {
-                int opcode = (int)pCode[iPC];
+                int opcode = pCode[iPC];
 
                 // Default next address; jump and call opcodes overwrite iEnd, never iPC, so the
                 // step at the bottom of the loop applies either way.
                 iEnd = iPC + 1 + codesize[opcode];
 
-                switch ((int)pCode[iPC])
+                switch (pCode[iPC])
                 {
 
                     case 0:
@@ -57,8 +57,8 @@ namespace Bionic
                     // Compare: register minus immediate, kept only as flags. For register 7 and 5,
                     // 5 gives EQ, 3 gives LT, 9 gives neither.
                     case 2:
-                        tDat = m_iReg[(int)pCode[iPC + 1]];
-                        tDat -= (int)pCode[iPC + 2];
+                        tDat = m_iReg[pCode[iPC + 1]];
+                        tDat -= pCode[iPC + 2];
                         bEQ = tDat == 0;
 
                         bLT = (tDat < 0);
@@ -69,14 +69,14 @@ namespace Bionic
                         // int index; a target of 40 goes to pCode[10].
                         if (!bEQ)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
                     case 4:
                         if (bEQ)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
@@ -86,7 +86,7 @@ namespace Bionic
                         {
                             if (bLT)
                             {
-                                iEnd = (int)pCode[iPC + 1] / 4;
+                                iEnd = pCode[iPC + 1] / 4;
                             }
                         }
                         break;
@@ -95,7 +95,7 @@ namespace Bionic
                     case 6:
                         if (bEQ || bLT)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
@@ -103,7 +103,7 @@ namespace Bionic
                     case 7:
                         if (!bEQ && !bLT)
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
@@ -111,18 +111,18 @@ namespace Bionic
                     case 8:
                         if (bEQ || (!bLT))
                         {
-                            iEnd = (int)pCode[iPC + 1] / 4;
+                            iEnd = pCode[iPC + 1] / 4;
                         }
                         break;
 
                     // Jump that also empties the call stack, dropping all pending returns.
                     case 9:
-                        iEnd = (int)pCode[iPC + 1] / 4;
+                        iEnd = pCode[iPC + 1] / 4;
                         iSubSp = 0;
                         break;
 
                     case 16:
-                        iEnd = (int)pCode[iPC + 1] / 4;
+                        iEnd = pCode[iPC + 1] / 4;
                         break;
 
                     // Call: the order of pushes must mirror opcode 18's pops, return address
@@ -130,7 +130,7 @@ namespace Bionic
                     case 17:
                         m_sAdr[iSubSp++] = iEnd;
                         m_sAdr[iSubSp++] = iMethodAdr;
-                        iEnd = (int)pCode[iPC + 1] / 4;
+                        iEnd = pCode[iPC + 1] / 4;
                         break;
 
                     // Return: pops iMethodAdr then the return address, the reverse of opcode 17.
@@ -140,22 +140,22 @@ namespace Bionic
                         break;
 
                     case 19:
-                        m_iReg[(int)pCode[iPC + 1]] = m_sDat[--iDatSp];
+                        m_iReg[pCode[iPC + 1]] = m_sDat[--iDatSp];
                         break;
 
                     // Binary ops pop the right operand first, so y is the value pushed earlier;
                     // pushing 10 then 3 leaves 13 here, 7 for opcode 21.
                     case 20:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y + x;
                         break;
 
                     // Only subtract among the stack ops also sets the flags, so it can feed a
                     // branch.
                     case 21:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         z = y - x;
                         m_sDat[iDatSp++] = z;
                         bEQ = (z == 0);
@@ -163,19 +163,19 @@ namespace Bionic
                         break;
 
                     case 22:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y * x;
                         break;
 
                     // Division by zero pushes 0 instead of throwing; C# integer division truncates
                     // toward zero, so -7 / 2 gives -3.
                     case 23:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         if (x != 0)
                         {
-                            m_sDat[iDatSp++] = (int)(y / x);
+                            m_sDat[iDatSp++] = y / x;
                         }
                         else
                         {
@@ -184,37 +184,37 @@ namespace Bionic
                         break;
 
                     case 33:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y & x;
                         break;
 
                     case 34:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y | x;
                         break;
 
                     case 35:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y ^ x;
                         break;
 
                     // Unlike opcode 23 there is no zero check, so a zero divisor throws
                     // DivideByZeroException; the sign follows the dividend.
                     case 36:
-                        x = (int)m_sDat[--iDatSp];
-                        y = (int)m_sDat[--iDatSp];
+                        x = m_sDat[--iDatSp];
+                        y = m_sDat[--iDatSp];
                         m_sDat[iDatSp++] = y % x;
                         break;
 
                     case 24:
-                        m_sDat[iDatSp++] = ((int)pCode[iPC + 1]);
+                        m_sDat[iDatSp++] = pCode[iPC + 1];
                         break;
 
                     case 25:
-                        m_sDat[iDatSp++] = m_iReg[(int)pCode[iPC + 1]];
+                        m_sDat[iDatSp++] = m_iReg[pCode[iPC + 1]];
                         break;
 
                     // Calls copro. An operand of -1 for the number means it comes from the stack:
@@ -222,8 +222,8 @@ namespace Bionic
                     // twice, so number and parameter can both come from the stack.
                     case 32:
                         {
-                            int no = (int)pCode[iPC + 1];
-                            int prm = (int)pCode[iPC + 2];
+                            int no = pCode[iPC + 1];
+                            int prm = pCode[iPC + 2];
                             if (no == -1)
                             {
                                 no = prm;
@@ -273,13 +273,13 @@ namespace Bionic
 					    if (prm == 0)
 						    m_iReg[0] = rand.Next();
 					    else
-						    m_iReg[0] = System.Math.Abs(rand.Next(prm));
+						    m_iReg[0] = Math.Abs(rand.Next(prm));
 					    break;
 					
 					
 				    case 2: 
 					    // Math.Abs throws OverflowException for int.MinValue.
-					    m_iReg[0] = System.Math.Abs(m_iReg[0]);
+					    m_iReg[0] = Math.Abs(m_iReg[0]);
 					    break;
 					
 					
@@ -290,7 +290,7 @@ namespace Bionic
 					
 				    case 4: 
 					    // m_iReg[0] indexes the table unchecked; it must be in range.
-					    m_iReg[0] = (int) tbl_tm[m_iReg[0]];
+					    m_iReg[0] = tbl_tm[m_iReg[0]];
 					    break;
 					
 					
@@ -400,7 +400,7 @@ namespace Bionic
 					
 					
 				    case 16: 
-					    m_iReg[0] = (int) tbl_sin[m_iReg[0]];
+					    m_iReg[0] = tbl_sin[m_iReg[0]];
 					    break;
 					
 					
@@ -413,7 +413,7 @@ namespace Bionic
 					    enemyListInit(i0);
 					    // Copies enemy fields 0..26 into registers 10..36, so register n mirrors
 					    // field n - 10; enemy_list[i0] needs at least 27 entries.
-					    System.Array.Copy((System.Array) enemy_list[i0], 0, (System.Array) m_iReg, 10, 27);
+					    Array.Copy(enemy_list[i0], 0, m_iReg, 10, 27);
 					    break;
 					
 					
@@ -442,17 +442,17 @@ namespace Bionic
 
                 int bx;
                 int by;
-                int aj;
-                int ak;
+                int tile_x;
+                int tile_y;
 
                 // Scroll position in pixels turned into tile units; map_x 47 starts at column 3.
-                aj = map_x / 15;
-                ak = map_y / 15;
+                tile_x = map_x / 15;
+                tile_y = map_y / 15;
                 i3 = 0;
-                for (i1 = ak; i1 < ak + 15; i1++)
+                for (i1 = tile_y; i1 < tile_y + 15; i1++)
                 {
                     i2 = 0;
-                    for (i0 = aj; i0 < aj + 17; i0++)
+                    for (i0 = tile_x; i0 < tile_x + 17; i0++)
                     {
                         // Tiles past the map edge are skipped, leaving that buffer area as it was.
                         if ((i0 < map_x_num) && (i1 < map_y_num))
@@ -463,16 +463,16 @@ namespace Bionic
                             {
                                 bx = ((map_data[i0][i1] & (short)0xff) % 16) * 15;
                                 by = ((map_data[i0][i1] & (short)0xff) / 16) * 15;
-                                MKdrawImage(gt, rev_img, (i0 - aj) * 15, (i1 - ak) * 15, bx, by, 15, 15);
+                                MKdrawImage(gt, rev_img, (i0 - tile_x) * 15, (i1 - tile_y) * 15, bx, by, 15, 15);
                             }
                             else
                             {
                                 // Bits 0x300 pick one of four banks and the low byte picks a tile
                                 // in that bank's sheet; with width 16, tile 35 is at column 3 row
                                 // 2, pixel 45,30.
-                                bx = ((int)map_data[i0][i1] & 0xff) % map_img_w[((int)map_data[i0][i1] & (short)0x300) >> 8] * 15;
-                                by = (map_data[i0][i1] & 0xff) / map_img_w[(((int)map_data[i0][i1] & (short)0x300) >> 8)] * 15;
-                                MKdrawImage(gt, image_data[map_img_bank[((int)map_data[i0][i1] & (short)0x300) >> 8]], (i0 - aj) * 15, (i1 - ak) * 15, bx, by, 15, 15);
+                                bx = (map_data[i0][i1] & 0xff) % map_img_w[(map_data[i0][i1] & (short)0x300) >> 8] * 15;
+                                by = (map_data[i0][i1] & 0xff) / map_img_w[((map_data[i0][i1] & (short)0x300) >> 8)] * 15;
+                                MKdrawImage(gt, image_data[map_img_bank[(map_data[i0][i1] & (short)0x300) >> 8]], (i0 - tile_x) * 15, (i1 - tile_y) * 15, bx, by, 15, 15);
                             }
                             i2 = i2 + 15;
                         }
@@ -526,11 +526,11 @@ namespace Bionic
                     map_pal_bank[3] = dus.readByte();
                     map_stage_flg = dus.readByte();
                     map_data = Utilities.create2DJaggedShortArray(map_x_num, map_y_num);
-                    for (int jk = 0; jk < map_x_num; jk++)
+                    for (int x = 0; x < map_x_num; x++)
                     {
-                        for (int ij = 0; ij < map_y_num; ij++)
+                        for (int y = 0; y < map_y_num; y++)
                         {
-                            map_data[jk][ij] = dus.readShort();
+                            map_data[x][y] = dus.readShort();
                         }
                     }
                 }
@@ -660,10 +660,10 @@ namespace Bionic
             }
 
             /// <summary>
-            /// Draws tile num's source into rev_img at slot num, 16 per row, flipped by its flag
+            /// Draws map_dat's source tile into rev_img at slot, 16 per row, flipped by its flag
             /// bits; non-flipped values do nothing.
             /// </summary>
-            private void reverseMapChip(int map_dat, int num)
+            private void reverseMapChip(int map_dat, int slot)
             {
                 int bx;
                 int by;
@@ -688,7 +688,7 @@ namespace Bionic
                     {
                         flipmode = 3;
                     }
-                    MKdrawRegion(gr, image_data[map_img_bank[((map_dat & (0xC000 >> 6)) >> 8)]], bx, by, ((num % 16) * 15), ((num / 16) * 15), 15, 15, flipmode);
+                    MKdrawRegion(gr, image_data[map_img_bank[((map_dat & (0xC000 >> 6)) >> 8)]], bx, by, ((slot % 16) * 15), ((slot / 16) * 15), 15, 15, flipmode);
                 }
             }
 
@@ -702,7 +702,7 @@ namespace Bionic
                 int by;
                 int x;
                 int y;
-                int flipmode;
+                int i_pre_x;
                 int i_pre_y;
                 bool hor_new;
                 bool ver_new;
@@ -731,15 +731,15 @@ namespace Bionic
                 // movement of the offscreen
                 if (offscr_stx > offscr_pre_x)
                 {
-                    flipmode = 1;
+                    i_pre_x = 1;
                 }
                 else if (offscr_stx < offscr_pre_x)
                 {
-                    flipmode = -1;
+                    i_pre_x = -1;
                 }
                 else
                 {
-                    flipmode = 0;
+                    i_pre_x = 0;
                 }
 
                 if (offscr_sty > offscr_pre_y)
@@ -861,7 +861,7 @@ namespace Bionic
                 if (scrnum_x != scrnum_pre_x)
                 {
                     i1 = scrnum_y;
-                    if (flipmode == 1)
+                    if (i_pre_x == 1)
                     {
                         // Scrolling right fills the buffer column just right of the view, wrapped
                         // over 17 columns; with scrnum_x 5 that is 21 - 17 = 4.
@@ -899,9 +899,9 @@ namespace Bionic
                         }
                         else
                         {
-                            bx = ((int)map_data[x][y] & 0xff) % map_img_w[((int)map_data[x][y] & (short)0x300) >> 8] * 15;
-                            by = (((int)map_data[x][y] & 0xff) / map_img_w[((int)map_data[x][y] & (short)0x300) >> 8]) * 15;
-                            MKdrawImage(gt, image_data[map_img_bank[((int)map_data[x][y] & (short)0x300) >> 8]], (i2 * 15), (i1 * 15), bx, by, 15, 15);
+                            bx = (map_data[x][y] & 0xff) % map_img_w[(map_data[x][y] & (short)0x300) >> 8] * 15;
+                            by = ((map_data[x][y] & 0xff) / map_img_w[(map_data[x][y] & (short)0x300) >> 8]) * 15;
+                            MKdrawImage(gt, image_data[map_img_bank[(map_data[x][y] & (short)0x300) >> 8]], (i2 * 15), (i1 * 15), bx, by, 15, 15);
                         }
                         i1++;
                         // Buffer rows wrap at 15.
@@ -937,22 +937,22 @@ namespace Bionic
 
                     for (i0 = 0; i0 < 17; i0++)
                     {
-                        x = (int)(map_x / 15) + i0;
-                        if (x >= (int)map_x_num)
+                        x = (map_x / 15) + i0;
+                        if (x >= map_x_num)
                         {
-                            x = (int)map_x_num - 1;
+                            x = map_x_num - 1;
                         }
                         if (((map_data[x][y] & (short)0x0400) != 0) || ((map_data[x][y] & (short)0x0800) != 0))
                         {
-                            bx = (int)((map_data[x][y] & 0xff) % 16) * 15;
-                            by = (int)((map_data[x][y] & 0xff) / 16) * 15;
+                            bx = ((map_data[x][y] & 0xff) % 16) * 15;
+                            by = ((map_data[x][y] & 0xff) / 16) * 15;
                             MKdrawImage(gt, rev_img, i1 * 15, i2 * 15, bx, by, 15, 15);
                         }
                         else
                         {
-                            bx = (int)(((int)map_data[x][y] & 0xff) % map_img_w[((int)map_data[x][y] & (short)0x300) >> 8]) * 15;
-                            by = (int)(((int)map_data[x][y] & 0xff) / map_img_w[((int)map_data[x][y] & (short)0x300) >> 8]) * 15;
-                            MKdrawImage(gt, image_data[map_img_bank[((int)map_data[x][y] & (short)0x300) >> 8]], i1 * 15, i2 * 15, bx, by, 15, 15);
+                            bx = ((map_data[x][y] & 0xff) % map_img_w[(map_data[x][y] & (short)0x300) >> 8]) * 15;
+                            by = ((map_data[x][y] & 0xff) / map_img_w[(map_data[x][y] & (short)0x300) >> 8]) * 15;
+                            MKdrawImage(gt, image_data[map_img_bank[(map_data[x][y] & (short)0x300) >> 8]], i1 * 15, i2 * 15, bx, by, 15, 15);
                         }
                         i1++;
                         // Buffer columns wrap at 17.
@@ -1075,8 +1075,8 @@ namespace Bionic
                 }
                 // Both the pressed and released key are reset to a value no key uses, so each
                 // press and release is handled once.
-                this.lastPressedKey = -11223;
-                lastReleasedKey = -11223;
+                this.lastPressedKey = Canvas.KEY_NONE;
+                lastReleasedKey = Canvas.KEY_NONE;
             }
 
 		    /// <summary>
@@ -1096,67 +1096,67 @@ namespace Bionic
 			    {
 				
 				
-				    case (int) System.Windows.Forms.Keys.F8: 
+				    case (int) Keys.F8: 
 					    iKeyState |= Key_STAR;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Up: 
+				    case (int) Keys.Up: 
 					    iKeyState |= Key_UP;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.F9: 
+				    case (int) Keys.F9: 
 					    iKeyState |= Key_POUND;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Left: 
+				    case (int) Keys.Left: 
 					    iKeyState |= Key_LEFT;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Return: 
+				    case (int) Keys.Return: 
 					    iKeyState |= Key_SEL;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Right: 
+				    case (int) Keys.Right: 
 					    iKeyState |= Key_RIGHT;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.Down: 
+				    case (int) Keys.Down: 
 					    iKeyState |= Key_DOWN;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.MButton: 
-				    case (int) System.Windows.Forms.Keys.F2: 
+				    case (int) Keys.MButton: 
+				    case (int) Keys.F2: 
 					    iKeyState |= Key_SOFT2;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.I: 
+				    case (int) Keys.I: 
 					    iKeyState |= Key_UP | Key_POUND;
 					    break;
 					
 					
-				    case (int) System.Windows.Forms.Keys.D0: 
+				    case (int) Keys.D0: 
 					    iKeyState |= Key_DOWN | Key_POUND;
 					    break;
 					
-				    case (int) System.Windows.Forms.Keys.F1: 
+				    case (int) Keys.F1: 
 					    iKeyState |= Key_SOFT1;
 					    break;
 					
-				    case (int) System.Windows.Forms.Keys.L: 
+				    case (int) Keys.L: 
 					    iKeyState |= Key_DOWN | Key_SEL;
 					    break;
 					
-				    case (int) System.Windows.Forms.Keys.Y: 
+				    case (int) Keys.Y: 
 					    // Key Y uses the facing: 0 gives left, else right, plus POUND.
-					    if (player_dir == 0)
+					    if (player_dir == PL_DIR_LEFT)
 						    iKeyState |= Key_LEFT;
 					    else
 						    iKeyState |= Key_RIGHT;
@@ -1267,73 +1267,73 @@ namespace Bionic
                     return;
                 switch (key)
                 {
-                    case (int)System.Windows.Forms.Keys.F8:
+                    case (int)Keys.F8:
                         {
                             iKeyState |= Key_STAR;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Up:
+                    case (int)Keys.Up:
                         {
                             iKeyState |= Key_UP;
                         }
                         break;
-                    case (int)System.Windows.Forms.Keys.F9:
+                    case (int)Keys.F9:
                         {
                             iKeyState |= Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Left:
+                    case (int)Keys.Left:
                         {
                             iKeyState |= Key_LEFT;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Return:
+                    case (int)Keys.Return:
                         {
                             iKeyState |= Key_SEL;
 
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Right:
+                    case (int)Keys.Right:
                         {
                             iKeyState |= Key_RIGHT;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Down:
+                    case (int)Keys.Down:
                         {
                             iKeyState |= Key_DOWN;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.MButton:
-                    case (int)System.Windows.Forms.Keys.F2:
+                    case (int)Keys.MButton:
+                    case (int)Keys.F2:
                         {
                             iKeyState |= Key_SOFT2;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.I:
+                    case (int)Keys.I:
                         {
                             iKeyState |= Key_UP | Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.O:
+                    case (int)Keys.O:
                         {
                             iKeyState |= Key_DOWN | Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.L:
+                    case (int)Keys.L:
                         {
                             iKeyState |= Key_DOWN | Key_SEL;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.Y:
+                    case (int)Keys.Y:
                         {
-                            if (player_dir == 0)
+                            if (player_dir == PL_DIR_LEFT)
                                 iKeyState |= Key_LEFT;
                             else
                                 iKeyState |= Key_RIGHT;
                             iKeyState |= Key_POUND;
                             break;
                         }
-                    case (int)System.Windows.Forms.Keys.F1:
+                    case (int)Keys.F1:
                         {
                             iKeyState |= Key_SOFT1;
                             break;
