@@ -187,17 +187,17 @@ namespace Bionic
         }//offSprite()
 
         /// <summary>
-        /// Despite the name, this saves the on/off flags into spr_disp. It is meant to be paired
-        /// with dispSprite, which restores them.
+        /// Saves the on/off flags into spr_disp. It is meant to be paired with dispSprite, which
+        /// restores them.
         /// </summary>
-        private void resumeSprite()
+        private void saveSprite()
         {
             // Save display indicators to temporary variable
             for (int i = 0; i < 136; i++)
             {
                 spr_disp[i] = spr[i][0];
             }//- /*for*/
-        }//resumeSprite()
+        }//saveSprite()
 
         private void dispSprite()
         {

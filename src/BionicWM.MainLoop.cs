@@ -555,7 +555,7 @@ namespace Bionic
 			                        prevGameSubState = nextGameSubState;
 			                    }
 			                    if (nextGameState != GAMESTATE_LOADING) {
-			                        resumeSprite();
+			                        saveSprite();
 			                    }
 			                    stopAllSound();
 			                    break;

@@ -357,7 +357,7 @@ namespace Bionic
 							// means no music.
 							if (prevGameState == 2)
 							{
-								this.resumeSprite();
+								this.saveSprite();
 								
 								if (area_data[4] != - 1)
 								{
@@ -564,7 +564,7 @@ namespace Bionic
 			}
 			
 			// Back from options mirrors the "resume" entry, but calls dispSprite instead of
-			// resumeSprite.
+			// saveSprite.
 			if (isTrgPressed(Key_SOFT2))
 			{
 				if (prevGameState == 2)
@@ -1209,7 +1209,7 @@ namespace Bionic
 				
 				
 				case 0: 
-					resumeSprite();
+					saveSprite();
 					
 					dialogStr = "";
 					
