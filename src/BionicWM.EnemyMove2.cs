@@ -6,7 +6,7 @@ namespace Bionic
 	/// <summary>
 	/// バイオニックコマンドｗ
 	/// </summary>
-	public partial class BionicWM : System.Windows.Forms.Form,PlayerListener
+	public partial class BionicWM : Form,PlayerListener
 	{
 		/// <summary>
 		/// Runs one frame of enemy logic over every slot up to exp_st_no + 5, then places the enemy

@@ -1,7 +1,5 @@
 using System;
-using System.Runtime;
 using System.Windows.Forms;
-using Bionic;
 namespace Bionic
 {
 	public partial class BionicWM:Form, PlayerListener

@@ -410,7 +410,7 @@ namespace Bionic
 		{
 			for (int wi = 0; wi < 5; wi++) {
 				if (weapon_stat[wi][1] == 1 &&
-					System.Math.Abs(weapon_stat[wi][3] - player_y) < 40) {
+					Math.Abs(weapon_stat[wi][3] - player_y) < 40) {
 					int dist = enemy_list[i0][8] - player_x;
 					// True only when a live player shot is within 40 vertically and moving toward
 					// the enemy.

@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 
 namespace Bionic {
 public
-partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
+partial class BionicWM : Form, PlayerListener {
 
     private void runBrief() {
         switch (gameSubState) {
@@ -147,7 +147,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                         dialogImage = BionicWM.createImageFromResource(event_list[(int) event_no][2] + ".png");
                         lastDialogImageId = event_list[(int) event_no][2];
                     }
-                    catch (System.Exception ex) {
+                    catch (Exception ex) {
                         BionicWM.print("Failed to load dialog image: " + ex);
                     }
                 }
@@ -165,7 +165,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                         fuzzImages[1] = BionicWM.createImageFromResource("fuzz2.png");
                         fuzzImages[2] = BionicWM.createImageFromResource("fuzz3.png");
                     }
-                    catch (System.Exception ex) {
+                    catch (Exception ex) {
                         BionicWM.print("error loading images: " + ex);
                     }
                 }
@@ -255,7 +255,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     }
                 }
             }
-            catch (System.Exception ex) {
+            catch (Exception ex) {
                 BionicWM.print("LI: " + ex);
             }
             move_cur_pos = loadShortData("move_cur_pos.dat", 2);
@@ -322,26 +322,26 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 // them, state 4 shows a three-second block and stage_no stays unchanged.
                 if (target == 2 && item_list[3][1] == 0) {
                     gameSubState = 4;
-                    inTime = System.Environment.TickCount;
+                    inTime = Environment.TickCount;
                     runCounter = 0;
                     return;
                 }
                 if (target == 3 && item_list[2][1] == 0) {
                     gameSubState = 4;
-                    inTime = System.Environment.TickCount;
+                    inTime = Environment.TickCount;
                     runCounter = 0;
                     return;
                 }
                 if (target == 15 && item_list[3][2] == 0) {
                     gameSubState = 4;
-                    inTime = System.Environment.TickCount;
+                    inTime = Environment.TickCount;
                     runCounter = 0;
                     return;
                 }
                 if (target == 7) {
                     if ((stage_flg[5] & 1) == 0 || item_list[2][2] == 0) {
                         gameSubState = 4;
-                        inTime = System.Environment.TickCount;
+                        inTime = Environment.TickCount;
                         runCounter = 0;
                         return;
                     }
@@ -349,7 +349,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 if (target == 10) {
                     if ((stage_flg[9] & 1) == 0 || item_list[2][3] == 0) {
                         gameSubState = 4;
-                        inTime = System.Environment.TickCount;
+                        inTime = Environment.TickCount;
                         runCounter = 0;
                         return;
                     }
@@ -357,7 +357,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                 if (target == 12) {
                     if ((BionicWM.stage_flg[10] & 1) == 0 || (BionicWM.stage_flg[11] & 1) == 0) {
                         gameSubState = 4;
-                        inTime = System.Environment.TickCount;
+                        inTime = Environment.TickCount;
                         runCounter = 0;
                         return;
                     }
@@ -453,7 +453,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
         case 4:
             // TickCount is in milliseconds, so this waits three seconds. The subtraction still
             // works across the wraparound of TickCount.
-            if (System.Environment.TickCount - inTime > 3000) {
+            if (Environment.TickCount - inTime > 3000) {
                 gameSubState = 3;
                 return;
             }
@@ -487,7 +487,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
                     endImage = BionicWM.createImageFromResource("final_scene.png");
                 }
             }
-            catch (System.Exception ex) {
+            catch (Exception ex) {
                 BionicWM.print("" + ex);
             }
             playBGM(4);
@@ -885,7 +885,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
     }
 
     private static void startTimer() {
-        timer = System.Environment.TickCount;
+        timer = Environment.TickCount;
     }
 
     /// <summary>
@@ -893,7 +893,7 @@ partial class BionicWM : System.Windows.Forms.Form, PlayerListener {
     /// so the timer must be restarted before it is ended again.
     /// </summary>
     private static int endTimer() {
-        timer = System.Environment.TickCount - timer;
+        timer = Environment.TickCount - timer;
         return timer;
     }
 }
